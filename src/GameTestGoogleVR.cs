@@ -8,7 +8,7 @@ using CoreLibs.Core;
 /// </summary>
 public class GameTestGoogleVR : MonoBehaviour {
 
-	public MvGvrEditorEmulator	m_mvGvrEditorEmulator;
+	public MvGvrEditorEmulator_real2	m_mvGvrEditorEmulator;
 	public MvGvrPlayer			m_mvGvrPlayer;
 	public MvGvrTeleportArea	m_initialArea;
 

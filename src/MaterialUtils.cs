@@ -11,8 +11,7 @@ public class MaterialUtils
 	public static List< Material > CollectMaterials( GameObject go )
 	{
 		List< Material > arMaterial = new List< Material >();
-        // The children search below also returns the object's own renderers, so those get scaled
-        // twice (1.0201) and their materials are listed twice.
+        // The children search below also returns the object's own renderers; it skips them.
         Renderer[] arMR = go.GetComponents<Renderer>(); ;
 		Material[] aMaterial = null;
         if (arMR != null)
@@ -40,6 +39,7 @@ public class MaterialUtils
         {
             foreach (var mr in arMR)   // those where the script is attached
             {
+                if (mr.gameObject == go) continue;
                 mr.transform.localScale = mr.transform.localScale * 1.01f; // this moves arrows etc to the foreground
                 aMaterial = mr.materials;
                 if (aMaterial != null)

@@ -80,6 +80,16 @@ public class MvGvrDoor : MonoBehaviour, IMvGvrWaitSelect
       vecLocEulerEnd = m_vecLocalEulerAnglesOpenDoor;
       m_bDoorIsOpen = true;
     }
+    // Wraps the end to within 180 of the start too, so the door swings the short way: closing
+    // from 220 to 90 runs from -140 to -270, 130 degrees.
+    while (vecLocEulerEnd.y - vecLocEulerStart.y > 180.0f)
+    {
+      vecLocEulerEnd.y -= 360.0f;
+    }
+    while (vecLocEulerEnd.y - vecLocEulerStart.y < -180.0f)
+    {
+      vecLocEulerEnd.y += 360.0f;
+    }
 
     MvGvrTeleport.Instance().UnselectTeleport();
 
@@ -118,7 +128,8 @@ public class MvGvrDoor : MonoBehaviour, IMvGvrWaitSelect
 
   public bool IsWaitSelectEnabled()
   {
-    return MvGvrTeleport.Instance().IsTeleportAllowed();
+    // A door disabled by MvDisableMvGvrDoors cannot be selected.
+    return enabled && MvGvrTeleport.Instance().IsTeleportAllowed();
   }
 
   public void OnSelect(Vector3 vecWorldPosSelectedAt)

@@ -106,7 +106,7 @@ public class MvGvrEditorEmulator_real2 : MonoBehaviour
 			Camera eye = eyes.Current;
 			HeadPosition = Vector3.zero;
 			eye.transform.localPosition = HeadPosition;
-			HeadRotation = new Quaternion( mouseX, mouseY, mouseZ, 1 );
+			HeadRotation = Quaternion.Euler( mouseY, mouseX, mouseZ );
 			eye.transform.localRotation = HeadRotation;
 		}
 	}
@@ -240,9 +240,10 @@ public class MvGvrEditorEmulator_real2 : MonoBehaviour
 				HeadRotation = UnityEngine.XR.InputTracking.GetLocalRotation (UnityEngine.XR.XRNode.Head);
 			} else {
 				// With identity rotation this is (0,0.075,0.08) − (0,0.075,0) = (0,0,0.08): the
-				// eye sits 8 cm forward, scaled by the camera's world Y scale.
-				HeadPosition = ( HeadRotation * NECK_OFFSET - NECK_OFFSET.y * Vector3.up ) * eye.transform.lossyScale.y;
+				// eye sits 8 cm forward, scaled by the camera's world Y scale. Uses this frame's
+				// rotation.
 				HeadRotation = Quaternion.Euler( mouseY, mouseX, mouseZ );
+				HeadPosition = ( HeadRotation * NECK_OFFSET - NECK_OFFSET.y * Vector3.up ) * eye.transform.lossyScale.y;
 			}
 
 			eye.transform.localPosition = HeadPosition;

@@ -95,7 +95,7 @@ public class MvGvrEditorEmulator_working : MonoBehaviour
 			Camera eye = eyes.Current;
 			HeadPosition = Vector3.zero;
 			eye.transform.localPosition = HeadPosition;
-			HeadRotation = new Quaternion( mouseX, mouseY, mouseZ, 1 );
+			HeadRotation = Quaternion.Euler( mouseY, mouseX, mouseZ );
 			eye.transform.localRotation = HeadRotation;
 		}
 	}

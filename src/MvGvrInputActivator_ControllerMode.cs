@@ -76,10 +76,8 @@ public class MvGvrInputActivator_ControllerMode : MonoBehaviour
     // Calls the teleport object only when its state must change.
     if ((m_mvGvrTeleport.IsTeleportAllowed() != bTeleportAllow))
     {
-      if (bIsAnyMenuContentVisible)
+      if (!bTeleportAllow)
       {
-        // With no menu open this branch always calls AllowTeleport, even when bTeleportAllow is
-        // false.
         m_mvGvrTeleport.DisAllowTeleport();
       }
       else

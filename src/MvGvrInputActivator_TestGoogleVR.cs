@@ -50,7 +50,7 @@ public class MvGvrInputActivator_TestGoogleVR : MonoBehaviour {
         switch (nVRType) {
             case MvPlatform.VRType.None:
             case MvPlatform.VRType.ARMSLENGTHVR:
-                MvPlatform.GripType nPreferredControllerType = MvPreferredControllerPreference.Instance().GetPreferredControllerType();
+                MvPlatform.ControllerType nPreferredControllerType = MvPreferredControllerPreference.Instance().GetPreferredControllerType();
                 MvPlatform.Instance().SetControllerType(nPreferredControllerType);
                 MvGvrPlayer.Instance().SwitchToControllerMode();
                 break;

@@ -92,7 +92,7 @@ public class MvGvrPlayer : MonoBehaviour {
         m_goMouseMode.SetActive(false);
         m_goControllerMode.SetActive(true);
 
-        MvPlatform.GripType nPreferredControllerType = MvPreferredControllerPreference.Instance().GetPreferredControllerType();
+        MvPlatform.ControllerType nPreferredControllerType = MvPreferredControllerPreference.Instance().GetPreferredControllerType();
         MvPlatform.Instance().SetControllerType(nPreferredControllerType);
     }
 

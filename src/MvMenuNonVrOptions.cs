@@ -14,7 +14,7 @@ using CoreLibs.Math;
 public class MvMenuNonVrOptions : MonoBehaviour
 {
     public GameTestGoogleVR m_gameTestGoogleVR;
-    public MvGvrEditorEmulator m_mvGvrEditorEmulator;
+    public MvGvrEditorEmulator_real2 m_mvGvrEditorEmulator;
     public MvDisplayQualityControl m_mvDisplayQualityControl;
 
     public Text m_txtHeightCm;

@@ -162,9 +162,7 @@ namespace CoreLibs.Animations
         public void Enable()
         {
             m_bPrevAnySkeletonAttached = true;
-            // Enabling or disabling resets the tau blend mode, so BlendLayerByTau has to call
-            // Enable before BlendByTau.
-            m_blender.SetBlendTimeIsTau(false);
+            // The blend mode is left as it is, so a running BlendLayerByTau blend goes on.
             m_bIsEnabled = true;
         }
 
@@ -247,7 +245,7 @@ namespace CoreLibs.Animations
 
             // The relative time is an offset from the clip's first frame, not an absolute frame
             // number.
-            skeletonEntry.GetSkeletonAnimation().SetCurAnimationTime(skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst + fRelFrameTime);
+            skeletonEntry.GetSkeletonAnimation().SetCurAnimationTime((skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst + fRelFrameTime) * skeletonEntry.GetMvAnimationClip().m_fNativeFpsInv);
         }
 
         public void SetSkeletonNormalizedTime(string strSkeleton, float fNormalizedTime)
@@ -265,8 +263,9 @@ namespace CoreLibs.Animations
             }
 
             // A normalised time maps linearly onto the clip's frame range. For example, with first
-            // frame 10, last frame 30 and a value of 0.25, the time becomes 10 + 0.25 × 20 = 15.
-            skeletonEntry.GetSkeletonAnimation().SetCurAnimationTime(skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst + (fNormalizedTime * (skeletonEntry.GetMvAnimationClip().m_fFrameRangeLast - skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst)));
+            // frame 10, last frame 30 and a value of 0.25, the frame becomes 10 + 0.25 × 20 = 15,
+            // set in seconds through the clip's fps.
+            skeletonEntry.GetSkeletonAnimation().SetCurAnimationTime((skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst + (fNormalizedTime * (skeletonEntry.GetMvAnimationClip().m_fFrameRangeLast - skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst))) * skeletonEntry.GetMvAnimationClip().m_fNativeFpsInv);
         }
 
         public void SetSkeletonWeight(string strSkeleton, float fWeight)
@@ -307,14 +306,9 @@ namespace CoreLibs.Animations
         {
             Enable();
             SkeletonAnimation skeletonAnimation = ObtainSkeletonAnimation(strSkeleton, mvAnimationClip);
+            // A looped clip with the default duration of -1 never finishes; SkeletonAnimation
+            // calls the finished callback right away for it.
             skeletonAnimation.PlaySkeleton(mvAnimationClip, fRelSpeed, fFrameSpaceDuration, frameEvents, ftrFinished);
-            // A looped clip with the default duration of -1 never finishes, so the finished
-            // callback is called right away instead of never.
-            if (mvAnimationClip.m_bLoop && fFrameSpaceDuration == -1f && ftrFinished != null)
-            {
-                Debug.Log("ftrFinished is called directly with infinite looped animations");
-                ftrFinished.Do();
-            }
         }
 
         public void SampleSkeleton(string strSkeleton, MvAnimationClip mvAnimationClip, float fFrame = -1)
@@ -357,7 +351,7 @@ namespace CoreLibs.Animations
                     kvp.Value.GetSkeletonAnimation().PlaySkeleton(kvp.Value.GetMvAnimationClip(), fRelSpeed);
                     // All attached skeletons restart at the same offset from their own first
                     // frame. Entries without an attached skeleton are skipped and keep no time.
-                    kvp.Value.GetSkeletonAnimation().SetCurAnimationTime(kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst + fRelStartFrame);
+                    kvp.Value.GetSkeletonAnimation().SetCurAnimationTime((kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst + fRelStartFrame) * kvp.Value.GetMvAnimationClip().m_fNativeFpsInv);
 
                 }
             }
@@ -369,7 +363,7 @@ namespace CoreLibs.Animations
             {
                 if (kvp.Value != null && kvp.Value.IsSkeletonAttached())
                 {
-                    kvp.Value.GetSkeletonAnimation().SetCurAnimationTime(kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst + fRelStartFrame);
+                    kvp.Value.GetSkeletonAnimation().SetCurAnimationTime((kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst + fRelStartFrame) * kvp.Value.GetMvAnimationClip().m_fNativeFpsInv);
 
                 }
             }
@@ -381,7 +375,7 @@ namespace CoreLibs.Animations
             {
                 if (kvp.Value != null && kvp.Value.IsSkeletonAttached())
                 {
-                    kvp.Value.GetSkeletonAnimation().SetCurAnimationTime(kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst + (fNormalizedTime * (kvp.Value.GetMvAnimationClip().m_fFrameRangeLast - kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst)));
+                    kvp.Value.GetSkeletonAnimation().SetCurAnimationTime((kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst + (fNormalizedTime * (kvp.Value.GetMvAnimationClip().m_fFrameRangeLast - kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst))) * kvp.Value.GetMvAnimationClip().m_fNativeFpsInv);
                 }
             }
         }

@@ -379,14 +379,9 @@ public class AnimationLayerBak
 		Enable ();
 
 		SkeletonAnimation skeletonAnimation = ObtainSkeletonAnimation (strSkeleton, mvAnimationClip);
+        // A looping clip with no set duration never finishes; SkeletonAnimation calls the callback
+        // right away for it.
 		skeletonAnimation.PlaySkeleton (mvAnimationClip, fRelSpeed, fFrameSpaceDuration, frameEvents, ftrFinished);
-        // A looping clip with no set duration never finishes, so the callback is called right away
-        // instead of being left waiting.
-        if( ( mvAnimationClip.m_bLoop == true ) && ( fFrameSpaceDuration == -1f ) && (ftrFinished != null))
-        {
-            Debug.Log("ftrFinished is called directly with infinite looped animations");
-            ftrFinished.Do();
-        }
 
 	}
 

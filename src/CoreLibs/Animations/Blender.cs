@@ -9,7 +9,7 @@ namespace CoreLibs.Animations
     /// Drives one blend factor over time. Call PreBlend before applying the factor and AfterBlend
     /// after it, once per frame.
     /// </summary>
-    public class Blender 
+    public class Blender : IReset
     {
         private string              m_strName = string.Empty;
         private float               m_fStartBlendTime;

@@ -36,7 +36,7 @@ namespace CoreLibs.Animations
 		}
 	}
 
-	public class GridSampler
+	public class GridSampler : IReset
 	{
 		private List<GridSample> m_arGridSamples;
 		private MvAnimationClip m_mvAnimationClip = null;

@@ -68,7 +68,8 @@ namespace CoreLibs.Animations
       m_prevIKHandleLocalPos.Set(float.PositiveInfinity,float.PositiveInfinity,float.PositiveInfinity);
 
       // Counts grid axes with more than one sample; each such axis beyond the first doubles the
-      // skeletons to blend, so 1, 2 or 4.
+      // skeletons to blend, so 1, 2 or 4. Without X varying every sample has its own skeleton
+      // (SingleX), so each varying axis doubles them.
       m_nMaxNofSkeletons = 1;
       int nDim = 0;
       for ( int ariGridSize = 0; ariGridSize < mvAnimationClip.m_arIKSampleGridSize.Count; ariGridSize++)
@@ -77,6 +78,10 @@ namespace CoreLibs.Animations
         {
           nDim++;
         }
+      }
+      if (mvAnimationClip.m_arIKSampleGridSize[0] <= 1)
+      {
+        nDim++;
       }
 
       switch (nDim)

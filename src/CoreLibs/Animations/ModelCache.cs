@@ -96,8 +96,7 @@ namespace CoreLibs.Animations
           trNode = goFbxModel.transform.Find(arDisabledNodes[i]);
           if (trNode == null)
           {
-            // trNode is null here, so the log shows no node name.
-            Debug.LogWarning("Node: " + trNode + "  not found?!");
+            Debug.LogWarning("Node: " + arDisabledNodes[i] + "  not found?!");
           }
           else
           {

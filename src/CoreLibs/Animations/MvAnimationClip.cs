@@ -4,7 +4,7 @@ using CoreLibs.Core;
 namespace CoreLibs.Animations
 {
   //=====================================
-  public class MvAnimationClip
+  public class MvAnimationClip : IReset
   {
     public string m_strName = string.Empty;
     public string m_strFbxAnimationClip = string.Empty;

@@ -8,7 +8,7 @@ namespace CoreLibs.Animations
 {
     //////////////////////////////////////////////////////////
     // SkeletonAnimation
-    public class SkeletonAnimation : MonoBehaviour
+    public class SkeletonAnimation : MonoBehaviour, IReset
     {
         private MvAnimationClip m_mvAnimationClip = null;
         private IFunctor m_ftrFinished = null;

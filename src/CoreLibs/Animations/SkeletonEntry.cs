@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CoreLibs.Patterns;
 using CoreLibs.Functors;
 using CoreLibs.Core;
 
@@ -11,7 +10,7 @@ namespace CoreLibs.Animations
 	/// ModelCache only while weight and layer blend factor make it needed, and handed back after a
 	/// timeout.
 	/// </summary>
-	public class SkeletonEntry
+	public class SkeletonEntry : IReset
 	{
 		public static string g_strSkelPrefix = "Skel_";
 		/// <summary>
@@ -108,8 +107,8 @@ namespace CoreLibs.Animations
 		public void SetSkeletonRelFrameTime(float fRelFrameTime)
 		{
 			// The time is relative to the first frame of the clip's frame range, e.g. range start
-			// 10 plus 2.5 gives frame time 12.5.
-			SetSkeletonFrameTime(GetMvAnimationClip().m_fFrameRangeFirst + fRelFrameTime);
+			// 10 plus 2.5 gives frame 12.5, kept in seconds through the clip's fps.
+			SetSkeletonFrameTime((GetMvAnimationClip().m_fFrameRangeFirst + fRelFrameTime) * GetMvAnimationClip().m_fNativeFpsInv);
 		}
 
 		private void SetSkeletonFrameTime(float fFrameTime)
@@ -247,6 +246,9 @@ namespace CoreLibs.Animations
 
 		public void Reset()
 		{
+			// An attached skeleton goes back to its cache, so it does not stay playing under the
+			// layer.
+			DiscardSkeleton();
 			m_strSkeletonName = string.Empty;
 			m_fWeight = 1.0f;
 			m_fRelSpeed = 1.0f;

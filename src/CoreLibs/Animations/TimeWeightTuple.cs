@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using CoreLibs.Patterns;
 using CoreLibs.Functors;
 using CoreLibs.Core;
 

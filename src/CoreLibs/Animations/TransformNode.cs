@@ -1,5 +1,4 @@
 using UnityEngine;
-using CoreLibs.Patterns;
 
 namespace CoreLibs.Animations
 {

@@ -37,5 +37,24 @@ namespace CoreLibs.Animations {
 		public const int TranslateRelative = 0x200;
 		public const int RotateRelative = 0x400;
 		public const int ScaleRelative = 0x800;
+		/// <summary>
+		/// The names the layer code uses for the same bits.
+		/// </summary>
+		public const int TRANSFORMTYPE_POSITION_X = TranslateX;
+		public const int TRANSFORMTYPE_POSITION_Y = TranslateY;
+		public const int TRANSFORMTYPE_POSITION_Z = TranslateZ;
+		public const int TRANSFORMTYPE_POSITION_XYZ = TranslateXYZ;
+		public const int TRANSFORMTYPE_ROTATION_X = RotateX;
+		public const int TRANSFORMTYPE_ROTATION_Y = RotateY;
+		public const int TRANSFORMTYPE_ROTATION_Z = RotateZ;
+		public const int TRANSFORMTYPE_SCALE_X = ScaleX;
+		public const int TRANSFORMTYPE_SCALE_Y = ScaleY;
+		public const int TRANSFORMTYPE_SCALE_Z = ScaleZ;
+		public const int CCTT_B000_000_001 = TranslateX;
+		public const int CCTT_B000_000_010 = TranslateY;
+		public const int CCTT_B000_000_100 = TranslateZ;
+		public const int CCTT_B000_000_111 = TranslateXYZ;
+		public const int CCTT_B000_111_000 = RotateXYZ;
+		public const int CCTT_B111_000_000 = ScaleXYZ;
 	}
 }

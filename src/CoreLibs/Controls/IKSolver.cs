@@ -181,8 +181,8 @@ namespace CoreLibs.Controls {
 		{
 			// fill the joints array
 			Init(m_arJointEntities, m_trEndEffector, m_trTarget,
-				m_fPosTreshold, m_nMaxLoops, m_nNofIndependentJoints,
-				m_bIsDamping, m_fMaxTurnAnglePerTry);
+				m_fPosTreshold, m_nMaxLoopsExt, m_nNofIndependentJointsExt,
+				m_bIsDamping, m_fMaxTurnAnglePerTry, m_bAutoSolving, m_strName);
 			// A 0.35 tau makes the blend in or out smoother than the blender's default.
 			BlendByTau(0.35f, true);
 		}
@@ -216,6 +216,7 @@ namespace CoreLibs.Controls {
 			m_trTarget = trTarget;
 			m_bIsDamping = bIsDamping;
 			m_fMaxTurnAnglePerTry = fMaxTurnAnglePerTry;
+			m_bAutoSolving = bAutoSolving;
 			m_strName = strName;
 			m_solveIterator = new SolveIterator(CalcMaxTries());
 			Utils.Reset((m_blender));

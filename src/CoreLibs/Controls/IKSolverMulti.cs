@@ -22,6 +22,7 @@ namespace CoreLibs.Controls {
 
 		private void Awake()
 		{
+			InitIfNeeded();
 		}
 
 		public void InitIfNeeded()
@@ -119,10 +120,10 @@ namespace CoreLibs.Controls {
 				int nMinLoopsUndone = Int32.MaxValue;
 				foreach (IKSolver ikSolver in m_arIKSolvers) {
 					solveIterator = ikSolver.GetSolveIterator();
-					// A disabled solver is still counted as done if its counter already hit max,
-					// yet the loop ends by comparing against active solvers only.
+					// Only active solvers are counted as done, since the loop ends by comparing
+					// against active solvers only.
 					bool bWentDone = solveIterator.m_nTriesDone == solveIterator.m_nMaxTries;
-					if (bWentDone) {
+					if (bWentDone && ikSolver.enabled) {
 						nTriesDoneSoFar++;
 					}
 					if (ikSolver.enabled) {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 using CoreLibs.Core;
-using Google.ProtocolBuffers;
 
 namespace CoreLibs.Controls {
 	/// <summary>
@@ -194,9 +193,9 @@ namespace CoreLibs.Controls {
 					// both axes.
 					m_vecWorldSpaceOverPixDisplacementZ = Vector3.Cross( m_vecWorldSpaceOverPixDisplacementX, Vector3.up );
 
-					// Dividing by the pixel distance gives units per pixel. For example, 40 units
-					// over 400 px gives 0.1.
-					float fMagDisplacementOverPix = ( vecMapPosTouch - vecMapPosRight ).magnitude / ( vecTestScreenPos - vecPos ).magnitude;
+					// Dividing by the signed pixel distance gives units per pixel toward screen +x. For
+					// example, 40 units over 400 px gives 0.1; from a left-of-centre start it is -0.1.
+					float fMagDisplacementOverPix = ( vecMapPosTouch - vecMapPosRight ).magnitude / ( vecTestScreenPos.x - vecPos.x );
 					m_vecWorldSpaceOverPixDisplacementX *= fMagDisplacementOverPix;
 					m_vecWorldSpaceOverPixDisplacementZ *= fMagDisplacementOverPix;
 

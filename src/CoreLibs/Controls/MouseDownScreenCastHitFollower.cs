@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Google.ProtocolBuffers;
 
 using CoreLibs.Core;
 

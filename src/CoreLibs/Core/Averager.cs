@@ -42,10 +42,10 @@ namespace CoreLibs.Core
             // The damping is derived from the window length. For example, n = 4 gives 0.75. With n
             // = 1 the damping is 0, so each update returns the latest sample.
             m_fDampFactor = 1.0f - 1.0f / m_nofSamples;
-            // This is the geometric sum of the first n damped weights. For example, n = 4 gives (1
-            // - 0.75^4) / 0.25 ≈ 2.734. Dividing by this sum makes a constant input average to
-            // itself once the history matches it.
-            m_fCombinedWeight = (1.0f - Mathf.Pow(m_fDampFactor, m_nofSamples)) / (1.0f - m_fDampFactor);
+            // This is the sum of all damped weights, 1 / (1 - damping) = n, since the damped sum
+            // runs over the whole history. For example, n = 4 gives 1 / 0.25 = 4. Dividing by this
+            // sum makes a constant input average to itself once the history matches it.
+            m_fCombinedWeight = 1.0f / (1.0f - m_fDampFactor);
         }
 
         public float UpdateAverage(float fSample)
@@ -153,7 +153,7 @@ namespace CoreLibs.Core
 
             // The damping is shared by all three components. For example, n = 10 gives 0.9.
             m_fDampFactor = 1.0f - 1.0f / m_nofSamples;
-            m_fCombinedWeight = (1.0f - Mathf.Pow(m_fDampFactor, m_nofSamples)) / (1.0f - m_fDampFactor);
+            m_fCombinedWeight = 1.0f / (1.0f - m_fDampFactor);
         }
 
         /// <summary> Damped averaging of the last n = m_nofSamples samples. </summary>

@@ -385,7 +385,7 @@ namespace CoreLibs.Core
 			strSanitized = Sanitize_engine(table1, strSanitized, true);
 			
 			// In a non-English language, both the local lists and the English lists are applied.
-			if (Language.GetCurLanguage() != Language.LanguageCode.EN)
+			if (Language.GetCurLanguage() != Language.LanguageCode.GB)
 			{
 				// always check for English words regardless of language
 				strSanitized = Sanitize_engine(m_arBadWordsTable_only_censorable_in_full_EN, strSanitized, false);
@@ -411,7 +411,7 @@ namespace CoreLibs.Core
 			List<string> table = GetBadWordsTable_censorable_as_part_of_flat();
 			strSanitized = Sanitize_engine(table, strSanitized, true);
 			
-			if (Language.GetCurLanguage() != Language.LanguageCode.EN)
+			if (Language.GetCurLanguage() != Language.LanguageCode.GB)
 			{
 				// always check for English words regardless of language
 				strSanitized = Sanitize_engine(m_arBadWordsTable_censorable_as_part_of_flat_EN, strSanitized, true);
@@ -439,7 +439,7 @@ namespace CoreLibs.Core
 			}
 			for (int i = 0; i < arBadWordsTable.Count; ++i)
 			{
-				strWord = arBadWordsTable[i];
+				strWord = arBadWordsTable[i].ToLower();
 				int nPos = strPosIndicator.IndexOf(strWord);
 				while (nPos >= 0)
 				{

@@ -40,6 +40,22 @@ namespace CoreLibs.Core
 		/// </summary>
 		public static int Bit31 = 1 << 31;
 
+		/// <summary>
+		/// The channels a mimicked node copies; the same bits as CoreLibs.Animations.TransformType,
+		/// the two FDD flags being its TranslateRelative and RotateRelative.
+		/// </summary>
+		public enum ChannelType
+		{
+			Position_X = 0x1,
+			Position_Y = 0x2,
+			Position_Z = 0x4,
+			Position_All = 0x7,
+			Rotation_All = 0x38,
+			Scale_All = 0x1C0,
+			FDD_AddAnimationDelta = 0x200,
+			FDD_AddAnimationDeltaRotation = 0x400
+		}
+
 		public Bits()
 		{
 		}

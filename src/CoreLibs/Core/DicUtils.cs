@@ -3,12 +3,8 @@ using System.Collections.Generic;
 
 namespace CoreLibs.Core
 {
-	public class DicUtils
+	public static class DicUtils
 	{
-		public DicUtils()
-		{
-		}
-
 		/// <summary>
 		/// Keys and values are collected first because the dictionary cannot be changed while it is
 		/// being enumerated; it is cleared before any Reset runs, and null entries are skipped.
@@ -102,7 +98,7 @@ namespace CoreLibs.Core
 		/// Gives default(Tvalue) when the dictionary is null or the key is missing; a null key
 		/// still throws.
 		/// </summary>
-		public static Tvalue TryGet<Tkey, Tvalue>(Dictionary<Tkey, Tvalue> dic, Tkey key)
+		public static Tvalue TryGet<Tkey, Tvalue>(this Dictionary<Tkey, Tvalue> dic, Tkey key)
 		{
 			Tvalue value = default(Tvalue);
 

@@ -2,7 +2,6 @@ using System.Collections;
 
 using UnityEngine;
 using CoreLibs.Diagnostics;
-using CoreLibs.FunctorRelated;
 using CoreLibs.Functors;
 using CoreLibs.Memory;
 
@@ -158,11 +157,8 @@ namespace CoreLibs.Core
 		{
 			if (s_instance == null)
 			{
-				// With no instance, Instance() is null here, so the online log call below is made
-				// on a null reference.
 				string strMessage = "s_instance == null.asg";
 				Debug.LogError(strMessage);
-				Instance().LogOnline(strMessage);
 				return;
 			}
 

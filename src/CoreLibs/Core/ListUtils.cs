@@ -3,12 +3,8 @@ using System.Collections.Generic;
 
 namespace CoreLibs.Core
 {
-	public class ListUtils
+	public static class ListUtils
 	{
-		public ListUtils()
-		{
-		}
-
 		public static List<T> ShallowCopyFromSimpleArray<T>(T[] arr)
 		{
 			if (arr == null)
@@ -114,7 +110,7 @@ namespace CoreLibs.Core
 			list[nIndex] = item;
 		}
 
-		public static T Pop<T>(List<T> list) where T : class
+		public static T Pop<T>(this List<T> list) where T : class
 		{
 			if (list == null)
 			{
@@ -178,7 +174,7 @@ namespace CoreLibs.Core
 			return list.Count;
 		}
 
-		public static T GetLast<T>(List<T> list)
+		public static T GetLast<T>(this List<T> list)
 		{
 			if (list == null)
 			{

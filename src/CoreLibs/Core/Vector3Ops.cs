@@ -3,7 +3,7 @@ using UnityEngine;
 namespace CoreLibs.Core {
   /////////////////////////////////
   // Vector3Ops
-  public class Vector3Ops {
+  public static class Vector3Ops {
     /// <summary>
     /// Fraction along O to K of the perpendicular foot of Q; for example O=0, K=(2,0,0), Q=(1,5,0)
     /// gives 0.5. Equal O and K divide by zero.
@@ -22,7 +22,7 @@ namespace CoreLibs.Core {
       vec.z = FloatOps.ClipToRange(vec.z, vecRangeMin.z, vecRangeMax.z);
     }
 
-    public static bool IsInBounds(Vector3 vec, Vector3 vecRangeMin, Vector3 vecRangeMax) {
+    public static bool IsInBounds(this Vector3 vec, Vector3 vecRangeMin, Vector3 vecRangeMax) {
       bool bIsInBounds = FloatOps.IsInRange(vec.x, vecRangeMin.x, vecRangeMax.x) &&
                          FloatOps.IsInRange(vec.y, vecRangeMin.y, vecRangeMax.y) &&
                          FloatOps.IsInRange(vec.z, vecRangeMin.z, vecRangeMax.z);
@@ -31,7 +31,7 @@ namespace CoreLibs.Core {
     
     // finds the amount by which vec breaches either the mins or maxes
     //
-    public static Vector3 GetOutOfBoundsAmount(Vector3 vec, Vector3 vecRangeMin, Vector3 vecRangeMax) {
+    public static Vector3 GetOutOfBoundsAmount(this Vector3 vec, Vector3 vecRangeMin, Vector3 vecRangeMax) {
       Vector3 vecOutOfBoundsRet = Vector3.zero;
 
       if ((vec.x - vecRangeMin.x) < 0f) {

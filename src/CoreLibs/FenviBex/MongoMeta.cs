@@ -1,5 +1,4 @@
 using CoreLibs.Core;
-using CoreLibs.File;
 using CoreLibs.Memory;
 using System;
 using UnityEngine;

@@ -29,8 +29,8 @@ namespace CoreLibs.Huds
 				, fTblendIn
 				, true
 				, new TimeColorTuple(fTbaseTo, colorBase)
-				, new TimeColorTuple(fToStay, Color.yellow)
-				, new TimeColorTuple(fToBase, Color.yellow)
+				, new TimeColorTuple(fToStay, colorTo)
+				, new TimeColorTuple(fToBase, colorTo)
 				, new TimeColorTuple(2f, colorBase));
 		}
 

@@ -51,6 +51,7 @@ namespace CoreLibs.Memory
 			}
 			else if (m_nIoMode == IoMode_Read)
 			{
+				m_arData.Clear();
 				CopyFromStorageToArData(m_arData);
 				bSuccReadingIn = StartChunk(m_strStreamName);
 			}

@@ -59,6 +59,7 @@ namespace CoreLibs.Memory
 			}
 			else if (m_nIoMode == IoMode_Read)
 			{
+				m_arData.Clear();
 				CopyFromStorageToArData(m_arData);
 				bSuccReadingIn = StartChunk(m_strStreamName);
 			}

@@ -22,8 +22,8 @@ namespace CoreLibs.Memory
 
 
                 m_trBabyBox = new GameObject("_BabyBox").transform;
-                transform.parent = transform;
-                transform.localPosition = Vector3.zero;
+                m_trBabyBox.parent = transform.parent;
+                m_trBabyBox.localPosition = transform.localPosition;
             }
         }
 

@@ -1,0 +1,9 @@
+namespace CoreLibs.Animations
+{
+	public enum MvAnimationClipType
+	{
+		Legacy,
+		Robot,
+		None
+	}
+}

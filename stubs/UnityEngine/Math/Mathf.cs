@@ -1,0 +1,117 @@
+// Stand-in for Unity's Mathf: the float math helpers src calls, with Unity's documented behaviour.
+using System;
+
+namespace UnityEngine
+{
+	public struct Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Deg2Rad = PI * 2f / 360f;
+		public const float Rad2Deg = 1f / Deg2Rad;
+		public static readonly float Epsilon = float.Epsilon;
+		public const float Infinity = float.PositiveInfinity;
+
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Tan(float f) { return (float)Math.Tan(f); }
+		public static float Acos(float f) { return (float)Math.Acos(f); }
+		public static float Atan(float f) { return (float)Math.Atan(f); }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int value) { return Math.Abs(value); }
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+
+		// Rounds to the nearest integer; .5 goes to the even number, as in Unity.
+		public static float Round(float f) { return (float)Math.Round(f); }
+		public static int RoundToInt(float f) { return (int)Math.Round(f); }
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+
+		// 1 when f is positive or zero, -1 when negative.
+		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+
+		public static float Clamp(float value, float min, float max)
+		{
+			if (value < min)
+			{
+				value = min;
+			}
+			else if (value > max)
+			{
+				value = max;
+			}
+			return value;
+		}
+
+		public static int Clamp(int value, int min, int max)
+		{
+			if (value < min)
+			{
+				value = min;
+			}
+			else if (value > max)
+			{
+				value = max;
+			}
+			return value;
+		}
+
+		public static float Clamp01(float value)
+		{
+			if (value < 0f)
+			{
+				return 0f;
+			}
+			if (value > 1f)
+			{
+				return 1f;
+			}
+			return value;
+		}
+
+		// t is clamped to [0, 1].
+		public static float Lerp(float a, float b, float t)
+		{
+			return a + (b - a) * Clamp01(t);
+		}
+
+		// Like Lerp, but goes the short way round when the angles (degrees) wrap around 360.
+		public static float LerpAngle(float a, float b, float t)
+		{
+			float delta = Repeat(b - a, 360f);
+			if (delta > 180f)
+			{
+				delta -= 360f;
+			}
+			return a + delta * Clamp01(t);
+		}
+
+		// Where value lies between a and b, clamped to [0, 1]; 0 when a == b.
+		public static float InverseLerp(float a, float b, float value)
+		{
+			if (a != b)
+			{
+				return Clamp01((value - a) / (b - a));
+			}
+			return 0f;
+		}
+
+		// Interpolates with smoothing at both ends (t clamped to [0, 1]).
+		public static float SmoothStep(float from, float to, float t)
+		{
+			t = Clamp01(t);
+			t = -2f * t * t * t + 3f * t * t;
+			return to * t + from * (1f - t);
+		}
+
+		// Loops t so that it is never larger than length and never smaller than 0.
+		public static float Repeat(float t, float length)
+		{
+			return Clamp(t - Floor(t / length) * length, 0f, length);
+		}
+	}
+}

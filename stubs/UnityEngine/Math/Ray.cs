@@ -1,0 +1,26 @@
+// Stand-in for Unity's Ray: an origin and a (normalised) direction.
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Ray
+	{
+		private Vector3 m_Origin;
+		private Vector3 m_Direction;
+
+		// direction is normalised, as in Unity.
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			m_Origin = origin;
+			m_Direction = direction.normalized;
+		}
+
+		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.CurrentCulture, "Origin: {0}, Dir: {1}", m_Origin, m_Direction);
+		}
+	}
+}
