@@ -65,7 +65,7 @@ public class WalkthroughScene
 	/// Builds the scene under an inactive root, wires it, then activates it (Awake and OnEnable
 	/// run as on loading a scene). The first frame (Start) runs with the next EngineHost.Step.
 	/// </summary>
-	public static WalkthroughScene Build( MvPlatform.VRType vrType )
+	public static WalkthroughScene Build( MvPlatform.VRType vrType, System.Type mouseActivatorType = null )
 	{
 		WalkthroughScene s = new WalkthroughScene();
 		GameObject goRoot = new GameObject( "Scene" );
@@ -73,6 +73,7 @@ public class WalkthroughScene
 		Transform trRoot = goRoot.transform;
 
 		s.m_matSkybox = new Material( Shader.Find( "Skybox/Procedural" ) );
+		s.m_matSkybox.name = "Skybox";
 		s.m_matDoor = new Material( Shader.Find( "Standard" ) );
 		s.m_matDoor.name = "Door";
 		s.m_matDoorHighlighted = new Material( Shader.Find( "Standard" ) );
@@ -95,8 +96,8 @@ public class WalkthroughScene
 		worldEmpty.m_bHavingFurniture = false;
 		s.m_worlds.m_arVrWorlds = new MvGvrVrWorld[] { worldFurniture, worldEmpty };
 
-		// A door 3 m ahead of the start, hinged at its left edge (the panel turns its parent).
-		GameObject goHinge = Make( "DoorHinge", worldFurniture.transform, new Vector3( 6.232f, -0.06f, 14.86f ) );
+		// A door ahead to the left of the start, hinged at its left edge (the panel turns its parent).
+		GameObject goHinge = Make( "DoorHinge", worldFurniture.transform, new Vector3( 4.0f, -0.06f, 18.0f ) );
 		GameObject goPanel = MakeBox( "Door", goHinge.transform, new Vector3( 0.5f, 1.0f, 0 ), new Vector3( 1.0f, 2.0f, 0.05f ), s.m_matDoor );
 		s.m_door = goPanel.AddComponent<MvGvrDoor>();
 		s.m_door.m_bRotateParent = true;
@@ -173,15 +174,19 @@ public class WalkthroughScene
 		activatorController.m_mvGvrMenus = goMenus;
 		activatorController.m_mvGvrActionManager = s.m_actionManager;
 
+		// The mouse activator: tap (default), double click or two buttons; they share the fields.
 		s.m_goMouseMode = Make( "MouseMode", goCamera.transform, Vector3.zero );
 		MakeReticle<MvGvrReticlePointer_Controller>( s.m_goMouseMode.transform );
-		MvGvrInputActivator_MouseMode activatorMouse = s.m_goMouseMode.AddComponent<MvGvrInputActivator_MouseMode>();
+		dynamic activatorMouse = s.m_goMouseMode.AddComponent( mouseActivatorType ?? typeof( MvGvrInputActivator_MouseMode ) );
 		activatorMouse.m_goGvrEventSystem = s.m_goGvrEventSystem;
 		activatorMouse.m_goEventSystem_Mouse = goEventSystemMouse;
 		activatorMouse.m_mvGvrTeleport = s.m_teleport;
 		activatorMouse.m_mvGvrMenus = goMenus;
 		activatorMouse.m_mvGvrActionManager = s.m_actionManager;
-		activatorMouse.m_imvGvrFadeDisallowTeleport = s.m_fade;
+		if( !(activatorMouse is MvGvrInputActivator_MouseMode_TwoFinger) )
+		{
+			activatorMouse.m_imvGvrFadeDisallowTeleport = s.m_fade;
+		}
 
 		s.m_player.m_goGazeOnlyMode = s.m_goGazeOnlyMode;
 		s.m_player.m_goControllerMode = s.m_goControllerMode;
@@ -220,6 +225,16 @@ public class WalkthroughScene
 
 		goRoot.SetActive( true );
 		return s;
+	}
+
+	/// <summary>The host's mouse: puts the stand-in mouse over a world point seen by the main camera.</summary>
+	public void PointMouseAt( Vector3 vecWorld )
+	{
+		Vector3 vecLocal = Quaternion.Inverse( m_camera.transform.rotation ) * (vecWorld - m_camera.transform.position);
+		float fTanHalf = Mathf.Tan( m_camera.fieldOfView * 0.5f * Mathf.Deg2Rad );
+		float fX = (vecLocal.x / vecLocal.z / (fTanHalf * m_camera.aspect) + 1.0f) * 0.5f * Screen.width;
+		float fY = (vecLocal.y / vecLocal.z / fTanHalf + 1.0f) * 0.5f * Screen.height;
+		Input.SetMousePosition( new Vector3( fX, fY, 0 ) );
 	}
 
 	static PostProcessingProfile MakeProfile( string strName )

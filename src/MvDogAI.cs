@@ -73,7 +73,7 @@ public class MvDogAI:MonoBehaviour
     private IEnumerator CoOnPointerEnter()
     {
         yield return StartCoroutine(CoTurnTowardsPlayer());
-        m_animator.SetBool("barking", true);
+        m_animator.SetBool("bark", true);
         // Lets the bark play for 1.3 s before following begins.
         yield return new WaitForSeconds(1.3f);
         StartTracking();
@@ -232,9 +232,8 @@ public class MvDogAI:MonoBehaviour
         m_animator.SetFloat("speed", 0.5f);
         float fLoper = 0;
         float fTstart = Time.time;
-        // 0.003 s per degree with a 0.1 s minimum, e.g. 90° turns in 0.27 s; a negative angle
-        // always gets the 0.1 s minimum.
-        float fTurnTime = Mathf.Max(fAngleRot * 0.003f, 0.1f);
+        // 0.003 s per degree with a 0.1 s minimum, e.g. 90° turns in 0.27 s either way.
+        float fTurnTime = Mathf.Max(Mathf.Abs(fAngleRot) * 0.003f, 0.1f);
         Quaternion quatOrig = transform.rotation;
         while (true)
         {

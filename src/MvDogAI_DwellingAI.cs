@@ -65,9 +65,6 @@ public class MvDogAI_DwellingAI:MonoBehaviour
             {
                 fAngleRot = Random.Range(0.0f, 259.0f);
                 quatRot = Quaternion.AngleAxis(fAngleRot, Vector3.up);
-                // This overwrites the rotation built just above with a different random angle, so
-                // the turn performed and the walking direction can differ.
-                quatRot = ChooseDirection();
                 vecDir = quatRot * transform.forward;
                 m_fCurDist = Random.Range(m_fMinDist, m_fMaxDist);
                 m_vecDestination = transform.position + vecDir * m_fCurDist;

@@ -53,11 +53,6 @@ public class MvGvrTeleport : MonoBehaviour
 		m_teleportItemSelected = null;
 	}
 
-	public IMvGvrTeleportItem GetSelectedTeleportItem()
-	{
-		return m_teleportItemSelected;
-	}
-
 	/// <summary>
 	/// Records an undo entry back to where the player stands, then teleports.
 	/// </summary>

@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using CoreLibs.Core;
-using CoreLibs.Graphics;
-using CoreLibs.Math;
 
 /// <summary>
 /// Options panel for non-headset viewing. Each scrollbar maps linearly between a fixed range and
@@ -26,7 +24,7 @@ public class MvMenuNonVrOptions : MonoBehaviour
     public GameObject m_goInfoSection;
 
     /// <summary>
-    /// Scrollbar 0..1 maps to 140..210 cm; for example 0.5 gives floor(175) = 175 cm, stored as
+    /// Scrollbar 0..1 maps to 140..210 cm; for example 0.5 gives round(175) = 175 cm, stored as
     /// 1.75.
     /// </summary>
     private int m_nMinHeightCm = 140;
@@ -90,14 +88,14 @@ public class MvMenuNonVrOptions : MonoBehaviour
 
     private void UpdateWidgetsFromData()
     {
-        // The height is floored to whole centimetres, so 1.789 shows as 178 and the scrollbar is
+        // The height is rounded to whole centimetres, so 1.789 shows as 179 and the scrollbar is
         // placed from that rounded value.
-        int nPersonCm = Mathf.FloorToInt(m_gameTestGoogleVR.GetMvFeetToHead().GetPersonHeight() * 100.0f);
+        int nPersonCm = Mathf.RoundToInt(m_gameTestGoogleVR.GetMvFeetToHead().GetPersonHeight() * 100.0f);
         m_txtHeightCm.text = nPersonCm.ToString();
 
         m_scrollbarYourHeight.value = Mathf.InverseLerp(m_nMinHeightCm, m_nMaxHeightCm, nPersonCm);
 
-        int nMouseSensitivity = Mathf.FloorToInt(m_mvGvrEditorEmulator.GetPitchSpeed() * 100.0f);
+        int nMouseSensitivity = Mathf.RoundToInt(m_mvGvrEditorEmulator.GetPitchSpeed() * 100.0f);
 
         // Pitch speed is scaled by 100 to match the integer step used when writing it back.
         m_scrollbarMouseSensitivity.value = Mathf.InverseLerp(
@@ -114,7 +112,7 @@ public class MvMenuNonVrOptions : MonoBehaviour
     {
         // The handler reads the scrollbar rather than fValue; both should agree when the event
         // comes from that scrollbar.
-        int nPersonCm = Mathf.FloorToInt(Mathf.Lerp(m_nMinHeightCm, m_nMaxHeightCm, m_scrollbarYourHeight.value));
+        int nPersonCm = Mathf.RoundToInt(Mathf.Lerp(m_nMinHeightCm, m_nMaxHeightCm, m_scrollbarYourHeight.value));
         m_txtHeightCm.text = nPersonCm.ToString();
 
         m_gameTestGoogleVR.GetMvFeetToHead().SetPersonHeight(0.01f * nPersonCm);
@@ -123,14 +121,14 @@ public class MvMenuNonVrOptions : MonoBehaviour
 
     public void OnChangedMouseSensitivity(float fValue)
     {
-        int nMouseSensitivity = Mathf.FloorToInt(
+        int nMouseSensitivity = Mathf.RoundToInt(
             Mathf.Lerp(m_mvGvrEditorEmulator.GetMinPitchSpeed() * 100.0f, m_mvGvrEditorEmulator.GetMaxPitchSpeed() * 100.0f, m_scrollbarMouseSensitivity.value)
             );
 
         m_mvGvrEditorEmulator.SetPitchSpeed(0.01f * nMouseSensitivity);
 
         // One slider drives both pitch and yaw, each mapped into its own min..max range.
-        int nMouseSensitivityYaw = Mathf.FloorToInt(
+        int nMouseSensitivityYaw = Mathf.RoundToInt(
             Mathf.Lerp(m_mvGvrEditorEmulator.GetMinYawSpeed() * 100.0f, m_mvGvrEditorEmulator.GetMaxYawSpeed() * 100.0f, m_scrollbarMouseSensitivity.value)
             );
 

@@ -75,7 +75,7 @@ public class MvMenuRealSizeViewing : MonoBehaviour
     private void UpdateWidgetsFromData()
     {
         // Eye to screen distance
-        int nEyeDist = Mathf.FloorToInt(m_gameTestGoogleVR.GetEyeToScreenDistance() * 100.0f);
+        int nEyeDist = Mathf.RoundToInt(m_gameTestGoogleVR.GetEyeToScreenDistance() * 100.0f);
 
         m_txtEyeScreenDistCm.text = nEyeDist.ToString();
 
@@ -83,7 +83,7 @@ public class MvMenuRealSizeViewing : MonoBehaviour
         m_scrollbarEyeToScreenDist.value = Mathf.InverseLerp(m_nMinEyeToScreenDistanceCm, GetMaxEyeToScreenDistanceCm(), nEyeDist);
 
         // Window height
-        int nWindowHeight = Mathf.FloorToInt(m_gameTestGoogleVR.GetWindowHeight() * 100.0f);
+        int nWindowHeight = Mathf.RoundToInt(m_gameTestGoogleVR.GetWindowHeight() * 100.0f);
 
         m_txtWindowHeightCm.text = nWindowHeight.ToString();
 
@@ -95,7 +95,7 @@ public class MvMenuRealSizeViewing : MonoBehaviour
     public void OnChangedEyeToScreenDistance(float fValue)
     {
         // Eye to screen distance
-        int nEyeDist = Mathf.FloorToInt(Mathf.Lerp(m_nMinEyeToScreenDistanceCm, GetMaxEyeToScreenDistanceCm(), m_scrollbarEyeToScreenDist.value));
+        int nEyeDist = Mathf.RoundToInt(Mathf.Lerp(m_nMinEyeToScreenDistanceCm, GetMaxEyeToScreenDistanceCm(), m_scrollbarEyeToScreenDist.value));
 
         m_txtEyeScreenDistCm.text = nEyeDist.ToString();
 
@@ -109,7 +109,7 @@ public class MvMenuRealSizeViewing : MonoBehaviour
     public void OnChangedWindowHeight(float fValue)
     {
         // Window height
-        int nWindowHeight = Mathf.FloorToInt(Mathf.Lerp(m_nMinWindowHeightCm, GetMaxWindowHeightCm(), m_scrollbarWindowHeight.value));
+        int nWindowHeight = Mathf.RoundToInt(Mathf.Lerp(m_nMinWindowHeightCm, GetMaxWindowHeightCm(), m_scrollbarWindowHeight.value));
 
         m_txtWindowHeightCm.text = nWindowHeight.ToString();
 

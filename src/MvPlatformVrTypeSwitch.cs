@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using CoreLibs.Graphics;
 
 // Do not make this a singleton, because this disables itself in editor.
 public class MvPlatformVrTypeSwitch : MonoBehaviour

@@ -4,7 +4,8 @@ using UnityEngine.PostProcessing;
 using CoreLibs.Core;
 
 /// <summary>
-/// The order must match MvDisplayQuality, because the helper converts between them by plain cast.
+/// The same levels as MvDisplayQuality, which spaces them by 10; the helper converts through the
+/// 5/15/25 thresholds.
 /// </summary>
 public enum MvPostProcessingQuality
 {
@@ -28,8 +29,8 @@ public class MvPostProcessingQualityHelper
 
     public static MvPostProcessingQuality PostProcessingQualityFromDisplayQuality(MvDisplayQuality mvDisplayQuality)
     {
-        // Cast by underlying value, so both enums must keep the same order and count.
-        return (MvPostProcessingQuality)mvDisplayQuality;
+        // MvDisplayQuality is spaced by 10 (Low = 10), so it goes through the int thresholds.
+        return PostProcessingQualityFromInt((int)mvDisplayQuality);
     }
 }
 
@@ -88,6 +89,7 @@ public class MvPostProcessingControl : MonoBehaviour
             default:
                 SetLowPostProcessing();
                 DisablePostProcessing();
+                m_nPostProcessingQuality = MvPostProcessingQuality.None;
                 break;
         }
     }

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.XR;
 
 using CoreLibs.Core;
-using CoreLibs.Graphics;
 
 /// <summary>
 /// Intentionally empty component; Awake does nothing.

@@ -3,7 +3,6 @@ using System.Collections;
 using CoreLibs.Core;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using Ellevo.TimePlanner;
 
 namespace CoreLibs.FenviBex
 {   

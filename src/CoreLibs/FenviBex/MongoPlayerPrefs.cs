@@ -269,9 +269,7 @@ namespace CoreLibs.FenviBex
                 // text.
                 PlayerPrefs.SetString(strObjectId, strJsonDataWithOid);
 
-                // mvStrSubstring is never filled, so updatedAt is parsed from an empty string
-                // here.
-                mvStrUpdatedAt.m_str = PhpUtils.QueryStringFromJSon("updatedAt", mvStrSubstring.m_str);
+                mvStrUpdatedAt.m_str = PhpUtils.QueryStringFromJSon("updatedAt", strJsonDataWithOid);
             }
             PlayerPrefs.Save();
         }

@@ -239,7 +239,6 @@ public class PhpUtils : MonoBehaviour
 		MvString mvStrResult = new MvString( string.Empty );
 		// Uses a 10 second timeout, the same as texture upload.
 		yield return StartCoroutine( TryWWWForm( mvStrError, mvStrResult, strUrlUploadText, form, 0, "uploadText:" + strFilenameEscapedEncoded, 10.0f ) );
-		mvStrError.m_str = string.Empty;
 
 		//==Did it fail?
 		if( mvStrError.m_str == string.Empty )

@@ -1,8 +1,5 @@
 using CoreLibs.Core;
 using CoreLibs.Encryption;
-using CoreLibs.File;
-using CoreLibs.Graphics;
-using CoreLibs.Math4;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -203,19 +203,18 @@ namespace UnityEngine
 		}
 
 		// Runs a change of activity or parenting of tr's hierarchy, then raises the callbacks for
-		// every object whose activeInHierarchy changed, parents first.
+		// every object whose activeInHierarchy changed since its last callbacks, parents first.
 		internal static void ChangeHierarchy(Transform tr, Action change)
 		{
+			change();
 			List<GameObject> listObjects = new List<GameObject>();
 			CollectHierarchy(tr, listObjects);
-			List<bool> listWasActive = listObjects.ConvertAll(go => go.activeInHierarchy);
-			change();
-			for (int i = 0; i < listObjects.Count; i++)
+			foreach (GameObject go in listObjects)
 			{
-				GameObject go = listObjects[i];
 				bool bActive = go.activeInHierarchy;
-				if (bActive == listWasActive[i] || IsSuspended(go))
+				if (bActive == go.m_bNotifiedActive || IsSuspended(go))
 					continue;
+				go.m_bNotifiedActive = bActive;
 				foreach (Component component in new List<Component>(go.m_listComponents))
 				{
 					if (bActive)
@@ -433,9 +432,12 @@ namespace UnityEngine
 			List<GameObject> listObjects = new List<GameObject>();
 			CollectHierarchy(goClone.transform, listObjects);
 			foreach (GameObject go in listObjects)
-				if (go.activeInHierarchy)
+			{
+				go.m_bNotifiedActive = go.activeInHierarchy;
+				if (go.m_bNotifiedActive)
 					foreach (Component component in new List<Component>(go.m_listComponents))
 						Activate(component);
+			}
 			return dicMap[original];
 		}
 

@@ -9,6 +9,7 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> m_listComponents = new List<Component>();
 		internal bool m_bActiveSelf = true;
+		internal bool m_bNotifiedActive = true;
 
 		public string tag = "Untagged";
 		public int layer = 0;

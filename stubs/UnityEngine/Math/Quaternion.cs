@@ -67,6 +67,8 @@ namespace UnityEngine
 			// Rotation matrix after Moeller & Hughes, "Efficiently Building a Matrix to Rotate One Vector to Another".
 			Vector3 from = fromDirection.normalized;
 			Vector3 to = toDirection.normalized;
+			if (from == Vector3.zero || to == Vector3.zero)
+				return identity;
 			float[,] m = new float[3, 3];
 			float e = Vector3.Dot(from, to);
 			if (Math.Abs(e) < 1f - kEpsilon)

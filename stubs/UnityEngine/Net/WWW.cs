@@ -131,9 +131,10 @@ namespace UnityEngine
 			}
 		}
 
-		// Plain for now: the texture is left as it is.
+		// The body's PNG replaces the texture's size and pixels; other data leaves it as it is.
 		public void LoadImageIntoTexture(Texture2D texture)
 		{
+			texture.LoadImage(bytes);
 		}
 
 		private const string c_strUrlForbidden = "@&;:<>=?\"'/\\!#%+$,{}|^[]`";

@@ -1,0 +1,134 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Walkthrough
+{
+	// Select and teleport with each mouse activator, the controller activator and the reticle.
+	public class SelectTeleportTests : WalkthroughTestBase
+	{
+		static readonly Vector3 c_vecTarget = new Vector3( 6.732f, -0.0609f, 15.36f );
+
+		// A button-like target, as a menu button would be.
+		public class StrafeTarget : MonoBehaviour, IMvGvrStrafeSelect
+		{
+			public int m_nFocus;
+			public int m_nSelect;
+			public void OnButtonFocus() { m_nFocus++; }
+			public void OnPointerExit() { }
+			public void OnSelect() { m_nSelect++; }
+		}
+
+		[Fact]
+		public void Tap_TeleportsToTheFloorPoint_AndRecordsUndo()
+		{
+			StartScene( MvPlatform.VRType.None );
+			Tap( c_vecTarget );
+			AssertNear( c_vecTarget, PlayerPos() );
+			Assert.Equal( 2, m_scene.m_actionManager.GetActionsCount() );
+		}
+
+		[Fact]
+		public void Tap_HeldTooLongOrDragged_DoesNotSelect()
+		{
+			StartScene( MvPlatform.VRType.None );
+			Click( c_vecTarget, true );
+			Frames( 0.6f );
+			Click( c_vecTarget, false );
+			Click( c_vecTarget, true );
+			Click( c_vecTarget + new Vector3( 1, 0, 0 ), false );
+			AssertNear( c_vecStart, PlayerPos() );
+		}
+
+		[Fact]
+		public void DoubleClick_TeleportsOnTheSecondRelease()
+		{
+			StartScene( MvPlatform.VRType.None, typeof( MvGvrInputActivator_MouseMode_DoubleClick ) );
+			Tap( c_vecTarget );
+			AssertNear( c_vecStart, PlayerPos() );
+			Tap( c_vecTarget );
+			AssertNear( c_vecTarget, PlayerPos() );
+		}
+
+		[Fact]
+		public void TwoButtons_SecondButtonWhileHolding_Teleports_ReleaseDisallows()
+		{
+			StartScene( MvPlatform.VRType.None, typeof( MvGvrInputActivator_MouseMode_TwoFinger ) );
+			Click( c_vecTarget, true );
+			Click( c_vecTarget, true, 1 );
+			AssertNear( c_vecTarget, PlayerPos() );
+
+			Input.SetMouseButton( 1, false );
+			Click( c_vecTarget, false );
+			Assert.False( m_scene.m_teleport.IsTeleportAllowed() );
+		}
+
+		[Fact]
+		public void ControllerMode_ReleaseOverTheFloor_Teleports_ThenTeleportIsDisallowed()
+		{
+			StartScene( MvPlatform.VRType.None );
+			m_scene.m_player.SwitchToControllerMode();
+			LookDown( 30 );
+			Vector3 vecExpected = FloorUnderGaze();
+
+			Input.SetMouseButton( 0, true );
+			Frames( 0.1f );
+			Assert.True( m_scene.m_teleport.IsTeleportAllowed() );
+			Assert.True( m_scene.m_goGvrEventSystem.activeSelf );
+			Input.SetMouseButton( 0, false );
+			Frames( c_fDt );
+
+			AssertNear( vecExpected, PlayerPos() );
+			Frames( 0.1f );
+			Assert.False( m_scene.m_teleport.IsTeleportAllowed() );
+			Assert.False( m_scene.m_goGvrEventSystem.activeSelf );
+		}
+
+		[Fact]
+		public void GazeReticle_WaitSelectOnRelease_StrafeSelectOnPress()
+		{
+			StartScene( MvPlatform.VRType.GOOGLEVR );
+			m_scene.m_teleport.SetTeleportAllowance( 1 );
+			LookDown( 30 );
+			Vector3 vecExpected = FloorUnderGaze();
+			Frames( 0.1f );
+
+			Input.SetMouseButton( 0, true );
+			Frames( c_fDt );
+			AssertNear( c_vecStart, PlayerPos() );
+			Input.SetMouseButton( 0, false );
+			Frames( c_fDt );
+			AssertNear( vecExpected, PlayerPos() );
+
+			// A button-like target straight ahead of the gaze is selected on the press.
+			GameObject goButton = new GameObject( "Button" );
+			goButton.transform.position = m_scene.m_camera.transform.position + m_scene.m_camera.transform.forward * 1.0f;
+			goButton.transform.rotation = m_scene.m_camera.transform.rotation;
+			goButton.AddComponent<BoxCollider>().size = new Vector3( 0.3f, 0.3f, 0.01f );
+			StrafeTarget target = goButton.AddComponent<StrafeTarget>();
+			Frames( 0.1f );
+			Assert.Equal( 1, target.m_nFocus );
+			Input.SetMouseButton( 0, true );
+			Frames( c_fDt );
+			Assert.Equal( 1, target.m_nSelect );
+			Input.SetMouseButton( 0, false );
+		}
+
+		[Fact]
+		public void MouseMode_TeleportAllowedWhileHeld_FadeDisallowsTwoSecondsAfterRelease()
+		{
+			StartScene( MvPlatform.VRType.None );
+			Frames( 2.0f ); // past the fade's first window
+			Vector3 vecSky = m_scene.m_camera.transform.position + new Vector3( 0, 5, 5 );
+			Click( vecSky, true );
+			Assert.True( m_scene.m_teleport.IsTeleportAllowed() );
+			Click( vecSky, false );
+			Frames( 1.0f );
+			Assert.True( m_scene.m_teleport.IsTeleportAllowed() );
+			Frames( 1.1f );
+			Assert.False( m_scene.m_teleport.IsTeleportAllowed() );
+
+			// Not selectable while disallowed.
+			Assert.False( m_scene.m_floor.IsWaitSelectEnabled() );
+		}
+	}
+}
