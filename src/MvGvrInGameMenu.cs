@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Menu that opens when the user looks down past m_fAngleOpen and closes when looking up past
-/// m_fAngleClose.
+/// Menu that opens when the user looks up to within m_fAngleOpen of straight up and closes when
+/// looking down past m_fAngleClose from up.
 /// </summary>
 public class MvGvrInGameMenu : MonoBehaviour
 {

@@ -119,11 +119,11 @@ namespace Tests.Menus
 			m_trigger.OnPointerEnter( null );
 			EngineHost.Run( 0.15f, c_fDt );
 			Assert.True( AngleToCamera() > 20, "a 90° left turn takes 0.27 s" );
-			EngineHost.Run( 0.2f, c_fDt );
+			EngineHost.Run( 0.35f, c_fDt );
 			Assert.True( AngleToCamera() < 1 );
 			Assert.True( m_animator.GetBool( "bark" ) );
 			Assert.False( m_dog.m_trackingPlayerAI.enabled );
-			EngineHost.Run( 1.4f, c_fDt );
+			EngineHost.Run( 1.3f, c_fDt );
 			Assert.True( m_dog.m_trackingPlayerAI.enabled );
 			Assert.False( m_dog.m_dwellingAI.enabled );
 

@@ -47,19 +47,9 @@ namespace UnityEngine
 			return m_gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(System.Type type)
-		{
-			return m_gameObject.GetComponent(type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return m_gameObject.GetComponents<T>();
-		}
-
-		public void GetComponents<T>(List<T> results)
-		{
-			m_gameObject.GetComponents<T>(results);
 		}
 
 		public T GetComponentInChildren<T>()
@@ -85,16 +75,6 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
 		{
 			m_gameObject.GetComponentsInChildren<T>(includeInactive, results);
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			return m_gameObject.GetComponentInParent<T>();
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			return m_gameObject.GetComponentsInParent<T>(includeInactive);
 		}
 	}
 

@@ -36,7 +36,6 @@ namespace UnityEngine
 					s_fFixedAccumulator -= Time.fixedDeltaTime;
 					Time.BeginFixedStep();
 					ForEachBehaviour("FixedUpdate");
-					ResumeCoroutines(co => co.m_waitingOn is WaitForFixedUpdate);
 					Time.EndFixedStep();
 				}
 
@@ -254,7 +253,7 @@ namespace UnityEngine
 				return Time.time >= co.m_fResumeTime;
 			if (waitingOn is Coroutine coWaited)
 				return coWaited.m_bDone;
-			if (waitingOn is WaitForEndOfFrame || waitingOn is WaitForFixedUpdate)
+			if (waitingOn is WaitForEndOfFrame)
 				return false;
 			return Time.frameCount > co.m_nYieldFrame;
 		}
@@ -292,7 +291,12 @@ namespace UnityEngine
 				{
 					co.m_stack.Pop();
 					if (co.m_stack.Count == 0)
+					{
 						co.m_bDone = true;
+						// A routine that yielded this one resumes at once, as in Unity.
+						foreach (Coroutine coWaiting in s_listCoroutines.FindAll(c => !c.m_bDone && ReferenceEquals(c.m_waitingOn, co)))
+							Advance(coWaiting);
+					}
 					continue;
 				}
 				object yielded = top.Current;

@@ -114,14 +114,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponent(Type type)
-		{
-			foreach (Component component in m_listComponents)
-				if (type.IsInstanceOfType(component) && !component.m_bDestroyed)
-					return component;
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -129,12 +121,6 @@ namespace UnityEngine
 				if (component is T found && !component.m_bDestroyed)
 					list.Add(found);
 			return list.ToArray();
-		}
-
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponents<T>());
 		}
 
 		public T GetComponentInChildren<T>()
@@ -178,26 +164,6 @@ namespace UnityEngine
 				CollectInChildren(trChild, includeInactive, list);
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform tr = transform; tr != null; tr = tr.m_parent)
-			{
-				T found = tr.gameObject.GetComponent<T>();
-				if (found != null)
-					return found;
-			}
-			return default(T);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			List<T> list = new List<T>();
-			for (Transform tr = transform; tr != null; tr = tr.m_parent)
-				if (includeInactive || tr.gameObject.activeInHierarchy)
-					list.AddRange(tr.gameObject.GetComponents<T>());
-			return list.ToArray();
-		}
-
 		// Finds an active GameObject by name, or by a path of names separated by '/'.
 		public static GameObject Find(string name)
 		{
@@ -217,28 +183,6 @@ namespace UnityEngine
 					return go;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in EngineHost.AllGameObjects())
-				if (go.activeInHierarchy && go.tag == tag)
-					return go;
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in EngineHost.AllGameObjects())
-				if (go.activeInHierarchy && go.tag == tag)
-					list.Add(go);
-			return list.ToArray();
 		}
 	}
 }

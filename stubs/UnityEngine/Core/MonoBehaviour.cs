@@ -1,6 +1,6 @@
 // Stand-in for Unity's MonoBehaviour and its coroutines: StartCoroutine runs the routine up to its
 // first yield at once; EngineHost resumes it after `yield return null` (next frame), WaitForSeconds,
-// WaitForEndOfFrame, WaitForFixedUpdate, a yielded Coroutine, or a yielded IEnumerator (run nested;
+// WaitForEndOfFrame, a yielded Coroutine, or a yielded IEnumerator (run nested;
 // a CustomYieldInstruction such as WWW is one, waited on while keepWaiting).
 using System;
 using System.Collections;
@@ -12,8 +12,6 @@ namespace UnityEngine
 	{
 		internal bool m_bStarted = false;
 
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (m_gameObject == null || !m_gameObject.activeInHierarchy)
@@ -24,17 +22,6 @@ namespace UnityEngine
 			Coroutine co = new Coroutine(this, routine);
 			EngineHost.StartCoroutine(co);
 			return co;
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-				routine.m_bDone = true;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			EngineHost.StopCoroutines(this, routine);
 		}
 
 		public void StopAllCoroutines()
@@ -84,10 +71,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -104,21 +87,6 @@ namespace UnityEngine
 
 		public virtual void Reset()
 		{
-		}
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		private readonly Func<bool> m_predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			m_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return !m_predicate(); }
 		}
 	}
 }

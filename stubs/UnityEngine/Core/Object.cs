@@ -19,13 +19,6 @@ namespace UnityEngine
 			set { m_strName = value; }
 		}
 
-		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID()
-		{
-			return m_nInstanceId;
-		}
-
 		public override int GetHashCode()
 		{
 			return m_nInstanceId;
@@ -93,11 +86,6 @@ namespace UnityEngine
 			EngineHost.DestroyNow(obj);
 		}
 
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			DestroyImmediate(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 		}
@@ -107,31 +95,9 @@ namespace UnityEngine
 			return EngineHost.Clone(original, null);
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return EngineHost.Clone(original, parent);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object clone = EngineHost.Clone(original, null);
-			Transform tr = EngineHost.TransformOf(clone);
-			if (tr != null)
-			{
-				tr.position = position;
-				tr.rotation = rotation;
-			}
-			return clone;
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)EngineHost.Clone(original, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)EngineHost.Clone(original, parent);
 		}
 
 		public static T FindObjectOfType<T>() where T : Object
@@ -153,24 +119,5 @@ namespace UnityEngine
 				list.Add((T)obj);
 			return list.ToArray();
 		}
-
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(EngineHost.AllObjects(type, false)).ToArray();
-		}
-	}
-
-	[Flags]
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get; private set; }
 
 		public static float deltaTime
 		{
@@ -27,7 +26,6 @@ namespace UnityEngine
 		// Inside FixedUpdate, deltaTime is the fixed step, as in Unity.
 		internal static void BeginFixedStep()
 		{
-			fixedTime += fixedDeltaTime;
 			s_fDeltaTime = fixedDeltaTime;
 		}
 
@@ -39,7 +37,6 @@ namespace UnityEngine
 		internal static void ResetClock()
 		{
 			time = 0f;
-			fixedTime = 0f;
 			frameCount = 0;
 			s_fDeltaTime = 0f;
 			s_fFrameDeltaTime = 0f;
