@@ -111,9 +111,6 @@ namespace Tests.Animations
 			GameObject goCharacter = MakeModel("Character", 0f, "walk");
 			goCharacter.AddComponent<TestClips>();
 			SkinnedAnimation skinnedAnimation = goCharacter.AddComponent<SkinnedAnimation>();
-			// As in Unity, which does not serialise a list of AnimationLayer (the stand-in makes
-			// every public list).
-			skinnedAnimation.m_arAnimationLayers = null;
 			Dictionary<string, int> dicTransformTypes = new Dictionary<string, int> { { strNode, TransformType.TRANSFORMTYPE_POSITION_XYZ } };
 			skinnedAnimation.AddAnimationLayer(new AnimationLayer(strLayer, goCharacter, skeletonCache, dicTransformTypes));
 			return skinnedAnimation;

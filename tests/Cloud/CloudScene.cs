@@ -57,16 +57,15 @@ namespace Tests.Cloud
 			go.SetActive(true);
 		}
 
-		// Runs frames (0.1 s each, real time passing for the requests) until bDone says so.
-		public static void RunUntil(Func<bool> bDone, float fMaxSeconds = 120f)
+		// Runs frames (0.1 s each, real time passing for the requests) until bDone says so; the
+		// requests run on other threads, so the bound is real time.
+		public static void RunUntil(Func<bool> bDone)
 		{
-			float fGameSeconds = 0f;
 			DateTime deadline = DateTime.UtcNow.AddSeconds(30);
 			while (!bDone())
 			{
-				Assert.True(fGameSeconds < fMaxSeconds && DateTime.UtcNow < deadline, "timed out");
+				Assert.True(DateTime.UtcNow < deadline, "timed out");
 				EngineHost.Step(0.1f);
-				fGameSeconds += 0.1f;
 				Thread.Sleep(1);
 			}
 		}

@@ -377,8 +377,8 @@ namespace UnityEngine
 			s_listGameObjects.Remove(go);
 		}
 
-		// As Unity's serialiser does for a new script: serialised fields of a string, array, list or
-		// [Serializable] class type are never null.
+		// As Unity's serialiser does for a new script: serialised fields of a string, or of an array,
+		// list or [Serializable] class of serialisable types, are never null.
 		internal static void InitSerializedFields(object obj, int nDepth)
 		{
 			if (nDepth > 7)
@@ -393,12 +393,13 @@ namespace UnityEngine
 					object value = null;
 					if (type == typeof(string))
 						value = "";
-					else if (type.IsArray && type.GetArrayRank() == 1)
+					else if (!IsSerializableType(type))
+						value = null;
+					else if (type.IsArray)
 						value = Array.CreateInstance(type.GetElementType(), 0);
-					else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+					else if (type.IsGenericType)
 						value = Activator.CreateInstance(type);
-					else if (type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
-						&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					else if (type.IsClass && IsSerializableClass(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 					{
 						value = Activator.CreateInstance(type, true);
 						InitSerializedFields(value, nDepth + 1);
@@ -500,7 +501,7 @@ namespace UnityEngine
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					bool bSerialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
-					if (!bEngineType && (!bSerialized || field.IsInitOnly || field.IsNotSerialized))
+					if (!bEngineType && (!bSerialized || field.IsInitOnly || field.IsNotSerialized || !IsSerializableType(field.FieldType)))
 						continue;
 					field.SetValue(clone, CopyValue(field.GetValue(original), dicMap));
 				}
@@ -531,14 +532,33 @@ namespace UnityEngine
 					listCopy.Add(CopyValue(item, dicMap));
 				return listCopy;
 			}
-			if (type.IsClass && type.IsSerializable && !(value is string) && !(value is Delegate))
+			if (type.IsClass && IsSerializableClass(type))
 			{
 				object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 					? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				CopyFields(value, copy, dicMap);
 				return copy;
 			}
+			// The engine's own plain objects (e.g. an Animation's states) belong to their clone.
+			if (type.IsClass && type.Assembly == typeof(Object).Assembly && !(value is Delegate))
+				return typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null);
 			return value;
+		}
+
+		private static bool IsSerializableType(Type type)
+		{
+			if (type.IsArray)
+				return type.GetArrayRank() == 1 && IsSerializableType(type.GetElementType());
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+				return IsSerializableType(type.GetGenericArguments()[0]);
+			return type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
+				|| (type.IsValueType && type.Assembly == typeof(Object).Assembly) || IsSerializableClass(type);
+		}
+
+		private static bool IsSerializableClass(Type type)
+		{
+			return !type.IsAbstract && !type.IsGenericTypeDefinition && !typeof(Delegate).IsAssignableFrom(type) && !typeof(Object).IsAssignableFrom(type)
+				&& type.IsDefined(typeof(SerializableAttribute), false) && !(type.Namespace ?? "").StartsWith("System");
 		}
 	}
 }
