@@ -48,7 +48,6 @@ namespace Tests.Cloud
 
 		public static void AddLanguage()
 		{
-			typeof(Language).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			GameObject go = new GameObject("Language");
 			go.SetActive(false);
 			Language language = go.AddComponent<Language>();

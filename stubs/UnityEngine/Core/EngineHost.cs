@@ -74,7 +74,7 @@ namespace UnityEngine
 			Input.ResetDevice();
 		}
 
-		public static IEnumerable<T> AllComponents<T>(bool bIncludeInactive)
+		internal static IEnumerable<T> AllComponents<T>(bool bIncludeInactive)
 		{
 			foreach (Component component in new List<Component>(s_listComponents))
 				if (component is T found && !component.m_bDestroyed && (bIncludeInactive || component.gameObject.activeInHierarchy))
