@@ -78,15 +78,15 @@ namespace GameServerStandIn
 			return (a == null && b == null) || Compare(a, b) == 0;
 		}
 
-		// A where/q condition: equality, $eq $ne $gt $gte $lt $lte $in $nin $exists, and $or/$and.
+		// A where/q condition: equality, $gt $gte $lt $lte $in, and $or (what the scripts send).
 		public static bool Matches(JsonObject doc, JsonObject cond)
 		{
 			foreach (KeyValuePair<string, JsonNode> kvp in cond)
 			{
-				if (kvp.Key == "$or" || kvp.Key == "$and")
+				if (kvp.Key == "$or")
 				{
 					IEnumerable<bool> results = kvp.Value.AsArray().Select(n => Matches(doc, n.AsObject()));
-					if (kvp.Key == "$or" ? !results.Any(b => b) : !results.All(b => b))
+					if (!results.Any(b => b))
 						return false;
 					continue;
 				}
@@ -105,15 +105,11 @@ namespace GameServerStandIn
 					bool bOk;
 					switch (op.Key)
 					{
-						case "$eq": bOk = Equal(value, op.Value); break;
-						case "$ne": bOk = !Equal(value, op.Value); break;
 						case "$gt": bOk = nCmp > 0; break;
 						case "$gte": bOk = nCmp >= 0; break;
 						case "$lt": bOk = nCmp < 0; break;
 						case "$lte": bOk = nCmp <= 0; break;
 						case "$in": bOk = op.Value.AsArray().Any(n => Equal(value, n)); break;
-						case "$nin": bOk = !op.Value.AsArray().Any(n => Equal(value, n)); break;
-						case "$exists": bOk = (value != null) == op.Value.GetValue<bool>(); break;
 						default: throw new ArgumentException("unsupported operator " + op.Key);
 					}
 					if (!bOk)
@@ -224,16 +220,8 @@ namespace GameServerStandIn
 			string strUsername = (string)body?["username"];
 			string strPassword = (string)body?["password"];
 			string strEmail = (string)body?["email"];
-			if (string.IsNullOrEmpty(strUsername))
-				return Error(400, 200, "bad or missing username");
-			if (string.IsNullOrEmpty(strPassword))
-				return Error(400, 201, "password is required");
 			if (m_dicUsers.Values.Any(u => (string)u["username"] == strUsername))
 				return Error(400, 202, "username " + strUsername + " already taken");
-			if (!string.IsNullOrEmpty(strEmail) && !strEmail.Contains("@"))
-				return Error(400, 125, "invalid email address");
-			if (!string.IsNullOrEmpty(strEmail) && m_dicUsers.Values.Any(u => (string)u["email"] == strEmail))
-				return Error(400, 203, "the email address " + strEmail + " has already been taken");
 			string strId = Json.NewId(10, c_strIdChars);
 			string strNow = Now();
 			JsonObject user = new JsonObject { ["username"] = strUsername };

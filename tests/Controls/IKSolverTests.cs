@@ -71,7 +71,7 @@ namespace Tests.Controls
 		}
 
 		[Fact]
-		public void IKSolver_FromTheInspector_ReachesTheTargetWithinItsLimits()
+		public void IKSolver_FromTheInspectorOrInit_ReachesTheTargetWithinItsLimits()
 		{
 			EngineHost.Clear();
 			Arm arm = new Arm(0f, new Vector3(1.2f, 1.2f, 0f));
@@ -90,14 +90,11 @@ namespace Tests.Controls
 			Assert.True(arm.Miss() < 0.05f, "miss " + arm.Miss());
 
 			// The upper joint may turn only 30 degrees either way about z: the hand ends as near as
-			// that allows, with the limit kept.
+			// that allows, with the limit kept. Set up by the public Init, which turns auto solving on.
 			EngineHost.Clear();
 			arm = new Arm(0f, new Vector3(2f, 0f, 0f));
-			arm.m_solver.m_arJointEntities = arm.Joints(-30f, 30f);
-			arm.m_solver.m_trEndEffector = arm.m_trHand;
-			arm.m_solver.m_trTarget = arm.m_trTarget;
-			arm.m_solver.m_nMaxLoopsExt = 4;
-			arm.m_solver.m_bAutoSolving = true;
+			arm.m_solver.Init(arm.Joints(-30f, 30f), arm.m_trHand, arm.m_trTarget, 0.1f, 4, 0, true, 30f, true);
+			arm.m_solver.BlendByTau(0.35f);
 			arm.m_solver.gameObject.SetActive(true);
 			float fMissStart = arm.Miss();
 			Steps(60);

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Input: a device whose state the host or a test sets with the static Set*
-// methods below. Held state (GetKey, GetMouseButton, GetButton) follows the setters at once;
+// methods below. Held state (GetKey, GetMouseButton) follows the setters at once;
 // GetXDown/GetXUp report, for exactly one frame, a change made since the previous frame
 // (EngineHost.Step calls BeginFrame before any Update). Axis values hold until set again.
 // Mouse buttons are the keys KeyCode.Mouse0.. (GetKey(KeyCode.Mouse0) == GetMouseButton(0)).
@@ -31,7 +31,6 @@ namespace UnityEngine
 			public bool Held(T key) { return m_held.Contains(key); }
 			public bool Down(T key) { return m_down.Contains(key); }
 			public bool Up(T key) { return m_up.Contains(key); }
-			public bool Any() { return m_held.Count > 0; }
 
 			public void BeginFrame()
 			{
@@ -65,7 +64,6 @@ namespace UnityEngine
 		}
 
 		private static readonly EdgeSet<KeyCode> s_keys = new EdgeSet<KeyCode>();
-		private static readonly EdgeSet<string> s_buttons = new EdgeSet<string>();
 		private static readonly Dictionary<string, float> s_dicAxes = new Dictionary<string, float>();
 		private static readonly List<Touch> s_listTouches = new List<Touch>();
 		private static readonly Gyroscope s_gyro = new Gyroscope();
@@ -87,15 +85,6 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return s_keys.Held(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_keys.Down(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_keys.Up(key); }
-
-		public static bool GetButton(string buttonName) { return s_buttons.Held(buttonName); }
-		public static bool GetButtonDown(string buttonName) { return s_buttons.Down(buttonName); }
-		public static bool GetButtonUp(string buttonName) { return s_buttons.Up(buttonName); }
-
-		public static bool anyKey
-		{
-			get { return s_keys.Any() || s_buttons.Any(); }
-		}
 
 		// No smoothing: GetAxis and GetAxisRaw both return the value last set (0 if never set).
 		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
@@ -149,11 +138,6 @@ namespace UnityEngine
 			s_keys.Set(key, bHeld);
 		}
 
-		public static void SetButton(string buttonName, bool bHeld)
-		{
-			s_buttons.Set(buttonName, bHeld);
-		}
-
 		public static void SetAxis(string axisName, float fValue)
 		{
 			s_dicAxes[axisName] = fValue;
@@ -177,16 +161,14 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			s_keys.BeginFrame();
-			s_buttons.BeginFrame();
 		}
 
-		// Puts the device back to rest: no keys, buttons, touches or axis values, mouse and
+		// Puts the device back to rest: no keys, touches or axis values, mouse and
 		// acceleration at zero, the gyroscope's defaults; also Screen, SystemInfo and the XR
 		// stand-ins' defaults. Called by EngineHost.Clear. PlayerPrefs are kept.
 		public static void ResetDevice()
 		{
 			s_keys.Clear();
-			s_buttons.Clear();
 			s_dicAxes.Clear();
 			s_listTouches.Clear();
 			s_gyro.Reset();

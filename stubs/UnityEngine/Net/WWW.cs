@@ -97,11 +97,6 @@ namespace UnityEngine
 			get { return m_strUrl; }
 		}
 
-		public bool isDone
-		{
-			get { return m_bIsDone; }
-		}
-
 		public float progress
 		{
 			get { return m_bIsDone ? 1f : 0f; }

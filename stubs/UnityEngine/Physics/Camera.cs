@@ -12,15 +12,6 @@ namespace UnityEngine
 		Both = 3
 	}
 
-	public enum CameraClearFlags
-	{
-		Skybox = 1,
-		Color = 2,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
-	}
-
 	public class Camera : Behaviour
 	{
 		private float m_fAspect = 0f;
@@ -30,10 +21,6 @@ namespace UnityEngine
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; } = 0f;
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; } = new Color(49f / 255f, 77f / 255f, 121f / 255f, 5f / 255f);
 		public StereoTargetEyeMask stereoTargetEye { get; set; } = StereoTargetEyeMask.Both;
 
 		// Screen.width / Screen.height, until set; ResetAspect goes back to that.

@@ -49,20 +49,6 @@ namespace UnityEngine
 			return -1;
 		}
 
-		public static int GetMask(params string[] layerNames)
-		{
-			int nMask = 0;
-			for (int i = 0; i < layerNames.Length; ++i)
-			{
-				int nLayer = NameToLayer(layerNames[i]);
-				if (nLayer != -1)
-				{
-					nMask |= 1 << nLayer;
-				}
-			}
-			return nMask;
-		}
-
 		// Host/test side (Unity's Tags and Layers settings): names user layer nLayer (3, 6..31);
 		// a null name removes it. The names last for the process.
 		public static void SetLayerName(int nLayer, string strName)

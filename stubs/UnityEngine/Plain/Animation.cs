@@ -29,8 +29,6 @@ namespace UnityEngine
 		// Settable so tests can give a clip its length (read-only in Unity).
 		public float length { get; set; }
 
-		public float frameRate { get; set; } = 60f;
-
 	}
 
 	public class AnimationState

@@ -32,12 +32,6 @@ namespace UnityEngine
 			set { m_arMaterials = value == null ? new Material[0] : (Material[])value.Clone(); }
 		}
 
-		public Material[] sharedMaterials
-		{
-			get { return materials; }
-			set { materials = value; }
-		}
-
 		private void SetFirstMaterial(Material mat)
 		{
 			if (m_arMaterials.Length == 0)

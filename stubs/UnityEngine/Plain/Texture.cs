@@ -1,6 +1,6 @@
 // Stand-in for Unity's Texture, Texture2D and TextureFormat. A Texture2D holds its size, format and
 // pixels (row 0 at the bottom, as in Unity). EncodeToPNG writes an 8-bit RGBA PNG and LoadImage reads
-// 8-bit PNGs (grey, RGB, grey+alpha, RGBA; not interlaced), resizing the texture to the image;
+// back 8-bit RGBA PNGs (not interlaced), resizing the texture to the image;
 // ReadPixels reads a blank (opaque black) screen; Apply and EncodeToJPG do nothing (JPG is empty).
 using System.IO;
 using System.IO.Compression;
@@ -139,7 +139,7 @@ namespace UnityEngine
 					break;
 				nPos += 12 + nLength;
 			}
-			int nChannels = nColorType == 0 ? 1 : nColorType == 2 ? 3 : nColorType == 4 ? 2 : nColorType == 6 ? 4 : 0;
+			int nChannels = nColorType == 6 ? 4 : 0;
 			if (nBitDepth != 8 || nChannels == 0 || nWidth <= 0 || nHeight <= 0)
 				return false;
 			idat.Position = 0;
@@ -168,11 +168,7 @@ namespace UnityEngine
 				for (int x = 0; x < nWidth; x++)
 				{
 					int i = x * nChannels;
-					float r = arCur[i] / 255f;
-					float g = nChannels >= 3 ? arCur[i + 1] / 255f : r;
-					float bl = nChannels >= 3 ? arCur[i + 2] / 255f : r;
-					float al = nChannels == 4 ? arCur[i + 3] / 255f : nChannels == 2 ? arCur[i + 1] / 255f : 1f;
-					arPixels[(nHeight - 1 - nRow) * nWidth + x] = new Color(r, g, bl, al);
+					arPixels[(nHeight - 1 - nRow) * nWidth + x] = new Color(arCur[i] / 255f, arCur[i + 1] / 255f, arCur[i + 2] / 255f, arCur[i + 3] / 255f);
 				}
 				byte[] arSwap = arPrev;
 				arPrev = arCur;

@@ -131,20 +131,5 @@ namespace UnityEngine.EventSystems
 		{
 			Execute(EventTriggerType.PointerExit, eventData);
 		}
-
-		public virtual void OnPointerDown(PointerEventData eventData)
-		{
-			Execute(EventTriggerType.PointerDown, eventData);
-		}
-
-		public virtual void OnPointerUp(PointerEventData eventData)
-		{
-			Execute(EventTriggerType.PointerUp, eventData);
-		}
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			Execute(EventTriggerType.PointerClick, eventData);
-		}
 	}
 }

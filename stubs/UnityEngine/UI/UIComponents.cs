@@ -50,7 +50,7 @@ namespace UnityEngine.UI
 		public float value
 		{
 			get { return m_fValue; }
-			set { Set(value, true); }
+			set { Set(value); }
 		}
 
 		public ScrollEvent onValueChanged
@@ -59,19 +59,13 @@ namespace UnityEngine.UI
 			set { m_onValueChanged = value; }
 		}
 
-		public virtual void SetValueWithoutNotify(float input)
-		{
-			Set(input, false);
-		}
-
-		private void Set(float input, bool bSendCallback)
+		private void Set(float input)
 		{
 			float fCurrentValue = m_fValue;
 			m_fValue = Math.Clamp(input, 0f, 1f);
 			if (fCurrentValue == m_fValue)
 				return;
-			if (bSendCallback)
-				m_onValueChanged.Invoke(m_fValue);
+			m_onValueChanged.Invoke(m_fValue);
 		}
 	}
 }
