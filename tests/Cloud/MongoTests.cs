@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -92,6 +93,47 @@ namespace Tests.Cloud
 			CloudScene.Run(mongo.m_core, mongo.m_core.DeleteObject(new MvString(""), c_strDb, strColl, mvStrId1.m_str));
 			CloudScene.Run(mongo.m_core, mongo.m_core.CountObjectsForWhereCondition(mvIntCount, c_strDb, strColl, "", "", 0, 0));
 			Assert.Equal(1, mvIntCount.m_nInt);
+		}
+
+		// A database folder as a Unity project keeps it in Resources: the indexes, a collection with a
+		// record a line, and a file collection with a file's text a line beside the file names.
+		[Fact]
+		public void ImportDatabaseFromFiles_FillsTheLocalDatabaseFromTextAssets_AndOnlyIndexedImportsAreTaken()
+		{
+			CloudScene.NewScene();
+			CloudScene.Mongo mongo = CloudScene.MakeMongo(false, true);
+			string strPath = "zzdb_" + System.Guid.NewGuid().ToString("N");
+			string strDir = Path.Combine("Assets", "Resources", strPath);
+			Directory.CreateDirectory(strDir);
+			try
+			{
+				string strCollA = "zzzz_importA_" + strPath, strCollB = "zzzz_importB_" + strPath;
+				File.WriteAllText(Path.Combine(strDir, "Collections_MAIN_INDEX.txt"), "[\"" + strCollA + "\",\"" + strCollB + "\"]");
+				File.WriteAllText(Path.Combine(strDir, strCollA + ".txt"), "{\"_id\": {\"$oid\": \"aaaaaaaaaaaaaaaaaaaaaaa1\"},\"name\":\"ann\"}\n{\"_id\": {\"$oid\": \"aaaaaaaaaaaaaaaaaaaaaaa2\"},\"name\":\"bob\"}\n");
+				File.WriteAllText(Path.Combine(strDir, strCollB + ".txt"), "{\"_id\": {\"$oid\": \"bbbbbbbbbbbbbbbbbbbbbbb1\"},\"name\":\"bob\"}");
+				File.WriteAllText(Path.Combine(strDir, "FileCollections_MAIN_INDEX.txt"), "[\"notes\"]");
+				File.WriteAllText(Path.Combine(strDir, "FileServer_notes.txt"), "first text\nsecond text");
+				File.WriteAllText(Path.Combine(strDir, "FileServer_notes_INDEX.txt"), strPath + "_1.txt\n" + strPath + "_2.txt");
+				using (LogCapture log = new LogCapture())
+				{
+					mongo.m_core.m_mongoPlayerPrefs.ImportDatabaseFromFiles(strPath, false, true);
+					Assert.Contains(log.m_listMessages, m => m.StartsWith("Precondition violated"));
+				}
+				MvString mvStrFound = new MvString("");
+				CloudScene.Run(mongo.m_core, mongo.m_core.RetrieveObjectsForWhereCondition(mvStrFound, c_strDb, strCollA, "{\"name\":\"bob\"}", "", "", 0, 0, false));
+				Assert.Equal("[]", mvStrFound.m_str);
+
+				mongo.m_core.m_mongoPlayerPrefs.ImportDatabaseFromFiles(strPath, true, true);
+				CloudScene.Run(mongo.m_core, mongo.m_core.RetrieveObjectsForWhereCondition(mvStrFound, c_strDb, strCollA, "{\"name\":\"bob\"}", "", "", 0, 0, false));
+				Assert.Equal("aaaaaaaaaaaaaaaaaaaaaaa2", PhpUtils.QueryStringFromJSon("$oid", mvStrFound.m_str));
+				MvString mvStrError = new MvString(""), mvStrText = new MvString("");
+				CloudScene.Run(mongo.m_phpUtils, mongo.m_phpUtils.LoadTextFromTextFile(mvStrError, mvStrText, CloudScene.c_strFileServer + "/notes/" + strPath + "_2.txt"));
+				Assert.Equal(new[] { "", "second text" }, new[] { mvStrError.m_str, mvStrText.m_str });
+			}
+			finally
+			{
+				Directory.Delete(strDir, true);
+			}
 		}
 
 		[Fact]

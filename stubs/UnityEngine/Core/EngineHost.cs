@@ -1,8 +1,9 @@
 // Stand-in for the Unity player loop: the host (the example program or a test) builds objects in
 // code, then calls Step to run one frame in Unity's order and Clear to empty the scene.
 // Frame order: Input edges, Start of new behaviours, FixedUpdate steps, Update, coroutines, the
-// legacy Animations (time advanced, transforms posed), LateUpdate, WaitForEndOfFrame, then the
-// objects destroyed during the frame.
+// legacy Animations (time advanced, transforms posed), LateUpdate, OnGUI (once, with the button
+// clicked by GUILayout.Click since the last pass), WaitForEndOfFrame, then the objects destroyed
+// during the frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,6 +47,8 @@ namespace UnityEngine
 					if (animation.enabled)
 						animation.Animate(Time.deltaTime);
 				ForEachBehaviour("LateUpdate");
+				GUILayout.BeginPass();
+				ForEachBehaviour("OnGUI");
 				ResumeCoroutines(co => co.m_waitingOn is WaitForEndOfFrame);
 			}
 			finally

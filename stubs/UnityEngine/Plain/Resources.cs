@@ -1,5 +1,7 @@
-// Stand-in for Unity's Resources.Load and TextAsset. There are no asset files: every path loads
-// null, as an unknown path does in Unity.
+// Stand-in for Unity's Resources.Load and TextAsset. The project's Resources folder is
+// Assets/Resources under the current directory: Load(path) gives a TextAsset with the text of the
+// file <path>.<any extension> there, and null where there is none, as an unknown path does in Unity.
+using System.IO;
 
 namespace UnityEngine
 {
@@ -26,6 +28,12 @@ namespace UnityEngine
 	{
 		public static Object Load(string path)
 		{
+			string strDir = Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources", Path.GetDirectoryName(path));
+			if (!Directory.Exists(strDir))
+				return null;
+			foreach (string strFile in Directory.GetFiles(strDir))
+				if (Path.GetFileNameWithoutExtension(strFile) == Path.GetFileName(path))
+					return new TextAsset(File.ReadAllText(strFile));
 			return null;
 		}
 	}
