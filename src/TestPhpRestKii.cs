@@ -110,6 +110,15 @@ public class TestPhpRestKii : MonoBehaviour
         Debug.Log(strFeedback);
     }
 
+    /// <summary>
+    /// A JSON string value inside a single-quoted shell word: \ and " for JSON, ' for the shell.
+    /// The localhost variant's Windows quoting takes the values as they are.
+    /// </summary>
+    static string EscapeForSingleQuotedJson(string str)
+    {
+        return str.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("'", "'\\''");
+    }
+
     IEnumerator SignIn(Hashtable hashSignInResults, string strAppId, string strAppKey, string strUsername, string strPassword)
     {
         Debug.Log("SignIn_Rest");
@@ -127,8 +136,8 @@ public class TestPhpRestKii : MonoBehaviour
 
         strCurl = strCurl.Replace("{APP_ID}", strAppId);
         strCurl = strCurl.Replace("{APP_KEY}", strAppKey);
-        strCurl = strCurl.Replace("{Username}", strUsername);
-        strCurl = strCurl.Replace("{Password}", strPassword);
+        strCurl = strCurl.Replace("{Username}", m_bUseLocalHost ? strUsername : EscapeForSingleQuotedJson(strUsername));
+        strCurl = strCurl.Replace("{Password}", m_bUseLocalHost ? strPassword : EscapeForSingleQuotedJson(strPassword));
 
         MvString msFeedback = new MvString(string.Empty);
         yield return StartCoroutine(PostExecCommand(msFeedback, strCurl, GetUrlRestApi()));

@@ -75,8 +75,10 @@ namespace Tests.Cloud
 		public void TestPhpRestKii_SignsInAndCreatesAUserScopeBucketObject()
 		{
 			CloudScene.NewScene();
-			CloudScene.Curl("curl -X POST -H \"X-Kii-AppID: <KII_APP_ID>\" -H \"X-Kii-AppKey: <KII_APP_KEY>\" -H \"Content-Type: application/json\" \"https://api.kii.com/api/apps/<KII_APP_ID>/users\" -d '{\"loginName\": \"testuser1\", \"password\": \"<TEST_USER_PASSWORD>\"}'");
+			// The password has a quote and a double quote, which the scene's sign-in must escape.
+			CloudScene.Curl("curl -X POST -H \"X-Kii-AppID: <KII_APP_ID>\" -H \"X-Kii-AppKey: <KII_APP_KEY>\" -H \"Content-Type: application/json\" \"https://api.kii.com/api/apps/<KII_APP_ID>/users\" -d '{\"loginName\": \"testuser1\", \"password\": \"it'\\''s \\\"x\\\"\"}'");
 			GUIText guiText = MakeScene(typeof(TestPhpRestKii));
+			typeof(TestPhpRestKii).GetField("m_strTestUserPwd1", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(guiText.GetComponent<TestPhpRestKii>(), "it's \"x\"");
 			CloudScene.RunUntil(() => guiText.text.Contains("objectID bucket UserScope : "));
 			CloudScene.Run(guiText.GetComponent<MonoBehaviour>(), Wait(0.2f));
 
