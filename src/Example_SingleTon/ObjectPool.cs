@@ -11,7 +11,8 @@ namespace Example_SingleTon
 
     void Awake()
     {
-      if(_instance!=null)
+      // The getter may have found this pool in the scene before its Awake ran.
+      if(_instance!=null && _instance!=this)
       {
         Debug.LogWarning("Multi ObjectPool not allowed.");
       }

@@ -98,6 +98,27 @@ namespace Tests.Core
 			EngineHost.Clear();
 			ObjectPool poolScene = new GameObject("Scene pool").AddComponent<ObjectPool>();
 			Assert.Same(poolScene, ObjectPool.instance);
+
+			// A script's Awake finds the scene pool before the pool's own Awake: no duplicate.
+			EngineHost.Clear();
+			GameObject goEarly = new GameObject("Early pool");
+			goEarly.SetActive(false);
+			goEarly.AddComponent<PoolUser>();
+			ObjectPool poolEarly = goEarly.AddComponent<ObjectPool>();
+			using (LogCapture log = new LogCapture())
+			{
+				goEarly.SetActive(true);
+				Assert.Empty(log.m_listMessages);
+			}
+			Assert.Same(poolEarly, ObjectPool.instance);
+		}
+
+		private class PoolUser : MonoBehaviour
+		{
+			void Awake()
+			{
+				Assert.NotNull(ObjectPool.instance);
+			}
 		}
 	}
 }
