@@ -99,6 +99,7 @@ public class MvPostProcessingControl : MonoBehaviour
         if (MvPlatform.Instance().IsPcMouse())
         {
             m_postProcessingBehaviour.profile = m_pcMouseLowPostProcessingProfile;
+            EnablePostProcessing();
         }
         else if (MvPlatform.IsMobilePlatform(MvPlatform.GetPlatformType()) &&
         MvPlatform.Instance().GetVRType() == MvPlatform.VRType.GOOGLEVR)
@@ -122,6 +123,7 @@ public class MvPostProcessingControl : MonoBehaviour
         if (MvPlatform.Instance().IsPcMouse())
         {
             m_postProcessingBehaviour.profile = m_pcMouseNormalPostProcessingProfile;
+            EnablePostProcessing();
         }
         else
         {

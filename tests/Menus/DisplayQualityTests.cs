@@ -40,8 +40,8 @@ namespace Tests.Menus
 			m_scene.m_displayQuality.SetDisplayQuality( quality );
 			Assert.Equal( quality, m_scene.m_displayQuality.GetDisplayQuality() );
 			Assert.Equal( strProfile, m_scene.m_postProcessing.profile.name );
-			// Only the PC mouse's own low and medium profiles leave the behaviour as it was.
-			Assert.Equal( !strProfile.StartsWith( "pcMouse" ) || quality == MvDisplayQuality.High, m_scene.m_postProcessing.enabled );
+			// On PC every level turns the behaviour on, also from off as None leaves it.
+			Assert.True( m_scene.m_postProcessing.enabled );
 			Assert.Equal( bProbes, Probe().activeSelf );
 			Assert.Equal( bLight, m_scene.m_displayQuality.m_realtimeOrMixedDirectionalLight.gameObject.activeSelf );
 		}
