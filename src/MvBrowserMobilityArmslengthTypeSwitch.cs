@@ -17,9 +17,11 @@ public class MvBrowserMobilityArmslengthTypeSwitch : MonoBehaviour
 		SetListActive (m_arActiveForArmsLengthVR, false);
 		SetListActive (m_arActiveForMouseNavigate, false);
 
-		// Any VR type other than ARMSLENGTHVR gets the drag-touch group.
+		// ARMSLENGTHVR gets its group, a PC without VR the mouse group, anything else drag-touch.
 		if (MvPlatform.Instance().GetVRType() == MvPlatform.VRType.ARMSLENGTHVR) {
 			SetListActive (m_arActiveForArmsLengthVR, true);	
+		} else if (MvPlatform.Instance().IsPcMouse()) {
+			SetListActive (m_arActiveForMouseNavigate, true);
 		} else {
 			SetListActive (m_arActiveForDragTouchNavigate, true);	
 		}

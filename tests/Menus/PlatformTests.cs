@@ -126,8 +126,9 @@ namespace Tests.Menus
 
 		[Theory]
 		[InlineData( MvPlatform.VRType.ARMSLENGTHVR, "010" )]
-		[InlineData( MvPlatform.VRType.None, "100" )]
-		public void BrowserSwitches_ArmsLengthOrDragTouch_AlwaysTheMobileBrowserList( MvPlatform.VRType vrType, string strActive )
+		[InlineData( MvPlatform.VRType.None, "001" )]
+		[InlineData( MvPlatform.VRType.GOOGLEVR, "100" )]
+		public void BrowserSwitches_ArmsLengthMouseOrDragTouch_AlwaysTheMobileBrowserList( MvPlatform.VRType vrType, string strActive )
 		{
 			MakePlatform( vrType );
 			MvBrowserMobilityArmslengthTypeSwitch sw = MakeSwitch<MvBrowserMobilityArmslengthTypeSwitch>( s =>
