@@ -14,7 +14,8 @@ public class CompensateParentScale : MonoBehaviour
 
     void Start() {
 
-        m_vecPrevParentLocalScale = transform.parent.localScale;
+        // Compared against unit scale, so a parent already scaled at Start is compensated too.
+        m_vecPrevParentLocalScale = Vector3.one;
         m_bCompensated = false;
     }
 

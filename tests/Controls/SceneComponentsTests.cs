@@ -107,6 +107,13 @@ namespace Tests.Controls
 			Steps(1);
 			Assert.Equal(new Vector3(0.5f, 0.25f, 2f), trChild.localScale);
 			Assert.Equal(new Vector3(2f, 2f, 2f), goTracker.transform.localScale);
+
+			// A parent already scaled when the child starts is compensated in the first frame.
+			Transform trLate = new GameObject("Late child").transform;
+			trLate.SetParent(trParent, false);
+			trLate.gameObject.AddComponent<CompensateParentScale>();
+			Steps(1);
+			Assert.Equal(new Vector3(0.25f, 0.25f, 0.25f), trLate.localScale);
 		}
 
 		[Fact]
