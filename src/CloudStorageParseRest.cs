@@ -276,13 +276,14 @@ public class CloudStorageParseRest : MonoBehaviour // please place it on an obje
         string strUrl = "https://api.parse.com/1/classes/{Classname}";
         strUrl = strUrl.Replace("{Classname}", strClassname);
 
-        form.headers["Method"] = "GET";
-        form.headers["X-Parse-Application-Id"] = strAppId;
-        form.headers["X-Parse-REST-API-Key"] = strRestApiKey;
-
+        // form.headers gives a new dictionary on each read, so the entries go into one copy; no
+        // body, so the request is a GET.
         Dictionary<string,string> headers = form.headers;
+        headers["Method"] = "GET";
+        headers["X-Parse-Application-Id"] = strAppId;
+        headers["X-Parse-REST-API-Key"] = strRestApiKey;
 
-        WWW download = new WWW(strUrl, new byte[1], headers);
+        WWW download = new WWW(strUrl, null, headers);
 
         yield return download;
         MvString msFeedback = new MvString(String.Empty);

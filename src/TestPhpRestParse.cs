@@ -519,11 +519,11 @@ public class TestPhpRestParse : MonoBehaviour
 
         string strUrl = "https://api.parse.com/1/classes/{Classname}"; /* Specify Class url */
         strUrl = strUrl.Replace("{Classname}", strClassname);
-        form.headers["Method"] = "GET"; /* RETRIEVE */
-        form.headers["X-Parse-Application-Id"] = strAppId; /* Application ID */
-        form.headers["X-Parse-REST-API-Key"] = strRestApiKey; /* REST API Key */
-        Dictionary<string, string> headers = form.headers;
-        WWW download = new WWW(strUrl, new byte[1], headers);
+        Dictionary<string, string> headers = form.headers; /* a new dictionary on each read */
+        headers["Method"] = "GET"; /* RETRIEVE */
+        headers["X-Parse-Application-Id"] = strAppId; /* Application ID */
+        headers["X-Parse-REST-API-Key"] = strRestApiKey; /* REST API Key */
+        WWW download = new WWW(strUrl, null, headers); /* no body: a GET */
 
         yield return download;
 

@@ -424,9 +424,8 @@ public class TestRestParse : MonoBehaviour
     }
 
 	/// <summary>
-	/// Calls the REST API directly with WWW instead of going through the relay. A one-byte body is
-	/// passed so that WWW sends a request with the custom headers. The "Method" entry is only an
-	/// ordinary header.
+	/// Calls the REST API directly with WWW instead of going through the relay. No body is passed,
+	/// so WWW sends a GET with the custom headers. The "Method" entry is only an ordinary header.
 	/// </summary>
 	private IEnumerator RetrieveObjectsAppScopeNoCurl(Hashtable hasCreateObjectResults, string strAppId, string strRestApiKey, string strClassname)
 	{
@@ -434,15 +433,15 @@ public class TestRestParse : MonoBehaviour
 		string strUrl = "https://api.parse.com/1/classes/{Classname}";
 		strUrl = strUrl.Replace("{Classname}", strClassname);
 		
-		form.headers["Method"] = "GET";
-		form.headers["X-Parse-Application-Id"] = strAppId;
-		form.headers["X-Parse-REST-API-Key"] = strRestApiKey;
-		
+		// form.headers gives a new dictionary on each read, so the entries go into one copy.
 		Dictionary<string, string> headers = form.headers;
+		headers["Method"] = "GET";
+		headers["X-Parse-Application-Id"] = strAppId;
+		headers["X-Parse-REST-API-Key"] = strRestApiKey;
 		
 		// hasCreateObjectResults is not written by this method, so any reply is only shown and not
 		// kept.
-		WWW download = new WWW(strUrl, new byte[1], headers);
+		WWW download = new WWW(strUrl, null, headers);
 		
 		yield return download;
 
