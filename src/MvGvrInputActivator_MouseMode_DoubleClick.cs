@@ -155,12 +155,13 @@ public class MvGvrInputActivator_MouseMode_DoubleClick : MonoBehaviour
 
 		bool bKeyUp=Input.GetKeyUp(KeyCode.Mouse0);
 		// Measured between two releases. After a successful double click the stored release time
-		// is not updated, so a third quick release needs a new pair.
+		// is reset, so a third quick release needs a new pair.
 		bDoubleClickNow=bKeyUp && Time.time-m_fPrevMouse0UpTime<m_fTmaxDoubleClickInterval && (Input.mousePosition-m_prevMouse0UpMousePos).sqrMagnitude<m_fmaxDoubleClickScreenPosDiff*m_fmaxDoubleClickScreenPosDiff;
 
 		if (bDoubleClickNow)
 		{
 			TrySelect(m_lastRayCastResult,true);
+			m_fPrevMouse0UpTime=-10000;
 		}else{
 			if (bKeyUp){
 				m_fPrevMouse0UpTime=Time.time;

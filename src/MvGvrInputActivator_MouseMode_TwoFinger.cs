@@ -96,7 +96,8 @@ public class MvGvrInputActivator_MouseMode_TwoFinger : MonoBehaviour
 		}
 
 		// Cleared after the attempt, so one Mouse1 press selects at most once until the ray is
-		// cast again.
+		// cast again; the target is left first, so it is entered afresh if Mouse0 is still held.
+		OnPointerExit(m_lastRayCastResult.collider.gameObject);
 		m_lastRayCastResult.point=Vector3.zero;//nothing targeted
 	}
 

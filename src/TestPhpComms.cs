@@ -27,7 +27,7 @@ public class TestPhpComms : MonoBehaviour
         form.AddField("description", "Another test for publishing to facebook wall");
         form.AddField("msg", "If I see this text, it works!");
 
-        WWW www = new WWW(strUrl);
+        WWW www = new WWW(strUrl, form);
         yield return www;
 
         if (www.error != null)
