@@ -74,6 +74,18 @@ namespace Tests.Cloud
 			Assert.StartsWith("To: " + c_strEmail, CloudScene.s_server.m_listMails.Single());
 		}
 
+		// A reply kept under the results chunk "pr", read back through the clone of ParseResults.
+		[Fact]
+		public void ParseResultsClone_ReadsTheReplyInTheResultsChunk()
+		{
+			ParseResultsClone clone = new ParseResultsClone();
+			CoreLibs.Memory.ILocalStreamFb stream = new CoreLibs.Memory.LocalStreamFbString(new MvString("{\"pr\":{\"code\":101,\"error\":\"invalid login parameters\"}}"), "MyStream", false, false);
+			stream.OpenStream(1);
+			stream.StartChunk("NamelessTopLevel");
+			Assert.True(clone.Niffialize(stream));
+			Assert.Equal(new object[] { 101, "invalid login parameters" }, new object[] { clone.m_nErrorCode, clone.m_strError });
+		}
+
 		[Fact]
 		public void RestParse_CreateUpdateRetrieveQueryCountDeleteObjects()
 		{

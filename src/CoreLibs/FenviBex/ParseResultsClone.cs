@@ -6,7 +6,7 @@ using CoreLibs.Memory;
 namespace CoreLibs.FenviBex {
 	public class ParseResultsClone : INiffializeFb {
 
-		const string  m_strChunk = "pa";
+		const string  m_strChunk = "pr";
 
 		public int m_nErrorCode;
 		public string m_strUsername = string.Empty;
