@@ -212,6 +212,16 @@ namespace Tests.Cloud
 		}
 
 		[Fact]
+		public void LoadTextFromTextFile_WhenTheDownloadFails_ReportsTheError()
+		{
+			CloudScene.NewScene();
+			CloudScene.Mongo mongo = CloudScene.MakeMongo(true, false);
+			MvString mvStrError = new MvString(""), mvStrText = new MvString("");
+			CloudScene.Run(mongo.m_phpUtils, mongo.m_phpUtils.LoadTextFromTextFile(mvStrError, mvStrText, CloudScene.c_strFileServer + "/texts/missing.txt"));
+			Assert.StartsWith("www error:404", mvStrError.m_str);
+		}
+
+		[Fact]
 		public void TestPhpComms_UploadsTheScreenAsPng()
 		{
 			CloudScene.NewScene();

@@ -253,21 +253,21 @@ public class PhpUtils : MonoBehaviour
 	{
 		if( m_mongoCore.IsUseLocalDatabase() )
 		{
-			// The local store gets msFeedback directly. The online path below never writes
-			// msFeedback.
+			// The local store sets msFeedback only on failure. The online path below clears it
+			// first and then sets it on failure.
 			m_phpUtilsPlayerPrefs.LoadTextFromTextFile( msFeedback, msLoadedText, strUrlTextFile );
 			yield break;
 		}
 
 		//==Reset feedback
-		MvString mvStrError= new MvString( string.Empty );
+		msFeedback.m_str = string.Empty;
 
 		//==Download the text
 		MvString mvStrResult = new MvString( string.Empty );
-		yield return StartCoroutine( TryWWWForm( mvStrError, mvStrResult, strUrlTextFile, null, 0, "loadText", 6.0f ) );
+		yield return StartCoroutine( TryWWWForm( msFeedback, mvStrResult, strUrlTextFile, null, 0, "loadText", 6.0f ) );
 
 		//==Did it fail?
-		if( mvStrError.m_str == string.Empty )
+		if( msFeedback.m_str == string.Empty )
 		{
 			// On failure msLoadedText keeps its old value, so the log below can show stale text.
 			msLoadedText.m_str = mvStrResult.m_str;
