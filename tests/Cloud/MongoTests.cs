@@ -96,7 +96,8 @@ namespace Tests.Cloud
 		}
 
 		// A database folder as a Unity project keeps it in Resources: the indexes, a collection with a
-		// record a line, and a file collection with a file's text a line beside the file names.
+		// record a line, and a file collection with a file's text a line beside the file names. The
+		// indexes also list a collection and a file collection whose assets are missing.
 		[Fact]
 		public void ImportDatabaseFromFiles_FillsTheLocalDatabaseFromTextAssets_AndOnlyIndexedImportsAreTaken()
 		{
@@ -108,10 +109,10 @@ namespace Tests.Cloud
 			try
 			{
 				string strCollA = "zzzz_importA_" + strPath, strCollB = "zzzz_importB_" + strPath;
-				File.WriteAllText(Path.Combine(strDir, "Collections_MAIN_INDEX.txt"), "[\"" + strCollA + "\",\"" + strCollB + "\"]");
+				File.WriteAllText(Path.Combine(strDir, "Collections_MAIN_INDEX.txt"), "[\"" + strCollA + "\",\"zzzz_missing\",\"" + strCollB + "\"]");
 				File.WriteAllText(Path.Combine(strDir, strCollA + ".txt"), "{\"_id\": {\"$oid\": \"aaaaaaaaaaaaaaaaaaaaaaa1\"},\"name\":\"ann\"}\n{\"_id\": {\"$oid\": \"aaaaaaaaaaaaaaaaaaaaaaa2\"},\"name\":\"bob\"}\n");
 				File.WriteAllText(Path.Combine(strDir, strCollB + ".txt"), "{\"_id\": {\"$oid\": \"bbbbbbbbbbbbbbbbbbbbbbb1\"},\"name\":\"bob\"}");
-				File.WriteAllText(Path.Combine(strDir, "FileCollections_MAIN_INDEX.txt"), "[\"notes\"]");
+				File.WriteAllText(Path.Combine(strDir, "FileCollections_MAIN_INDEX.txt"), "[\"gone\",\"notes\"]");
 				File.WriteAllText(Path.Combine(strDir, "FileServer_notes.txt"), "first text\nsecond text");
 				File.WriteAllText(Path.Combine(strDir, "FileServer_notes_INDEX.txt"), strPath + "_1.txt\n" + strPath + "_2.txt");
 				using (LogCapture log = new LogCapture())

@@ -931,8 +931,8 @@ namespace CoreLibs.FenviBex
                 // Resources.Load takes the path without extension, so "dir/a.txt" loads "dir/a".
                 string strTextAssetPath = strFullFilePath.Substring(0, strFullFilePath.Length - strExtension.Length);
                 TextAsset textAs = (Resources.Load(strTextAssetPath) as TextAsset);
-                // If no TextAsset exists at that path, textAs is null and reading text throws.
-                strContent = textAs.text;
+                // If no TextAsset exists at that path, the content stays empty.
+                strContent = textAs != null ? textAs.text : string.Empty;
             }
             else
             {
