@@ -325,21 +325,38 @@ namespace Tests.Animations
 			Assert.Equal("Model Pool", goSkeleton.transform.parent.name);
 		}
 
+		// A skeleton model whose clip "reach" moves the hand along x by 1 per second: frames 0, 10,
+		// 20 put it at 0, 1, 2.
+		private static GameObject MakeReachModel()
+		{
+			GameObject goSkeletonPrefab = MakeModel("Skel", 0f);
+			AnimationClip animationClip = new AnimationClip();
+			animationClip.SetCurve("root/hips/hand", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0f, 0f, 2f, 2f));
+			goSkeletonPrefab.GetComponent<Animation>().AddClip(animationClip, "reach");
+			return goSkeletonPrefab;
+		}
+
+		// "reach" at 10 fps, with a grid of 1 x 3 x 1 samples.
+		private static MvAnimationClip ReachClip()
+		{
+			return new MvAnimationClip("reach", "reach", 10f, 1f, 0f, 20f, 0f, 0f, 0f, false, false, new List<int> { 1, 3, 1 }, new List<float> { 0f, 10f, 20f });
+		}
+
+		private static GameObject Handle(float fX)
+		{
+			GameObject goHandle = new GameObject("handle");
+			goHandle.transform.position = new Vector3(fX, 0f, 0f);
+			return goHandle;
+		}
+
 		[Fact]
 		public void SkinnedAnimation_IKSampler_MapsTheHandlePositionToWeightedFramesOnTheGrid()
 		{
 			EngineHost.Clear();
 			CoreScene.MakeGlobals();
-			// The clip moves the hand along x by 1 per second: frames 0, 10, 20 put it at 0, 1, 2.
-			GameObject goSkeletonPrefab = MakeModel("Skel", 0f);
-			AnimationClip animationClip = new AnimationClip();
-			animationClip.SetCurve("root/hips/hand", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0f, 0f, 2f, 2f));
-			goSkeletonPrefab.GetComponent<Animation>().AddClip(animationClip, "reach");
-			SkinnedAnimation skinnedAnimation = MakeCharacter(MakeCache(goSkeletonPrefab), "arm", "hand");
-			// A grid of 1 x 3 x 1 samples.
-			MvAnimationClip clip = new MvAnimationClip("reach", "reach", 10f, 1f, 0f, 20f, 0f, 0f, 0f, false, false, new List<int> { 1, 3, 1 }, new List<float> { 0f, 10f, 20f });
-			GameObject goHandle = new GameObject("handle");
-			goHandle.transform.position = new Vector3(1.25f, 0f, 0f);
+			SkinnedAnimation skinnedAnimation = MakeCharacter(MakeCache(MakeReachModel()), "arm", "hand");
+			MvAnimationClip clip = ReachClip();
+			GameObject goHandle = Handle(1.25f);
 
 			// Between the samples at x 1 and 2: frames 10 and 20 weighted 0.75 and 0.25.
 			skinnedAnimation.StartIKSampler("arm", "root/hips/hand", "root/sys", clip, goHandle, true);
@@ -349,6 +366,90 @@ namespace Tests.Animations
 			Assert.Equal(1f, trLayer.Find("Skel_sampler_0/root/hips/hand").localPosition.x, 4);
 			Assert.Equal(2f, trLayer.Find("Skel_sampler_1/root/hips/hand").localPosition.x, 4);
 			Assert.Equal(1.25f, skinnedAnimation.transform.Find("root/hips/hand").localPosition.x, 4);
+		}
+
+		[Fact]
+		public void SkinnedAnimation_StopIKSampler_LeavesTheSamplerPoseOutOfTheLayersNextSkeleton()
+		{
+			EngineHost.Clear();
+			CoreScene.MakeGlobals();
+			SkinnedAnimation skinnedAnimation = MakeCharacter(MakeCache(MakeReachModel()), "arm", "hand");
+			MvAnimationClip clip = ReachClip();
+			Transform trHand = skinnedAnimation.transform.Find("root/hips/hand");
+			skinnedAnimation.StartIKSampler("arm", "root/hips/hand", "root/sys", clip, Handle(1.25f), true);
+			skinnedAnimation.SetBlendFactorOfLayer("arm", 1f, false, null);
+			EngineHost.Step(0.1f);
+			Assert.Equal(1.25f, trHand.localPosition.x, 4);
+
+			// After the stop the layer shows frame 5 (x 0.5) alone.
+			skinnedAnimation.StopIKSampler("arm");
+			skinnedAnimation.SampleSkeleton("arm", "pose", clip, 5f);
+			trHand.localPosition = Vector3.zero;
+			EngineHost.Step(0.1f);
+			Assert.Equal(0.5f, trHand.localPosition.x, 4);
+		}
+
+		// The older layer, driven by its own Update as its host would.
+		[Fact]
+		public void AnimationLayerBak_PrecisionFollowsTheGivenNode_StopIKSamplerLeavesTheSamplerPoseOut_AndTimesAreSeconds()
+		{
+			EngineHost.Clear();
+			CoreScene.MakeGlobals();
+			ModelCache skeletonCache = MakeCache(MakeReachModel());
+			SkinnedAnimation skinnedAnimation = MakeCharacter(skeletonCache, "body", "hips");
+			AnimationLayerBak layer = new AnimationLayerBak("arm", skinnedAnimation.gameObject, skeletonCache, new Dictionary<string, int> { { "hand", TransformType.TRANSFORMTYPE_POSITION_XYZ } });
+			MvAnimationClip clip = ReachClip();
+			Transform trHand = skinnedAnimation.transform.Find("root/hips/hand");
+			GameObject goHandle = Handle(1.25f);
+			layer.StartIKSampler("root/hips/hand", "root/sys", clip, goHandle, true);
+			layer.SetBlendFactor(1f, false, null);
+			layer.Update(false);
+			Assert.Equal(1.25f, trHand.localPosition.x, 4);
+
+			// The hand stops 0.25 short of the precision handle at 1.5: the IK handle moves on by that.
+			layer.UpdateIKHandleFromPrecisionIKHandle(Handle(1.5f), trHand.gameObject, 0f, 0);
+			Assert.Equal(1.75f, goHandle.transform.position.x, 4);
+
+			layer.StopIKSampler();
+			layer.SampleSkeleton("pose", clip, 5f);
+			trHand.localPosition = Vector3.zero;
+			layer.Update(false);
+			Assert.Equal(0.5f, trHand.localPosition.x, 4);
+
+			// 2 frames after the first (0) at 10 fps: 0.2 s.
+			layer.SetSkeletonTime("pose", 2f);
+			Assert.Equal(0.2f, skinnedAnimation.transform.Find("layers/layer_arm/Skel_pose").GetComponent<Animation>()["reach"].time, 4);
+		}
+
+		[Fact]
+		public void AnimationLayerBak_BlendLayerByTau_ApproachesTheSkeleton_EvenWhenASkeletonIsPlayedMidBlend()
+		{
+			EngineHost.Clear();
+			CoreScene.MakeGlobals();
+			ModelCache skeletonCache = MakeCache(MakeModel("Skel", 2f, "walk"));
+			SkinnedAnimation skinnedAnimation = MakeCharacter(skeletonCache, "arm", "hand");
+			AnimationLayerBak layer = new AnimationLayerBak("body", skinnedAnimation.gameObject, skeletonCache, new Dictionary<string, int> { { "hips", TransformType.TRANSFORMTYPE_POSITION_XYZ } });
+			Transform trHips = skinnedAnimation.transform.Find("root/hips");
+			layer.PlaySkeleton("walk", Clip("walk", true, false));
+			layer.SetBlendFactor(0f, false, null);
+			layer.Update(false);
+
+			// Tau 3 s: each 0.05 s frame takes 0.1 of the remaining way.
+			layer.BlendLayerByTau(3f);
+			float fPrevY = 0f;
+			for (int i = 0; i < 100; i++)
+			{
+				EngineHost.Step(0.05f);
+				layer.Update(false);
+				Assert.InRange(trHips.localPosition.y, fPrevY, 2.0001f);
+				fPrevY = trHips.localPosition.y;
+				if (i == 0)
+				{
+					Assert.Equal(0.2f, fPrevY, 3);
+					layer.PlaySkeleton("walk", Clip("walk", true, false));
+				}
+			}
+			Assert.True(fPrevY > 1.99f);
 		}
 
 		[Fact]

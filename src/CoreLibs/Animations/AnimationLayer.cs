@@ -455,6 +455,9 @@ namespace CoreLibs.Animations
 
         public void StopIKSampler()
         {
+            // The sampler is switched off and its skeletons' weights drop to zero, so a later
+            // skeleton on this layer is neither joined by resampled grid poses nor by old ones.
+            DisableIKSampler(false);
             DiscardSkeletons();
             Disable();
             DisableAutoUpdateIKHandleFromPrecisionIKHandle();

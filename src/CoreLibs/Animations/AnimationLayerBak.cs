@@ -146,7 +146,7 @@ public class AnimationLayerBak
 	public void Enable()
 	{
 		m_bPrevAnySkeletonAttached = true;
-        m_bBlendTimeIsTau = false;
+        // The blend mode is left as it is, so a running BlendLayerByTau blend goes on.
         m_bIsEnabled = true;
 	}
 
@@ -315,8 +315,8 @@ public class AnimationLayerBak
 			skeletonEntry.ObtainSkeletonAnimation();
 		}
 		// The relative frame is an offset from the clip's first frame. Example: first frame 10 and
-		// rel time 5 give frame 15.
-		skeletonEntry.GetSkeletonAnimation().SetCurAnimationTime(skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst+fRelFrameTime);
+		// rel time 5 give frame 15, set in seconds through the clip's fps.
+		skeletonEntry.GetSkeletonAnimation().SetCurAnimationTime((skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst+fRelFrameTime)*skeletonEntry.GetMvAnimationClip().m_fNativeFpsInv);
 	}
 	
 	public void SetSkeletonNormalizedTime(string strSkeleton, float fNormalizedTime)
@@ -332,8 +332,9 @@ public class AnimationLayerBak
 		{
 			skeletonEntry.ObtainSkeletonAnimation();
 		}
-		// Maps 0..1 onto the clip's frame range. Example: range 10..30 with 0.5 gives frame 20.
-		skeletonEntry.GetSkeletonAnimation().SetCurAnimationTime(skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst+fNormalizedTime*(skeletonEntry.GetMvAnimationClip().m_fFrameRangeLast-skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst));
+		// Maps 0..1 onto the clip's frame range. Example: range 10..30 with 0.5 gives frame 20, set
+		// in seconds through the clip's fps.
+		skeletonEntry.GetSkeletonAnimation().SetCurAnimationTime((skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst+fNormalizedTime*(skeletonEntry.GetMvAnimationClip().m_fFrameRangeLast-skeletonEntry.GetMvAnimationClip().m_fFrameRangeFirst))*skeletonEntry.GetMvAnimationClip().m_fNativeFpsInv);
 	}
 	
 	public void SetSkeletonWeight(string strSkeleton, float fWeight)
@@ -415,7 +416,7 @@ public class AnimationLayerBak
 			if( (kvp.Value!=null) && (kvp.Value.IsSkeletonAttached()==true) )
 			{
 				kvp.Value.GetSkeletonAnimation().PlaySkeleton(kvp.Value.GetMvAnimationClip(),fRelSpeed);
-				kvp.Value.GetSkeletonAnimation().SetCurAnimationTime(kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst+fRelStartFrame);
+				kvp.Value.GetSkeletonAnimation().SetCurAnimationTime((kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst+fRelStartFrame)*kvp.Value.GetMvAnimationClip().m_fNativeFpsInv);
 			}
 		}
 	}
@@ -426,7 +427,7 @@ public class AnimationLayerBak
 		{
 			if( (kvp.Value!=null) && (kvp.Value.IsSkeletonAttached()==true) )
 			{
-				kvp.Value.GetSkeletonAnimation().SetCurAnimationTime(kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst+fRelStartFrame);
+				kvp.Value.GetSkeletonAnimation().SetCurAnimationTime((kvp.Value.GetMvAnimationClip().m_fFrameRangeFirst+fRelStartFrame)*kvp.Value.GetMvAnimationClip().m_fNativeFpsInv);
 			}
 		}
 	}
@@ -439,7 +440,7 @@ public class AnimationLayerBak
 			if( (kvp.Value!=null) && (kvp.Value.IsSkeletonAttached()==true) )
 			{
 				mvAnimationClip = kvp.Value.GetMvAnimationClip();
-				kvp.Value.GetSkeletonAnimation().SetCurAnimationTime(mvAnimationClip.m_fFrameRangeFirst+fNormalizedTime*(mvAnimationClip.m_fFrameRangeLast-mvAnimationClip.m_fFrameRangeFirst));
+				kvp.Value.GetSkeletonAnimation().SetCurAnimationTime((mvAnimationClip.m_fFrameRangeFirst+fNormalizedTime*(mvAnimationClip.m_fFrameRangeLast-mvAnimationClip.m_fFrameRangeFirst))*mvAnimationClip.m_fNativeFpsInv);
 			}
 		}
 	}
@@ -510,6 +511,9 @@ public class AnimationLayerBak
 	
 	public void StopIKSampler()
 	{
+		// Switches the sampler off and zeroes its skeletons' weights, so later skeletons on this
+		// layer are not blended with grid poses.
+		DisableIKSampler(false);
 		DiscardSkeletons();
 		Disable();
 		DisableAutoUpdateIKHandleFromPrecisionIKHandle();
@@ -580,7 +584,7 @@ public class AnimationLayerBak
 	}
 	
 	/// <summary>
-	/// Moves the IK handle until the tracked hand bone reaches the precision handle. The model pose
+	/// Moves the IK handle until the precision node reaches the precision handle. The model pose
 	/// is stored in "Cache" first and copied back at the end, so only the handle position is the
 	/// lasting result.
 	/// </summary>
@@ -633,7 +637,7 @@ public class AnimationLayerBak
 		// bone. The caller's factor is restored after the loop.
 		m_fBlendFactor = 1f;
 		skinnedAnimationSelf.InstantUpdate (false);
-		Transform trans = m_goSkinnedModel.transform.Find("PuppetPosition/Skeleton/Hips1/Spine3/Spine1_1/Spine2_1/RightShoulder1/RightArm1/RightForeArm1/RightHand1/RightHandMiddle1/RightHandMiddle2");
+		Transform trans = goPrecisionNode.transform;
 		// The first correction applies the whole offset. Later steps damp it by 0.8, 0.64, 0.512
 		// and so on, which limits overshoot.
 		Vector3 v3Diff = goPrecisionHandle.transform.position - trans.position;
