@@ -453,6 +453,49 @@ namespace Tests.Animations
 		}
 
 		[Fact]
+		public void GridSampler_SamplesAgainIntoItsList_AndIKSamplerWeightsStayInRangeOutsideTheGrid()
+		{
+			EngineHost.Clear();
+			CoreScene.MakeGlobals();
+			// A 2 x 2 x 2 grid at 1 fps whose second z layer is shifted by 2 along x: the curves put
+			// the hand at frames 0..7 at (0,0,0) (1,0,0) (2,0,1) (3,0,1) (3,1,1) (2,1,1) (1,1,0) (0,1,0).
+			GameObject go = MakeModel("Skel", 0f);
+			AnimationClip animationClip = new AnimationClip();
+			animationClip.SetCurve("root/hips/hand", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0f, 0f, 3f, 3f));
+			animationClip.SetCurve("root/hips/hand", typeof(Transform), "localPosition.y", AnimationCurve.Linear(3f, 0f, 4f, 1f));
+			animationClip.SetCurve("root/hips/hand", typeof(Transform), "localPosition.z", AnimationCurve.Linear(1f, 0f, 2f, 1f));
+			animationClip.SetCurve("root/hips", typeof(Transform), "localPosition.x", AnimationCurve.Linear(4f, 0f, 7f, -3f));
+			animationClip.SetCurve("root/hips", typeof(Transform), "localPosition.z", AnimationCurve.Linear(5f, 0f, 6f, -1f));
+			go.GetComponent<Animation>().AddClip(animationClip, "grid");
+			MvAnimationClip clip = new MvAnimationClip("grid", "grid", 1f, 1f, 0f, 7f, 0f, 0f, 0f, false, false, new List<int> { 2, 2, 2 }, new List<float> { 0f, 1f, 7f, 6f, 2f, 3f, 5f, 4f });
+			SkeletonAnimation skeletonAnimation = go.GetComponent<SkeletonAnimation>();
+			GameObject goHandle = new GameObject("handle");
+			goHandle.transform.position = new Vector3(0.3f, 0.3f, -0.5f);
+
+			// Sampled twice into the same list, the handle gets the whole grid as its box both times.
+			GridSampler gridSampler = new GridSampler("root/hips/hand", "root/sys", clip, skeletonAnimation);
+			List<GridSample> arSamples = null;
+			bool bMultiX = false;
+			gridSampler.SampleGrid(ref arSamples, ref bMultiX, goHandle.transform.position);
+			gridSampler.SampleGrid(ref arSamples, ref bMultiX, goHandle.transform.position);
+			Assert.Equal(new[] { 0f, 1f, 7f, 6f, 2f, 3f, 5f, 4f }, arSamples.ConvertAll(gridSample => gridSample.m_fTsample));
+			Assert.Equal(3f, arSamples[7].m_vecPos.x, 4);
+
+			// Below the first layer, away from the second: the first layer's two edges take 0.7 and
+			// 0.3 at 0.3 of their way (frames 0.3 and 6.7), the second layer's nothing.
+			IKSampler ikSampler = new IKSampler();
+			ikSampler.Init("root/hips/hand", "root/sys", clip, skeletonAnimation, goHandle);
+			List<TimeWeightTuple> arTuples = ikSampler.UpdateArTimeWeightTuples(go);
+			Assert.Equal(0.3f, arTuples[0].m_fFrame, 4);
+			Assert.Equal(6.7f, arTuples[1].m_fFrame, 4);
+			float[] arWeights = { 0.7f, 0.3f, 0f, 0f };
+			for (int i = 0; i < arWeights.Length; i++)
+			{
+				Assert.Equal(arWeights[i], arTuples[i].m_fWeight, 4);
+			}
+		}
+
+		[Fact]
 		public void SkinnedAnimation_Mimicker_CopiesTheChosenBonesOntoTheSecondModel()
 		{
 			SkinnedAnimation skinnedAnimation = MakeScene();

@@ -195,9 +195,11 @@ namespace CoreLibs.Animations
 			Vector3 vecO = gSample.m_vecPos;
 
 
-			ListUtils.ResetList( arTmpGridSamples );
+			// Cleared, not reset: the list holds this sampler's own samples, which keep their values.
 			if ( arTmpGridSamples == null )
 				arTmpGridSamples = new List<GridSample>();
+			else
+				arTmpGridSamples.Clear();
 
 			// obtain the most suitable frame within max 3 attempts for each coordinate axis
 			int nX, nY, nZ;

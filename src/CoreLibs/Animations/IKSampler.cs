@@ -366,6 +366,7 @@ namespace CoreLibs.Animations
         // one edge involved
         float fDropPointLerpFracW 
           = Vector3Ops.CalcOrthoDropPointOnVectorLerpFraction(dropsT0123,dropsT4567,vecIKHandle);
+        fDropPointLerpFracW = FloatOps.ClipToRange(fDropPointLerpFracW,0.0f,1.0f);
 
         // now, 1-... times strength of 0, and ...times strength of 1
         m_arTimeWeightTuples[0].Set(m_arTmpGridSamples[0].m_fTsample 
