@@ -562,7 +562,7 @@ namespace Tests.Animations
 		}
 
 		[Fact]
-		public void EffectUtils_FadesTheSpriteColour_AndRunsItsCallbackOnce()
+		public void EffectUtils_FadesTheSpriteColour_RunsItsCallbackOnce_AndStartsNothingWithoutASpriteRenderer()
 		{
 			EngineHost.Clear();
 			CoreScene.MakeGlobals();
@@ -578,6 +578,11 @@ namespace Tests.Animations
 			Assert.Equal(0.25f, spriteRenderer.color.b, 3);
 			EngineHost.Run(2f, 0.5f);
 			Assert.Equal(Color.blue, spriteRenderer.color);
+			Assert.Equal(1, nFinished);
+
+			// An object without a sprite renderer gets no colour change to run.
+			EffectUtils.ChangeSpriteColorOfGameObject(new GameObject("no sprite"), Color.red, Color.blue, 1f, objectsOwner, new Functor("finished", () => nFinished++));
+			EngineHost.Run(2f, 0.5f);
 			Assert.Equal(1, nFinished);
 		}
 	}

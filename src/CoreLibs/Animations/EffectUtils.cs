@@ -10,16 +10,19 @@ namespace CoreLibs.Animations
                                                          float fTimeSecs, ObjectsOwner ownerAct, IFunctor ftrFinished) 
         {
 
-            // Both null checks only log; execution goes on and fails on the null afterwards.
+            // Without an object or a sprite renderer no colour change starts, and ftrFinished is
+            // not run.
             if(go == null) 
             {
                 Debug.LogError("go==null");
+                return;
             }
 
             SpriteRenderer aSpriteRenderer = go.GetComponent<SpriteRenderer>();
             if(aSpriteRenderer == null) 
             {
                 Debug.LogError("aSpriteRenderer==null");
+                return;
             }
 
             FunctorFrameTimeActionsCallback ftrChangeColor = new FunctorFrameTimeActionsCallback();
