@@ -75,8 +75,9 @@ namespace CoreLibs.Animations
     {
       get
       {
-        // With fps zero or negative the cache stays at infinity, and infinity is returned.
-        if ((m_fNativeFpsInv_store == float.PositiveInfinity) && (m_fNativeFps > 0.0f) )
+        // Recomputed when the cache is unset or m_fNativeFps (a public field) was assigned since,
+        // so their product is no longer 1. With fps zero or negative the cache is left as it is.
+        if ((m_fNativeFpsInv_store * m_fNativeFps != 1.0f) && (m_fNativeFps > 0.0f) )
         {
           m_fNativeFpsInv_store = 1.0f/m_fNativeFps;
         }

@@ -214,7 +214,7 @@ namespace CoreLibs.Animations
             {
                 // On the first update, events are processed from the start time rather than from a
                 // previous frame.
-                if(m_fPrevAnimationTime == -1f)
+                if(fPrevAnimationTime == -1f)
                 {
                     m_frameEvents.ProcessEventsRange(m_fTStart, fCurAnimationTime);
                 }

@@ -170,8 +170,8 @@ namespace CoreLibs.Animations
 
 		/// <summary>
 		/// Takes a model from the cache on first need, puts it under the layer with an identity
-		/// local transform, and binds the transform nodes to its joints. Returns null when the
-		/// skeleton root or SkeletonAnimation component is missing.
+		/// local transform, and binds the transform nodes to its joints. Returns null, with the model
+		/// handed back, when the skeleton root or SkeletonAnimation component is missing.
 		/// </summary>
 		public SkeletonAnimation ObtainSkeletonAnimation()
 		{
@@ -187,7 +187,7 @@ namespace CoreLibs.Animations
 				string strSkeletonRoot = m_skeletonModelCache.GetStrSkeletonRoot();
 				
 				Transform tr = m_goSkeleton.transform.Find(strSkeletonRoot);                        
-				if(tr == null) { Debug.LogError("SkeletonRoot: " + strSkeletonRoot + "not found"); return null;}
+				if(tr == null) { Debug.LogError("SkeletonRoot: " + strSkeletonRoot + "not found"); m_skeletonModelCache.AddModelToCache(m_goSkeleton); m_goSkeleton = null; return null;}
                 
 				GameObject goSkeletonRoot = tr.gameObject;
                 
@@ -201,6 +201,9 @@ namespace CoreLibs.Animations
 				if (m_skeletonAnimation == null)
 				{
 					Debug.LogError("Make sure that the skeleton prefab has a SkeletonAnimation Component attached to it");
+					DetachTransformNodesSkeleton();
+					m_skeletonModelCache.AddModelToCache(m_goSkeleton);
+					m_goSkeleton = null;
 					return null;
 				}
 
