@@ -74,9 +74,10 @@ namespace Tests.Controls
 		}
 
 		// A build camera over a floor whose top is at y 0, looking down at fPitch degrees from
-		// (0, 6, 0); the zoom slider's 0.5 keeps that height. Runs the frames until the manager has
-		// set itself up.
-		private void MakeScene(float fPitch)
+		// (0, 6, 0); the zoom slider's 0.5 keeps that height. The slider sits on the camera, or on
+		// its own object handed in by m_goZoomSlider. Runs the frames until the manager has set
+		// itself up.
+		private void MakeScene(float fPitch, bool bSliderOnItsOwnObject = false)
 		{
 			EngineHost.Clear();
 			GameObject goFloor = new GameObject("Floor");
@@ -90,10 +91,11 @@ namespace Tests.Controls
 			goCam.transform.rotation = Quaternion.Euler(fPitch, 0f, 0f);
 			m_camera = goCam.AddComponent<Camera>();
 			goCam.AddComponent<AudioListener>();
-			m_slider = goCam.AddComponent<TestSlider>();
+			m_slider = (bSliderOnItsOwnObject ? new GameObject("ZoomSlider") : goCam).AddComponent<TestSlider>();
 			goCam.AddComponent<TestBridgeOnScreenResize>();
 			m_manager = goCam.AddComponent<MapCameraManager>();
 			m_manager.m_trWidgetWorkArea = new GameObject("WorkArea").transform;
+			m_manager.m_goZoomSlider = bSliderOnItsOwnObject ? m_slider.gameObject : null;
 			m_manager.m_workAreaInfoBase = m_manager.m_trWidgetWorkArea.gameObject.AddComponent<TestWorkAreaInfo>();
 			m_manager.m_tabsAreaInfoBase = m_manager.m_workAreaInfoBase;
 			m_bnRotateRight = MakeButton("RotateRight");
@@ -284,7 +286,7 @@ namespace Tests.Controls
 		[Fact]
 		public void SliderAndKeys_Zoom()
 		{
-			MakeScene(60f);
+			MakeScene(60f, true);
 			Vector3 vecCentre = FloorAt(640f, 360f);
 			m_slider.m_fValue = 1f;
 			Steps(1);

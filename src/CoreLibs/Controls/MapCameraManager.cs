@@ -189,7 +189,7 @@ namespace CoreLibs.Controls
 				return;
 			}
 
-			m_zoomSlider = GetComponent<SliderBase>();
+			m_zoomSlider = (m_goZoomSlider != null ? m_goZoomSlider : gameObject).GetComponent<SliderBase>();
 			if (m_zoomSlider == null)
 			{
 				Debug.LogError("m_zoomSlider==null");
