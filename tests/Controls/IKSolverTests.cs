@@ -161,6 +161,8 @@ namespace Tests.Controls
 			Assert.Same(armB.m_solver, multi.GetIKSolver("Right"));
 			// The multi solver does the solving now.
 			Assert.False(armA.m_solver.m_bAutoSolving);
+			// A second call takes nothing twice.
+			multi.InitIfNeeded();
 			Steps(60);
 			Assert.True(armA.Miss() < 0.05f && armB.Miss() < 0.05f, "miss " + armA.Miss() + " " + armB.Miss());
 		}

@@ -48,6 +48,7 @@ namespace CoreLibs.Controls {
 				ikSolver.SetAutoSolving(false); // this class controls the solving
 				ikSolver.BlendByTau(0.35f, true); // default blending up or fade-out is a little too quick, set it smoother 
 			}
+			m_bInitialized = true;
 		}
 
 		public void AddIKSolver(IKSolver ikSolver)
