@@ -166,5 +166,29 @@ namespace Tests.Controls
 			Steps(60);
 			Assert.True(armA.Miss() < 0.05f && armB.Miss() < 0.05f, "miss " + armA.Miss() + " " + armB.Miss());
 		}
+
+		[Fact]
+		public void IKSolverMulti_KeepsItsInspectorSolvers_WhenOneIsAddedBeforeItWakes()
+		{
+			EngineHost.Clear();
+			Arm armA = new Arm(0f, new Vector3(1.2f, 1.2f, 0f));
+			Arm armB = new Arm(5f, new Vector3(-1.2f, 1.2f, 0f));
+			armA.m_solver.m_arJointEntities = armA.Joints(-180f, 180f);
+			armA.m_solver.m_trEndEffector = armA.m_trHand;
+			armA.m_solver.m_trTarget = armA.m_trTarget;
+			armA.m_solver.m_bAutoSolving = true;
+			armA.m_solver.m_strName = "Left";
+			armB.m_solver.Init(armB.Joints(-180f, 180f), armB.m_trHand, armB.m_trTarget, 0.1f, 5, 0, true, 30f, false, "Added");
+			GameObject go = new GameObject("Multi");
+			go.SetActive(false);
+			IKSolverMulti multi = go.AddComponent<IKSolverMulti>();
+			multi.m_arIKSolvers = new List<IKSolver> { armA.m_solver };
+			multi.AddIKSolver(armB.m_solver);
+			go.SetActive(true);
+
+			Assert.Same(armA.m_solver, multi.GetIKSolver("Left"));
+			Assert.Same(armB.m_solver, multi.GetIKSolver("Added"));
+			Assert.False(armA.m_solver.m_bAutoSolving);
+		}
 	}
 }

@@ -53,6 +53,7 @@ namespace CoreLibs.Controls {
 
 		public void AddIKSolver(IKSolver ikSolver)
 		{
+			InitIfNeeded(); // the inspector's solvers first, so they are not skipped below
 			if (m_arIKSolvers == null) {
 				m_arIKSolvers = new List<IKSolver>(); // utils cannot be used before Awake :-(
 			}
@@ -65,8 +66,8 @@ namespace CoreLibs.Controls {
 			}
 			m_dicNameToIKSolver.Add(ikSolver.GetName(), ikSolver);
 			m_arIKSolvers.Add(ikSolver);
-			// Marks it initialized, so InitFromInspector is skipped even for solvers set in the
-			// inspector.
+			// Marks it initialized, so a later InitIfNeeded does not take the inspector's solvers,
+			// or this one, a second time.
 			m_bInitialized = true;
 		}
 
