@@ -22,9 +22,8 @@ namespace CoreLibs.Controls
 			// the pivot.
 			TransformOps.ConvertToUnityTransform(goTmpHelper.transform);
 			goTmpHelper.transform.parent = ptBackup;
-			// The pivot is applied as a local position under the camera's parent, so it must be
-			// given in that parent's space, not in world space.
-			goTmpHelper.transform.localPosition = v;
+			// The pivot is a world position, so it is placed as one, whatever the camera's parent.
+			goTmpHelper.transform.position = v;
 
 			if (bLocalAxis)
 			{

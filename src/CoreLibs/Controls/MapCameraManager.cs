@@ -547,7 +547,7 @@ namespace CoreLibs.Controls
 
 				//---------------------------------------------------------------------
 				// Calculate factor of camera position offset
-				Vector3 vecRelativeCamPos = m_buildCamera.transform.localPosition - vecScrCenterPoint;
+				Vector3 vecRelativeCamPos = m_buildCamera.transform.position - vecScrCenterPoint;
 
 				//---------------------------------------------------------------------
 				float fFactorRelatedToHeight = fZoomFactor / (Mathf.Abs(vecRelativeCamPos.y) + 0.01f);
@@ -561,7 +561,7 @@ namespace CoreLibs.Controls
 				ClipCamPosToAllowedRanges(ref vecPosCam);
 
 				//---------------------------------------------------------------------
-				m_buildCamera.transform.localPosition = vecPosCam;
+				m_buildCamera.transform.position = vecPosCam;
 
 				m_fPrevZoomSliderValue = m_zoomSlider.GetValue();
 			}

@@ -173,12 +173,11 @@ namespace CoreLibs.Controls {
 
 			Transform parent = m_camera.transform.parent;
 
-			// The helper sits under the same parent as the camera, so the pivot in localPosition
-			// is in the same space as the camera. Restoring the camera's parent afterwards keeps
-			// it in the hierarchy.
+			// The helper sits under the same parent as the camera and is placed at the pivot's
+			// world position. Restoring the camera's parent afterwards keeps it in the hierarchy.
 			m_goTmpHelper1.transform.ConvertToUnityTransform(); // reset
 			m_goTmpHelper1.transform.parent = parent;
-			m_goTmpHelper1.transform.localPosition = vecRotOrg;
+			m_goTmpHelper1.transform.position = vecRotOrg;
 
 			m_camera.transform.parent = m_goTmpHelper1.transform;
 
@@ -205,7 +204,7 @@ namespace CoreLibs.Controls {
 
 			m_goTmpHelper1.transform.ConvertToUnityTransform(); // reset
 			m_goTmpHelper1.transform.parent = parent;
-			m_goTmpHelper1.transform.localPosition = vecRotOrg;
+			m_goTmpHelper1.transform.position = vecRotOrg;
 
 			m_camera.transform.parent = m_goTmpHelper1.transform;
 
