@@ -77,6 +77,7 @@ namespace CoreLibs.Controls
 		void Awake()
 		{
 			vecPrevAccel = Vector3.zero;
+			bFirstAccelMeasured = false; // the next reading seeds vecPrevAccel again
 			vecAccel = Vector3.zero;
 			vecSpeed = Vector3.zero;
 			vecPlace = this.transform.position;
