@@ -796,8 +796,9 @@ namespace CoreLibs.Controls
 				int nUpAxisMask = 1;
 
 				float fMinAngleWithHorizontalInRad = (Mathf.PI / 180.0f * 72.0f);
-				// The camera counts as top view when its forward direction is within 72° of
-				// horizontal, that is |dot(forward, up)| < cos 72° ≈ 0.31.
+				// Despite its name, bTopView is set when the forward direction is within 18° of
+				// horizontal, that is |dot(forward, up)| < cos 72° ≈ 0.31: such flat views, whose
+				// rays run toward the horizon, drag at the linear speed.
 				bool bTopView = Mathf.Abs(Vector3.Dot(m_buildCamera.gameObject.transform.forward, Vector3.up)) < Mathf.Cos(fMinAngleWithHorizontalInRad);
 				if (bTopView)
 				{
