@@ -48,10 +48,12 @@ namespace CoreLibs.Controls {
 				ikSolver.SetAutoSolving(false); // this class controls the solving
 				ikSolver.BlendByTau(0.35f, true); // default blending up or fade-out is a little too quick, set it smoother 
 			}
+			m_bInitialized = true;
 		}
 
 		public void AddIKSolver(IKSolver ikSolver)
 		{
+			InitIfNeeded(); // the inspector's solvers first, so they are not skipped below
 			if (m_arIKSolvers == null) {
 				m_arIKSolvers = new List<IKSolver>(); // utils cannot be used before Awake :-(
 			}
@@ -64,8 +66,8 @@ namespace CoreLibs.Controls {
 			}
 			m_dicNameToIKSolver.Add(ikSolver.GetName(), ikSolver);
 			m_arIKSolvers.Add(ikSolver);
-			// Marks it initialized, so InitFromInspector is skipped even for solvers set in the
-			// inspector.
+			// Marks it initialized, so a later InitIfNeeded does not take the inspector's solvers,
+			// or this one, a second time.
 			m_bInitialized = true;
 		}
 

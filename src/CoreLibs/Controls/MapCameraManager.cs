@@ -189,7 +189,7 @@ namespace CoreLibs.Controls
 				return;
 			}
 
-			m_zoomSlider = GetComponent<SliderBase>();
+			m_zoomSlider = (m_goZoomSlider != null ? m_goZoomSlider : gameObject).GetComponent<SliderBase>();
 			if (m_zoomSlider == null)
 			{
 				Debug.LogError("m_zoomSlider==null");
@@ -547,7 +547,7 @@ namespace CoreLibs.Controls
 
 				//---------------------------------------------------------------------
 				// Calculate factor of camera position offset
-				Vector3 vecRelativeCamPos = m_buildCamera.transform.localPosition - vecScrCenterPoint;
+				Vector3 vecRelativeCamPos = m_buildCamera.transform.position - vecScrCenterPoint;
 
 				//---------------------------------------------------------------------
 				float fFactorRelatedToHeight = fZoomFactor / (Mathf.Abs(vecRelativeCamPos.y) + 0.01f);
@@ -561,7 +561,7 @@ namespace CoreLibs.Controls
 				ClipCamPosToAllowedRanges(ref vecPosCam);
 
 				//---------------------------------------------------------------------
-				m_buildCamera.transform.localPosition = vecPosCam;
+				m_buildCamera.transform.position = vecPosCam;
 
 				m_fPrevZoomSliderValue = m_zoomSlider.GetValue();
 			}
@@ -796,8 +796,9 @@ namespace CoreLibs.Controls
 				int nUpAxisMask = 1;
 
 				float fMinAngleWithHorizontalInRad = (Mathf.PI / 180.0f * 72.0f);
-				// The camera counts as top view when its forward direction is within 72° of
-				// horizontal, that is |dot(forward, up)| < cos 72° ≈ 0.31.
+				// Despite its name, bTopView is set when the forward direction is within 18° of
+				// horizontal, that is |dot(forward, up)| < cos 72° ≈ 0.31: such flat views, whose
+				// rays run toward the horizon, drag at the linear speed.
 				bool bTopView = Mathf.Abs(Vector3.Dot(m_buildCamera.gameObject.transform.forward, Vector3.up)) < Mathf.Cos(fMinAngleWithHorizontalInRad);
 				if (bTopView)
 				{
