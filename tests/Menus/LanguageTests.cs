@@ -55,6 +55,35 @@ namespace Tests.Menus
 		}
 
 		[Fact]
+		public void WithoutATable_TranslateGivesTheLabel_AndNoTranslationIsPresent()
+		{
+			new GameObject( "Language" ).AddComponent<Language>();
+			Assert.Equal( "High", Language.Translate( "High" ) );
+			Assert.False( Language.IsTranslationPresent( "High" ) );
+		}
+
+		[Fact]
+		public void ANewTable_ReplacesTheLabelsOfTheOldOne()
+		{
+			OptionsPanelsTests.AddLanguage( Language.LanguageCode.GB );
+			Language.InitializeTranslationTable( "2\tGB\nLabel\tEnglish\nYes\tYes!\n" );
+			Assert.Equal( "Yes!", Language.Translate( "Yes" ) );
+			Assert.Equal( "Low", Language.Translate( "Low" ) ); // its old row is "Yes" now
+			Assert.Equal( "High", Language.Translate( "High" ) ); // its old row is past the new table
+		}
+
+		[Fact]
+		public void LanguageObs_WithoutATableOrWithACodeOutsideTheMap_GivesTheLabel()
+		{
+			new Language_obs();
+			Assert.Equal( "High", Language_obs.Translate( "High" ) );
+			Language_obs.InitializeTranslationTable( "2\tGB\nLabel\tEnglish\nYes\tYes!\n" );
+			Assert.Equal( "Yes!", Language_obs.TranslateTo( "Yes", Language_obs.LanguageCode.GB ) );
+			Assert.Equal( "Yes", Language_obs.TranslateTo( "Yes", Language_obs.LanguageCode.LAST + 1 ) );
+			Assert.Equal( "Yes", Language_obs.TranslateTo( "Yes", Language_obs.LanguageCode.Undefined ) );
+		}
+
+		[Fact]
 		public void MenuLanguages_SwitchesToDutchAndEnglish()
 		{
 			OptionsPanelsTests.AddLanguage( Language.LanguageCode.US );

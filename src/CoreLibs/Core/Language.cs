@@ -138,8 +138,7 @@ public class Language : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves both lookups null; translating before Init runs again fails on the null fallback
-    /// list.
+    /// Leaves both lookups null; until Init runs again, labels are returned untranslated.
     /// </summary>
     public void Reset()
     {
@@ -487,14 +486,17 @@ public class Language : MonoBehaviour
             return strLabel;
         }
 
-        // Only logs; the indexing below still throws when the list is null or too short.
+        // With no table loaded, or a code outside the fallback list, the label is returned as it
+        // is.
         if (m_arMapLanguageToAvailableLanguage == null)
         {
             Debug.LogError("adfasgd");
+            return strLabel;
         }
-        if (m_arMapLanguageToAvailableLanguage.Count <= (int)nCurLanguage)
+        if ((int)nCurLanguage < 0 || m_arMapLanguageToAvailableLanguage.Count <= (int)nCurLanguage)
         {
             Debug.LogError("adsfasg");
+            return strLabel;
         }
         LanguageCode nAvailableLanguage = m_arMapLanguageToAvailableLanguage[(int)nCurLanguage];
         string strTranslatedText = strLabel;
@@ -598,10 +600,12 @@ public class Language : MonoBehaviour
         if (m_arMapLanguageToAvailableLanguage == null)
         {
             Debug.LogError("adfasgd");
+            return false;
         }
-        if (m_arMapLanguageToAvailableLanguage.Count <= (int)nCurLanguage)
+        if ((int)nCurLanguage < 0 || m_arMapLanguageToAvailableLanguage.Count <= (int)nCurLanguage)
         {
             Debug.LogError("adsfasg3");
+            return false;
         }
 
         LanguageCode nAvailableLanguage = m_arMapLanguageToAvailableLanguage[(int)nCurLanguage];
@@ -702,7 +706,8 @@ public class Language : MonoBehaviour
         // a trailing partial row is ignored.
         m_nNofRowsTranslationTable = (m_arTranslationTable.Count - 1) / m_nNofColsTranslationTable;
 
-        // Rows 0 and 1 are headers and are never mapped as labels.
+        // Rows 0 and 1 are headers and are never mapped as labels. Labels of an earlier table go.
+        m_mapLabelToRow.Clear();
         for (int row = 2; row < m_nNofRowsTranslationTable; ++row)
         {
             m_mapLabelToRow[m_arTranslationTable[row * m_nNofColsTranslationTable]] = row;

@@ -426,11 +426,14 @@ namespace CoreLibs.Core {
         return strLabel;
       }
 
+      // With no table loaded, or a code outside the map, the label is returned as it is.
       if (m_arMapLanguageToAvailableLanguage == null) {
         Debug.LogError("adfasgd");
+        return strLabel;
       }
-      if (m_arMapLanguageToAvailableLanguage.Count <= nCurLanguage) {
+      if (nCurLanguage < 0 || m_arMapLanguageToAvailableLanguage.Count <= nCurLanguage) {
         Debug.LogError("adsfasg");
+        return strLabel;
       }
 
       // Shared codes are redirected first, so US reads the GB column and BE the NL column.
@@ -559,7 +562,9 @@ namespace CoreLibs.Core {
       // columns give 2 rows.
       m_nNofRowsTranslationTable = (m_arTranslationTable.Count - 1) / m_nNofColsTranslationTable;
 
-      // Rows 0 and 1 are skipped, and a duplicate label keeps its last row.
+      // Rows 0 and 1 are skipped, and a duplicate label keeps its last row. Labels of an earlier
+      // table go.
+      m_mapLabelToRow.Clear();
       for (int i = 2; i < m_nNofRowsTranslationTable; i++) {
         m_mapLabelToRow[m_arTranslationTable[i * m_nNofColsTranslationTable]] = i;
       }
@@ -572,8 +577,7 @@ namespace CoreLibs.Core {
       // BE = NL
       //
       m_arMapLanguageToAvailableLanguage = new List<int>();
-      // One entry per code 0..LAST, so a code above LAST or below zero indexes out of range in
-      // TranslateTo_Internal.
+      // One entry per code 0..LAST; TranslateTo_Internal returns the label for any other code.
       for (int i = 0; i <= LanguageCode.LAST; i++) {
         m_arMapLanguageToAvailableLanguage.Add(0);
       }
