@@ -59,6 +59,20 @@ namespace Tests.Core
 		}
 
 		[Fact]
+		public void Init_KeepsTheClipsItIsGiven_WithoutTheClipsObjectField()
+		{
+			EngineHost.Clear();
+			Globals globals = CoreScene.MakeGlobals();
+			globals.m_goAudioClips = null;
+			TestAudioClips audioClips = new GameObject("Clips").AddComponent<TestAudioClips>();
+			audioClips.Add("beep", 1f);
+
+			Globals.Init(audioClips, "", "");
+
+			Assert.Equal("beep", Globals.GetAudioClip("beep").name);
+		}
+
+		[Fact]
 		public void TimeOutDetection_ReportsTheMessageOnlyWhenEndDoesNotComeInTime()
 		{
 			EngineHost.Clear();

@@ -173,16 +173,12 @@ namespace CoreLibs.Core
 				s_instance = this;
 			}
 
-			// The clips passed in are kept only when the inspector field m_goAudioClips is set;
-			// otherwise GetAudioClip later has no clips to use.
+			// The clips passed in are kept whether or not the inspector field m_goAudioClips is set.
 			if (m_goAudioClips == null)
 			{
 				Debug.LogWarning("m_goAudioClips==null");
 			}
-			else
-			{
-				m_audioClips = audioClips;
-			}
+			m_audioClips = audioClips;
 			m_strUrlOnlineLogger = strUrlOnlineLogger;
 			m_strUrlOnlineLoggerMessagePrefix = strUrlOnlineLoggerMessagePrefix;
 		}
