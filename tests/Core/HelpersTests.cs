@@ -88,6 +88,7 @@ namespace Tests.Core
 			Assert.True(Bits.HasAll(0x7, 0x5) && !Bits.HasAll(0x4, 0x5));
 			Assert.True(Bits.HasAny(0x4, 0x5) && !Bits.HasAny(0x2, 0x5));
 			Assert.True(Bits.HasNone(0x2, 0x5) && Bits.TestBit(0x7, 0x2));
+			Assert.True(Bits.TestBit(0x1, Bits.Bit0) && !Bits.TestBit(0x4, Bits.Bit0));
 			Assert.Equal(32, Bits.QueryNofOnes(-1));
 			Assert.Equal(1, Bits.QueryNofOnes(Bits.Bit31));
 		}

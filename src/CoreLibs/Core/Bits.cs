@@ -5,7 +5,7 @@ namespace CoreLibs.Core
 	/// </summary>
 	public class Bits
 	{
-		public static int Bit0 = 4;
+		public static int Bit0 = 1 << 0;
 		public static int Bit3 = 1 << 3;
 		public static int Bit4 = 1 << 4;
 		public static int Bit5 = 1 << 5;
