@@ -189,9 +189,10 @@ namespace CoreLibs.Core
             Vector3 vecColMax = colObjectBounds.max;
 
             // Zero-size bounds would make the SIZE ratio divide by zero and give meaningless
-            // edges, so stop early. On this path the collider is left enabled.
+            // edges, so stop early, with the caller's enabled state restored.
             if (colObjectBounds.size.sqrMagnitude == 0)
             {
+                colObject.enabled = bWasActive;
                 string strAssert =
                     "Empty collider. To get a non-empty collider.bounds, make sure that the gameobject is active.";
                 Debug.LogError(strAssert);
@@ -201,9 +202,10 @@ namespace CoreLibs.Core
 
 
             // A zero-size target gives a zero SIZE ratio and no usable edges, so stop early. This
-            // path also leaves the collider enabled.
+            // path also restores the caller's enabled state.
             if (targetBoundsWorldSpace.size.sqrMagnitude == 0)
             {
+                colObject.enabled = bWasActive;
                 string strAssert =
                     "Empty bounds. To get a non-empty collider.bounds, make sure that the gameobject is active.";
                 Debug.LogError(strAssert);

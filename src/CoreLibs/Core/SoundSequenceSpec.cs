@@ -33,8 +33,8 @@ namespace CoreLibs.Core {
     // IReset
 
     public void Reset() {
-      // The delay is not cleared here, so it keeps its value after a Reset.
       m_strSound      = string.Empty;      
+      m_fDelaySecs    = 0f;
       m_ftrAtStart     = null;      
       m_ftrAtEnd      = null;
       m_fVolume       = 1f;
