@@ -129,6 +129,27 @@ namespace Tests.Serialisation
 		}
 
 		[Fact]
+		public void StringsWithQuotesAndBackslashes_ReadBackAsWritten_AndAsJson()
+		{
+			EngineHost.Clear();
+			MvString mvString = new MvString(string.Empty);
+			TestJsonHelper3 helper = new TestJsonHelper3();
+			helper.Init();
+			helper.m_strString = "he said \"hi\" in C:\\";
+			helper.m_arStrings = new List<string> { "a\"b", "c\\", "\\\"" };
+			LocalStreamFbString.StoreToStreamString(mvString, helper);
+
+			TestJsonHelper3 helperRead = new TestJsonHelper3();
+			LocalStreamFbString.LoadFromStreamString(mvString, helperRead);
+
+			Assert.Equal(helper.m_strString, helperRead.m_strString);
+			Assert.Equal(helper.m_arStrings, helperRead.m_arStrings);
+			Assert.Equal(new List<bool> { true, false }, helperRead.m_arBools);
+			// A JSON parser, as the servers use, reads the same text.
+			Assert.Equal(helper.m_strString, System.Text.Json.Nodes.JsonNode.Parse(mvString.m_str)["myString3"].GetValue<string>());
+		}
+
+		[Fact]
 		public void StoreAndLoad_KeepObjectsInNestedObjectArrays()
 		{
 			EngineHost.Clear();

@@ -102,11 +102,23 @@ namespace CoreLibs.Memory
 
 		/// <summary>
 		/// Returns the index of the '"' that ends the string whose first character is at
-		/// nFpAfterOpeningQuote, or -1. Nothing is escaped.
+		/// nFpAfterOpeningQuote, or -1. A character after a '\' is escaped (JSON), so \" does not
+		/// end the string.
 		/// </summary>
 		public int FindEndDoubleQuoteOfString(int nFpAfterOpeningQuote)
 		{
-			return m_strLoaded.IndexOf('"', nFpAfterOpeningQuote);
+			for (int n = nFpAfterOpeningQuote; n < m_strLoaded.Length; n++)
+			{
+				if (m_strLoaded[n] == '\\')
+				{
+					n++;
+				}
+				else if (m_strLoaded[n] == '"')
+				{
+					return n;
+				}
+			}
+			return -1;
 		}
 
 		/// <summary>

@@ -197,9 +197,8 @@ namespace CoreLibs.Memory
                 }
 
 
-                // The characters between the quotes are taken as they stand. No escape sequences
-                // are translated.
-                str = m_strLoaded.Substring(nFpBefore + 1, nEndDoubleQuote - nFpBefore - 1);
+                // The characters between the quotes are taken with the writer's escapes undone.
+                str = UnescapeString(m_strLoaded.Substring(nFpBefore + 1, nEndDoubleQuote - nFpBefore - 1));
                 arLoaded.Add(str);
 
                 nFp = m_localStreamFbStringParser.SkipSpacings(nEndDoubleQuote + 1);
@@ -722,7 +721,7 @@ namespace CoreLibs.Memory
             }
 
 
-            string strLoaded = m_strLoaded.Substring(nFpBeforeParse + 1, nEndDoubleQuote - nFpBeforeParse - 1);
+            string strLoaded = UnescapeString(m_strLoaded.Substring(nFpBeforeParse + 1, nEndDoubleQuote - nFpBeforeParse - 1));
 
             return strLoaded;
         }
@@ -774,6 +773,15 @@ namespace CoreLibs.Memory
 
 
             return nFp;
+        }
+
+        /// <summary>
+        /// Undoes the writer's escapes: \" becomes " and \\ becomes \. Other sequences, such as the
+        /// raw backslashes of older texts, are kept as they stand.
+        /// </summary>
+        private static string UnescapeString(string str)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(str, @"\\([""\\])", "$1");
         }
         #endregion
     }//class

@@ -208,8 +208,8 @@ namespace CoreLibs.Memory
         #region j400
 
         /// <summary>
-        /// Writes ["a","b"] on one line with no spaces. The strings are written without escaping,
-        /// so a '"' inside one breaks reading. A null list writes nothing.
+        /// Writes ["a","b"] on one line with no spaces. A '"' or '\' in a string is written with a
+        /// '\' before it, as in JSON. A null list writes nothing.
         /// </summary>
         public List<string> NiffializeArStringsWrite(List<string> ar, string strName)
         {
@@ -231,7 +231,7 @@ namespace CoreLibs.Memory
 
             for (int n = 0; n < ar.Count; n++)
             {
-                m_mvString.m_str += "\"" + ar[n] + "\"";
+                m_mvString.m_str += "\"" + EscapeString(ar[n]) + "\"";
                 if (n < ar.Count - 1)
                 {
                     m_mvString.m_str += ",";
@@ -446,7 +446,7 @@ namespace CoreLibs.Memory
         public string rwStringWrite(string str, string strName)
         {
             InsertTabs(m_nLevel + 1);
-            m_mvString.m_str += "\"" + strName + "\":\"" + str + "\"";
+            m_mvString.m_str += "\"" + strName + "\":\"" + EscapeString(str) + "\"";
 
             InsertTabs(MV_COMMA);//end comma
             InsertTabs(MV_LINEFEED);
@@ -483,6 +483,14 @@ namespace CoreLibs.Memory
                     m_arIndexOfInsert.Add(m_mvString.m_str.Length);
                 }
             }
+        }
+
+        /// <summary>
+        /// Puts a '\' before each '"' and '\' of a string value, as JSON does.
+        /// </summary>
+        private static string EscapeString(string str)
+        {
+            return (null == str) ? str : str.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
 
         /// <summary>
