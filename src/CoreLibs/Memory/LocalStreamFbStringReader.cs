@@ -1,5 +1,6 @@
 using CoreLibs.Core;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 namespace CoreLibs.Memory
 {
@@ -349,7 +350,7 @@ namespace CoreLibs.Memory
                     Debug.Log("int value missing:" + strName);
                     return ar;
                 }
-                fFloatLoaded = (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloat - nFp));
+                fFloatLoaded = (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloat - nFp), CultureInfo.InvariantCulture);
 
                 arLoaded.Add(fFloatLoaded);
 
@@ -601,7 +602,7 @@ namespace CoreLibs.Memory
         }
 
         /// <summary>
-        /// Same contract as rwIntRead, for floats parsed with the current culture.
+        /// Same contract as rwIntRead, for floats parsed in the invariant culture the writer uses.
         /// </summary>
         public float rwFloatRead(float fFloat, string strName)
         {
@@ -636,7 +637,7 @@ namespace CoreLibs.Memory
             }
 
 
-            float fFloatLoaded = (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloatEnd - nFp));
+            float fFloatLoaded = (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloatEnd - nFp), CultureInfo.InvariantCulture);
 
             return fFloatLoaded;
         }

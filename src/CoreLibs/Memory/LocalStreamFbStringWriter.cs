@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using CoreLibs.Core;
 using UnityEngine;
 
@@ -294,9 +295,9 @@ namespace CoreLibs.Memory
             m_nLevel++;
             for (int n = 0; n < ar.Count; n++)
             {
-                // float.ToString uses the current culture. The reader must run with the same
-                // culture to parse it back.
-                m_mvString.m_str += ar[n].ToString();
+                // Written in the invariant culture, so a decimal comma cannot clash with the
+                // element separator. The reader parses it in the same culture.
+                m_mvString.m_str += ar[n].ToString(CultureInfo.InvariantCulture);
                 if (n < ar.Count - 1)
                 {
                     m_mvString.m_str += ",";
@@ -426,7 +427,7 @@ namespace CoreLibs.Memory
         {
 
             InsertTabs(m_nLevel + 1);
-            m_mvString.m_str += "\"" + strName + "\":" + fFloat.ToString();
+            m_mvString.m_str += "\"" + strName + "\":" + fFloat.ToString(CultureInfo.InvariantCulture);
 
             InsertTabs(MV_COMMA);//end comma
             InsertTabs(MV_LINEFEED);
