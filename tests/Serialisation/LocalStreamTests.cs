@@ -128,15 +128,40 @@ namespace Tests.Serialisation
 			LocalStreamPlayerPrefs localStreamRead = new LocalStreamPlayerPrefs("P");
 			Write(new LocalStreamPlayerPrefs("P"), 42, "first");
 
-			Assert.Equal("<P>", PlayerPrefs.GetString("0", ""));
-			Assert.Equal(42, PlayerPrefs.GetInt("1", 0));
-			Assert.Equal(StorageType.m_nInt, PlayerPrefs.GetInt("1t", -1));
-			Assert.Equal(-2.25f, PlayerPrefs.GetFloat("3", 0));
-			Assert.Equal(StorageType.m_nFloat, PlayerPrefs.GetInt("3t", -1));
+			Assert.Equal("<P>", PlayerPrefs.GetString("P_0", ""));
+			Assert.Equal(42, PlayerPrefs.GetInt("P_1", 0));
+			Assert.Equal(StorageType.m_nInt, PlayerPrefs.GetInt("P_1t", -1));
+			Assert.Equal(-2.25f, PlayerPrefs.GetFloat("P_3", 0));
+			Assert.Equal(StorageType.m_nFloat, PlayerPrefs.GetInt("P_3t", -1));
 			ReadAndCheck(localStreamRead, 42, "first");
 
 			Write(new LocalStreamPlayerPrefs("P"), 43, "second");
 			ReadAndCheck(localStreamRead, 43, "second");
+		}
+
+		[Fact]
+		public void LocalStreamPlayerPrefs_StreamsKeepTheirOwnData_AndAShorterSaveReadsWhole()
+		{
+			EngineHost.Clear();
+			PlayerPrefs.DeleteAll();
+			Write(new LocalStreamPlayerPrefs("P"), 42, "first");
+			Write(new LocalStreamPlayerPrefs("Q"), 7, "other");
+			ReadAndCheck(new LocalStreamPlayerPrefs("P"), 42, "first");
+			ReadAndCheck(new LocalStreamPlayerPrefs("Q"), 7, "other");
+
+			LocalStreamPlayerPrefs localStream = new LocalStreamPlayerPrefs("R");
+			foreach (List<int> arSaved in new[] { new List<int> { 1, 2, 3 }, new List<int> { 4 } })
+			{
+				List<int> arInts = arSaved;
+				localStream.OpenStream(ILocalStream.IoMode_Write);
+				localStream.NiffializeArInts(ref arInts, "ints");
+				localStream.CloseStream();
+			}
+			List<int> arRead = null;
+			localStream.OpenStream(ILocalStream.IoMode_Read);
+			localStream.NiffializeArInts(ref arRead, "ints");
+			Assert.Equal(new List<int> { 4 }, arRead);
+			Assert.True(localStream.IsStreamIntegrityOk());
 		}
 	}
 }

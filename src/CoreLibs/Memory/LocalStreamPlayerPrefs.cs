@@ -4,8 +4,9 @@ using UnityEngine;
 namespace CoreLibs.Memory
 {
 	/// <summary>
-	/// Values are buffered in m_arData and persisted as player preference keys "0", "1", and so on.
-	/// Each key has a companion key with a "t" suffix that holds its StorageType.
+	/// Values are buffered in m_arData and persisted as player preference keys named after the
+	/// stream, "name_0", "name_1", and so on. Each key has a companion key with a "t" suffix that
+	/// holds its StorageType.
 	/// </summary>
 	public class LocalStreamPlayerPrefs : ILocalStream
 	{
@@ -52,17 +53,22 @@ namespace CoreLibs.Memory
 			else if (m_nIoMode == IoMode_Read)
 			{
 				m_arData.Clear();
-				CopyFromStorageToArData(m_arData);
+				CopyFromStorageToArData(m_arData, m_strStreamName + "_");
+				if (0 == m_arData.Count)
+				{
+					// No keys under the stream name: a save made before the keys carried it.
+					CopyFromStorageToArData(m_arData, string.Empty);
+				}
 				bSuccReadingIn = StartChunk(m_strStreamName);
 			}
 			return bSuccReadingIn;
 		}
 
 		/// <summary>
-		/// Reads consecutive indexes starting at "0". When a type key is absent, the entry is read
-		/// as a string.
+		/// Reads consecutive indexes starting at strKeyPrefix + "0". When a type key is absent, the
+		/// entry is read as a string.
 		/// </summary>
-		private void CopyFromStorageToArData(List<object> arData)
+		private void CopyFromStorageToArData(List<object> arData, string strKeyPrefix)
 		{
 			int    nChunk       = 0;
 			string strChunk     = string.Empty;
@@ -73,7 +79,7 @@ namespace CoreLibs.Memory
 			int   nInt          = 0;
 			while (true)
 			{
-				strChunk                 = nChunk.ToString();
+				strChunk                 = strKeyPrefix + nChunk.ToString();
 				// The first missing index ends the read, so any keys after a gap are never loaded.
 				if (!PlayerPrefs.HasKey(strChunk)) break;
 				strChunkType             = strChunk + "t";
@@ -164,7 +170,7 @@ namespace CoreLibs.Memory
 			if (m_nIoMode == IoMode_Write)
 			{
 				EndChunk(m_strStreamName);
-				CopyFromArDataToPlayerPrefs(m_arData);
+				CopyFromArDataToPlayerPrefs(m_arData, m_strStreamName + "_");
 				PlayerPrefs.Save();
 				if (m_bIsOpened)
 				{
@@ -174,11 +180,11 @@ namespace CoreLibs.Memory
 		}
 
 		/// <summary>
-		/// A buffer index becomes its key name, for example index 3 is written to "3" with its type
-		/// in "3t". A null entry leaves its keys untouched, and keys at or beyond arData.Count keep
-		/// their old contents.
+		/// A buffer index becomes its key name, for example index 3 is written to strKeyPrefix + "3"
+		/// with its type in strKeyPrefix + "3t". A null entry leaves its keys untouched. The keys of
+		/// a longer earlier save from arData.Count on are deleted.
 		/// </summary>
-		private static void CopyFromArDataToPlayerPrefs(List<object> arData)
+		private static void CopyFromArDataToPlayerPrefs(List<object> arData, string strKeyPrefix)
 		{
 			string strChunk     = string.Empty;
 			string strChunkType = string.Empty;
@@ -186,7 +192,7 @@ namespace CoreLibs.Memory
 			int nLen = arData.Count;
 			for (int nCheckSum = 0; nCheckSum < nLen; ++nCheckSum)
 			{
-				strChunk = nCheckSum.ToString();
+				strChunk = strKeyPrefix + nCheckSum.ToString();
 				var nObject  = arData[nCheckSum];
 				if (nObject == null)
 				{
@@ -217,6 +223,12 @@ namespace CoreLibs.Memory
 					continue;
 				}
 				Debug.LogError("unsupported type!?!");
+			}
+			// Deletes what a longer earlier save left beyond this one, which the reader would load.
+			for (int n = nLen; PlayerPrefs.HasKey(strKeyPrefix + n); n++)
+			{
+				PlayerPrefs.DeleteKey(strKeyPrefix + n);
+				PlayerPrefs.DeleteKey(strKeyPrefix + n + "t");
 			}
 		}
 
