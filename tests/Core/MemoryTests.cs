@@ -81,6 +81,21 @@ namespace Tests.Core
 		}
 
 		[Fact]
+		public void SimplePool_CreatesUpToTheMax_AlsoAfterAnObjectCameBackByReturnToPool()
+		{
+			EngineHost.Clear();
+			SimplePool pool = MakePool(new GameObject("Cube"));
+			GameObject goA = pool.GetFromPoolUnlessExceedingAllocatedMax(2);
+			pool.ReturnToPool(goA);
+			Assert.Same(goA, pool.GetFromPoolUnlessExceedingAllocatedMax(2));
+
+			GameObject goB = pool.GetFromPoolUnlessExceedingAllocatedMax(2);
+			Assert.NotNull(goB);
+			Assert.NotSame(goA, goB);
+			Assert.Null(pool.GetFromPoolUnlessExceedingAllocatedMax(2));
+		}
+
+		[Fact]
 		public void ObjectPool_Instance_MadeOnFirstUse_FoundInTheScene_DuplicatesWarned()
 		{
 			EngineHost.Clear();

@@ -68,11 +68,11 @@ namespace CoreLibs.Memory
         }
 
         /// <summary>
-        /// The object is not removed from m_listPooledObjectsInUse. ReturnPooledObjectsInUseToPool
-        /// can later handle it again, which only re-parents and deactivates it.
+        /// The object leaves m_listPooledObjectsInUse, so it is counted once, as an idle child.
         /// </summary>
         public void ReturnToPool(GameObject goFrameCube)
         {
+            m_listPooledObjectsInUse.Remove(goFrameCube);
             goFrameCube.transform.parent = transform;
             goFrameCube.SetActive(false);
         }
@@ -86,9 +86,9 @@ namespace CoreLibs.Memory
         public GameObject GetFromPoolUnlessExceedingAllocatedMax(int nMaxNofPooledObjects)
         {
 
-            // An idle object is always handed out. A new one is created only while the total is at
-            // most nMaxNofPooledObjects, otherwise the result is null.
-            GameObject go = (transform.childCount > 0 || GetTotalAmountOfPooledObjects() <= nMaxNofPooledObjects) ? GetFromPool() : null;
+            // An idle object is always handed out. A new one is created only while the total is
+            // below nMaxNofPooledObjects, otherwise the result is null.
+            GameObject go = (transform.childCount > 0 || GetTotalAmountOfPooledObjects() < nMaxNofPooledObjects) ? GetFromPool() : null;
             return go;
         }
     }//class
