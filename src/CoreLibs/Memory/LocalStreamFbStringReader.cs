@@ -514,6 +514,7 @@ namespace CoreLibs.Memory
             // Marks this level as inside an array, so each element's StartChunkRead treats the
             // element as nameless.
             m_arInsideArrayAtLevel[m_nLevel] = true;
+            int nLevelOfArray = m_nLevel;
 
             while (nFp < m_strLoaded.Length)
             {
@@ -542,11 +543,7 @@ namespace CoreLibs.Memory
                 {
                     if (m_strLoaded.Substring(nFp, 1) == "]")//within bounds
                     {
-                        // The flag and the level are restored only on the closing ']'. On the
-                        // corrupt-structure breaks they stay raised.
-                        m_arInsideArrayAtLevel[m_nLevel] = false;
                         nFp++;
-                        m_nLevel--;
                         break;
                     }
                     if (m_strLoaded.Substring(nFp, 1) != ",")
@@ -557,6 +554,10 @@ namespace CoreLibs.Memory
                     nFp = m_localStreamFbStringParser.SkipSpacings(nFp + 1);
                 }
             }//while
+            // The flag and the level are restored on every way out of the loop, also when a
+            // corrupt element stopped it.
+            m_arInsideArrayAtLevel[nLevelOfArray] = false;
+            m_nLevel = nLevelOfArray - 1;
             return true;
         }
 
