@@ -1,5 +1,6 @@
 using CoreLibs.Core;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 namespace CoreLibs.Memory
 {
@@ -197,9 +198,8 @@ namespace CoreLibs.Memory
                 }
 
 
-                // The characters between the quotes are taken as they stand. No escape sequences
-                // are translated.
-                str = m_strLoaded.Substring(nFpBefore + 1, nEndDoubleQuote - nFpBefore - 1);
+                // The characters between the quotes are taken with the writer's escapes undone.
+                str = UnescapeString(m_strLoaded.Substring(nFpBefore + 1, nEndDoubleQuote - nFpBefore - 1));
                 arLoaded.Add(str);
 
                 nFp = m_localStreamFbStringParser.SkipSpacings(nEndDoubleQuote + 1);
@@ -350,7 +350,7 @@ namespace CoreLibs.Memory
                     Debug.Log("int value missing:" + strName);
                     return ar;
                 }
-                fFloatLoaded = (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloat - nFp));
+                fFloatLoaded = (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloat - nFp), CultureInfo.InvariantCulture);
 
                 arLoaded.Add(fFloatLoaded);
 
@@ -514,6 +514,7 @@ namespace CoreLibs.Memory
             // Marks this level as inside an array, so each element's StartChunkRead treats the
             // element as nameless.
             m_arInsideArrayAtLevel[m_nLevel] = true;
+            int nLevelOfArray = m_nLevel;
 
             while (nFp < m_strLoaded.Length)
             {
@@ -542,11 +543,7 @@ namespace CoreLibs.Memory
                 {
                     if (m_strLoaded.Substring(nFp, 1) == "]")//within bounds
                     {
-                        // The flag and the level are restored only on the closing ']'. On the
-                        // corrupt-structure breaks they stay raised.
-                        m_arInsideArrayAtLevel[m_nLevel] = false;
                         nFp++;
-                        m_nLevel--;
                         break;
                     }
                     if (m_strLoaded.Substring(nFp, 1) != ",")
@@ -557,6 +554,10 @@ namespace CoreLibs.Memory
                     nFp = m_localStreamFbStringParser.SkipSpacings(nFp + 1);
                 }
             }//while
+            // The flag and the level are restored on every way out of the loop, also when a
+            // corrupt element stopped it.
+            m_arInsideArrayAtLevel[nLevelOfArray] = false;
+            m_nLevel = nLevelOfArray - 1;
             return true;
         }
 
@@ -602,7 +603,7 @@ namespace CoreLibs.Memory
         }
 
         /// <summary>
-        /// Same contract as rwIntRead, for floats parsed with the current culture.
+        /// Same contract as rwIntRead, for floats parsed in the invariant culture the writer uses.
         /// </summary>
         public float rwFloatRead(float fFloat, string strName)
         {
@@ -637,7 +638,7 @@ namespace CoreLibs.Memory
             }
 
 
-            float fFloatLoaded = (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloatEnd - nFp));
+            float fFloatLoaded = (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloatEnd - nFp), CultureInfo.InvariantCulture);
 
             return fFloatLoaded;
         }
@@ -722,7 +723,7 @@ namespace CoreLibs.Memory
             }
 
 
-            string strLoaded = m_strLoaded.Substring(nFpBeforeParse + 1, nEndDoubleQuote - nFpBeforeParse - 1);
+            string strLoaded = UnescapeString(m_strLoaded.Substring(nFpBeforeParse + 1, nEndDoubleQuote - nFpBeforeParse - 1));
 
             return strLoaded;
         }
@@ -774,6 +775,15 @@ namespace CoreLibs.Memory
 
 
             return nFp;
+        }
+
+        /// <summary>
+        /// Undoes the writer's escapes: \" becomes " and \\ becomes \. Other sequences, such as the
+        /// raw backslashes of older texts, are kept as they stand.
+        /// </summary>
+        private static string UnescapeString(string str)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(str, @"\\([""\\])", "$1");
         }
         #endregion
     }//class

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using CoreLibs.Core;
 using UnityEngine;
 
@@ -208,8 +209,8 @@ namespace CoreLibs.Memory
         #region j400
 
         /// <summary>
-        /// Writes ["a","b"] on one line with no spaces. The strings are written without escaping,
-        /// so a '"' inside one breaks reading. A null list writes nothing.
+        /// Writes ["a","b"] on one line with no spaces. A '"' or '\' in a string is written with a
+        /// '\' before it, as in JSON. A null list writes nothing.
         /// </summary>
         public List<string> NiffializeArStringsWrite(List<string> ar, string strName)
         {
@@ -231,7 +232,7 @@ namespace CoreLibs.Memory
 
             for (int n = 0; n < ar.Count; n++)
             {
-                m_mvString.m_str += "\"" + ar[n] + "\"";
+                m_mvString.m_str += "\"" + EscapeString(ar[n]) + "\"";
                 if (n < ar.Count - 1)
                 {
                     m_mvString.m_str += ",";
@@ -294,9 +295,9 @@ namespace CoreLibs.Memory
             m_nLevel++;
             for (int n = 0; n < ar.Count; n++)
             {
-                // float.ToString uses the current culture. The reader must run with the same
-                // culture to parse it back.
-                m_mvString.m_str += ar[n].ToString();
+                // Written in the invariant culture, so a decimal comma cannot clash with the
+                // element separator. The reader parses it in the same culture.
+                m_mvString.m_str += ar[n].ToString(CultureInfo.InvariantCulture);
                 if (n < ar.Count - 1)
                 {
                     m_mvString.m_str += ",";
@@ -426,7 +427,7 @@ namespace CoreLibs.Memory
         {
 
             InsertTabs(m_nLevel + 1);
-            m_mvString.m_str += "\"" + strName + "\":" + fFloat.ToString();
+            m_mvString.m_str += "\"" + strName + "\":" + fFloat.ToString(CultureInfo.InvariantCulture);
 
             InsertTabs(MV_COMMA);//end comma
             InsertTabs(MV_LINEFEED);
@@ -446,7 +447,7 @@ namespace CoreLibs.Memory
         public string rwStringWrite(string str, string strName)
         {
             InsertTabs(m_nLevel + 1);
-            m_mvString.m_str += "\"" + strName + "\":\"" + str + "\"";
+            m_mvString.m_str += "\"" + strName + "\":\"" + EscapeString(str) + "\"";
 
             InsertTabs(MV_COMMA);//end comma
             InsertTabs(MV_LINEFEED);
@@ -483,6 +484,14 @@ namespace CoreLibs.Memory
                     m_arIndexOfInsert.Add(m_mvString.m_str.Length);
                 }
             }
+        }
+
+        /// <summary>
+        /// Puts a '\' before each '"' and '\' of a string value, as JSON does.
+        /// </summary>
+        private static string EscapeString(string str)
+        {
+            return (null == str) ? str : str.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
 
         /// <summary>
