@@ -69,7 +69,7 @@ namespace CoreLibs.FenviBex
             Debug.Log(strFeedback);
         }
 
-        private static string EscapeJsonValue(string strValue)
+        internal static string EscapeJsonValue(string strValue)
         {
             if (string.IsNullOrEmpty(strValue))
             {

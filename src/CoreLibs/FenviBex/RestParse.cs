@@ -115,14 +115,6 @@ namespace CoreLibs.FenviBex
 			return str.Replace("'", "'\\''");
 		}
 
-		static string EscapeJsonValue(string str)
-		{
-			if(str == null)
-				return str;
-
-			return str.Replace("\\", "\\\\").Replace("\"", "\\\"");
-		}
-
 		static string EscapeDoubleQuoted(string str)
 		{
 			if(str == null)
@@ -170,9 +162,9 @@ namespace CoreLibs.FenviBex
 			
 			strCurl = strCurl.Replace("{APP_ID}", strAppId);
 			strCurl = strCurl.Replace("{APP_KEY}", strRestApiKey);
-			strCurl = strCurl.Replace("{Username}", EscapeSingleQuoted(EscapeJsonValue(strUsername)));
-			strCurl = strCurl.Replace("{Password}", EscapeSingleQuoted(EscapeJsonValue(strPassword)));
-			strCurl = strCurl.Replace("{Email}", EscapeSingleQuoted(EscapeJsonValue(strEmail)));
+			strCurl = strCurl.Replace("{Username}", EscapeSingleQuoted(MongoMisc.EscapeJsonValue(strUsername)));
+			strCurl = strCurl.Replace("{Password}", EscapeSingleQuoted(MongoMisc.EscapeJsonValue(strPassword)));
+			strCurl = strCurl.Replace("{Email}", EscapeSingleQuoted(MongoMisc.EscapeJsonValue(strEmail)));
 			
 			CoreLibs.Core.MvString mvStrFeedback = new CoreLibs.Core.MvString(string.Empty);
 			yield return StartCoroutine(PostExecCommand(mvStrFeedback, strCurl, GetUrlRestApi()));
@@ -492,7 +484,7 @@ namespace CoreLibs.FenviBex
 		public IEnumerator QueryParseAccountForUsername(ParseAccount parseAccount, string strAppId, string strRestApiKey, string strUsername)
 		{
 			string strWhere = "{\"username\":\"{UserName}\"}";
-			strWhere = strWhere.Replace("{UserName}", EscapeJsonValue(strUsername));
+			strWhere = strWhere.Replace("{UserName}", MongoMisc.EscapeJsonValue(strUsername));
 
 			yield return StartCoroutine(QueryParseAccountForWhereCondition(parseAccount, strAppId, strRestApiKey, strWhere));
 		}
@@ -500,7 +492,7 @@ namespace CoreLibs.FenviBex
 		public IEnumerator QueryParseAccountFromEmail(ParseAccount parseAccount, string strAppId, string strRestApiKey, string strEmail)
 		{
 			string strWhere = "{\"email\":\"{Email}\"}";
-			strWhere = strWhere.Replace("{Email}", EscapeJsonValue(strEmail));
+			strWhere = strWhere.Replace("{Email}", MongoMisc.EscapeJsonValue(strEmail));
 			
 			yield return StartCoroutine(QueryParseAccountForWhereCondition(parseAccount, strAppId, strRestApiKey, strWhere));
 		}
@@ -735,7 +727,7 @@ namespace CoreLibs.FenviBex
 		public IEnumerator RequestPasswordReset(CoreLibs.Core.MvInt mvIntErrorCode, string strAppId, string strRestApiKey, string strEmail)
 		{
 			string strJsonData = "{\"email\":\"{Email}\"}";
-			strJsonData = strJsonData.Replace("{Email}", EscapeJsonValue(strEmail));
+			strJsonData = strJsonData.Replace("{Email}", MongoMisc.EscapeJsonValue(strEmail));
 			
 			string strCurl = "curl -X POST ";
 			strCurl += "-H \"X-Parse-Application-Id: {APP_ID}\" ";
