@@ -104,10 +104,7 @@ public class MvDateTime
 
     private static bool IsMonthOverflow(int nYear, int nMonth, int nDay)
     {
-	    bool bRes = false;
-	    bRes = (nDay > GetNofDaysOfMonth(nYear, nMonth));
-	    
-	    return bRes;
+	    return (nDay > GetNofDaysOfMonth(nYear, nMonth));
     }
 
     private static int GetNofDaysOfMonth(int nYear, int nMonth)
@@ -149,7 +146,7 @@ public class MvDateTime
 
     public string GetAsDateTimeString()
     {
-        string strDateTime = FlashUtils.GetZeroPrePaddedStringFromInt(m_nYear, 4) + "/"
+        return FlashUtils.GetZeroPrePaddedStringFromInt(m_nYear, 4) + "/"
                            + FlashUtils.GetZeroPrePaddedStringFromInt(m_nMonth, 2) + "/"
                            + FlashUtils.GetZeroPrePaddedStringFromInt(m_nDay, 2) + " "
 
@@ -157,16 +154,14 @@ public class MvDateTime
                            + FlashUtils.GetZeroPrePaddedStringFromInt(m_nMinute, 2) + ":"
                            + FlashUtils.GetZeroPrePaddedStringFromInt(m_nSecond, 2)
                            ;
-        return strDateTime;
     }
 
     public string GetAsDateString()
     {
-        string strDateTime = FlashUtils.GetZeroPrePaddedStringFromInt(m_nYear, 4) + "/"
+        return FlashUtils.GetZeroPrePaddedStringFromInt(m_nYear, 4) + "/"
                            + FlashUtils.GetZeroPrePaddedStringFromInt(m_nMonth, 2) + "/"
                            + FlashUtils.GetZeroPrePaddedStringFromInt(m_nDay, 2)
                            ;
-        return strDateTime;
     }    
     
     /// <summary>
@@ -183,9 +178,7 @@ public class MvDateTime
         int nDiffMin = 60 + dt1.m_nMinute - dt2.m_nMinute - 1;
         int nDiffSec = 60 + dt1.m_nSecond - dt2.m_nSecond;
 
-        int nDiffPerSec = (((((nDiffYear * 12 + nDiffMonth) * 31 + nDiffDay) * 24 + nDiffHour) * 60 + nDiffMin) * 60 + nDiffSec);
-
-        return nDiffPerSec;
+        return (((((nDiffYear * 12 + nDiffMonth) * 31 + nDiffDay) * 24 + nDiffHour) * 60 + nDiffMin) * 60 + nDiffSec);
     }    
     
     /// <summary>
@@ -197,9 +190,7 @@ public class MvDateTime
         int nDiffMonth = 12 + dt1.m_nMonth - dt2.m_nMonth - 1;
         int nDiffDay = 31 + dt1.m_nDay - dt2.m_nDay;
 
-        int nDiffPerSec = (nDiffYear * 12 + nDiffMonth) * 31 + nDiffDay;
-
-        return nDiffPerSec;
+        return (nDiffYear * 12 + nDiffMonth) * 31 + nDiffDay;
     }
     
 }
