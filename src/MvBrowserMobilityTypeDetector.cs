@@ -25,9 +25,6 @@ public class MvBrowserMobilityTypeDetector : MonoBehaviour
 
 	bool IsMobileOrTabletBrowser_Internal()
 	{
-		bool bIsMobileOrTablet = false;
-
-		bIsMobileOrTablet = true;
-		return bIsMobileOrTablet;
+		return true;
 	}
 }

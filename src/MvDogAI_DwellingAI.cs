@@ -88,8 +88,7 @@ public class MvDogAI_DwellingAI:MonoBehaviour
 
     private Quaternion ChooseDirection()
     {
-        Quaternion quatRet = Quaternion.AngleAxis(Random.Range(0.0f, 259.0f), Vector3.up);
-        return quatRet;
+        return Quaternion.AngleAxis(Random.Range(0.0f, 259.0f), Vector3.up);
     }
 
     private IEnumerator CoWaiting()

@@ -126,8 +126,7 @@ public class MvDogAI_TrackingPlayerAI:MonoBehaviour
 
     private Quaternion ChooseDirection()
     {
-        Quaternion quatRet = Quaternion.AngleAxis(Random.Range(0.0f, 259.0f), Vector3.up);
-        return quatRet;
+        return Quaternion.AngleAxis(Random.Range(0.0f, 259.0f), Vector3.up);
     }
 
     private IEnumerator CoWaiting()

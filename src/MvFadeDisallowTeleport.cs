@@ -73,8 +73,7 @@ public class MvFadeDisallowTeleport:IMvGvrFadeDisallowTeleport
 
     public bool IsUnfading()
     {
-        bool bRetVal = false;
-        return bRetVal;
+        return false;
     }
 
     public override void FadeDisallowTeleport()
@@ -91,8 +90,7 @@ public class MvFadeDisallowTeleport:IMvGvrFadeDisallowTeleport
     {        
         // Counts as fading for 2 s after the last start; before any fade has run the start time is
         // 0, so this is only true during the first 2 s of play.
-        bool bRetVal = Time.time < m_fTstartFade + m_fFadeTime;
-        return bRetVal;
+        return Time.time < m_fTstartFade + m_fFadeTime;
     }
 
     private IEnumerator CoFadeDisallowTeleport()
