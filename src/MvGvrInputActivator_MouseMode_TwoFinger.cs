@@ -203,7 +203,7 @@ public class MvGvrInputActivator_MouseMode_TwoFinger : MonoBehaviour
 		m_goGvrEventSystem.SetActive(false);
 		m_goEventSystem_Mouse.SetActive(true);
 
-		((MonoBehaviour)(MvGvrPlayer.Instance().GetActiveReticle() as GvrBasePointer)).gameObject.SetActive(false);
+		(MvGvrPlayer.Instance().GetActiveReticle() as GvrBasePointer).gameObject.SetActive(false);
 		m_lastRayCastResult.point = Vector3.zero;
 	}
 	void OnDisable()
