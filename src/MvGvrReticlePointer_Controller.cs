@@ -410,7 +410,7 @@ public class MvGvrReticlePointer_Controller : GvrBasePointer, IMvGvrReticle {
         if (interactive) {
             // Grow the cursor when interacting with a UI element.
             ReticleInnerAngle = RETICLE_MIN_INNER_ANGLE + RETICLE_GROWTH_ANGLE;
-            ReticleOuterAngle = RETICLE_MIN_OUTER_ANGLE + 1.5f;
+            ReticleOuterAngle = RETICLE_MIN_OUTER_ANGLE + RETICLE_GROWTH_ANGLE;
         }
         else {
             // Show the 'gaze' dot when staring into the distance.
