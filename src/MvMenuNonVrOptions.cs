@@ -105,7 +105,7 @@ public class MvMenuNonVrOptions : MonoBehaviour
 
         // Display quality values are assumed to lie between 10 and 30, so 10 gives 0 and 30 gives
         // 1 on the scrollbar.
-        m_scrollbarDisplayQuality.value = Mathf.InverseLerp(10, 30, (int)m_mvDisplayQualityControl.GetDisplayQuality());
+        m_scrollbarDisplayQuality.value = Mathf.InverseLerp((int)MvDisplayQuality.Low, (int)MvDisplayQuality.High, (int)m_mvDisplayQualityControl.GetDisplayQuality());
     }
 
     public void OnChangedHeight(float fValue)
@@ -145,7 +145,7 @@ public class MvMenuNonVrOptions : MonoBehaviour
         float fScrollbarValue = m_scrollbarDisplayQuality.value;
         // The control may reject or adjust the requested quality; if the scrollbar no longer
         // matches, widgets are resynced.
-        float fSetScrollbarValue = Mathf.InverseLerp(10, 30, (int)m_mvDisplayQualityControl.GetDisplayQuality());
+        float fSetScrollbarValue = Mathf.InverseLerp((int)MvDisplayQuality.Low, (int)MvDisplayQuality.High, (int)m_mvDisplayQualityControl.GetDisplayQuality());
 
         if (fSetScrollbarValue != fScrollbarValue)
         {
