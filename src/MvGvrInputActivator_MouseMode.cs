@@ -168,8 +168,8 @@ public class MvGvrInputActivator_MouseMode : MonoBehaviour
 		{
 			TrySelect(m_lastRayCastResult,true);
 		}else{
-			bool b=Input.GetKeyDown(KeyCode.Mouse0);
-			if (b){
+			bool bKeyDown=Input.GetKeyDown(KeyCode.Mouse0);
+			if (bKeyDown){
 				m_fPrevMouse0DownTime=Time.time;
 				m_PrevMouse0DownMousePos=Input.mousePosition;
 			}
