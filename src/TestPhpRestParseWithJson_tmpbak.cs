@@ -75,7 +75,7 @@ public class TestPhpRestParseWithJson_tmpbak:MonoBehaviour {
 		ShowFeedback( "TestStore Start" );
 
 		ILocalStreamFb localStreamForWrite = new LocalStreamFbString( m_mvString, "MyStream", false, false );
-		localStreamForWrite.OpenStream( 2 );
+		localStreamForWrite.OpenStream( ILocalStream.IoMode_Write );
 		localStreamForWrite.StartChunk( "NamelessTopLevel" );
 		m_jsonHelper.Niffialize( localStreamForWrite );
 		localStreamForWrite.EndChunk();
@@ -96,7 +96,7 @@ public class TestPhpRestParseWithJson_tmpbak:MonoBehaviour {
 		m_mvString.m_str = hashRetrieveObjectAppScopeResults[ "response" ] as string;
 
 		ILocalStreamFb localStreamForRead = new LocalStreamFbString( m_mvString, "MyStream", true, true );
-		if ( !localStreamForRead.OpenStream( 1 ) ) {
+		if ( !localStreamForRead.OpenStream( ILocalStream.IoMode_Read ) ) {
 			Debug.LogError( "Open stream failed" );
 			yield return null;
 			yield break;
