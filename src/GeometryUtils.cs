@@ -58,8 +58,7 @@ public class GeometryUtils
 	{
 		// Signed distance along the normal, which equals the true distance only when the normal
 		// has unit length.
-		float fResult = Vector3.Dot(vecPlaneNormal, vecPoint - vecPlanePoint);
-		return fResult;
+		return Vector3.Dot(vecPlaneNormal, vecPoint - vecPlanePoint);
 	}
 
 	#endregion // Line / plane intersection

@@ -10,8 +10,7 @@ public abstract class ICloudStorage : MonoBehaviour
 
         public bool IsError(int nResponseCode)
         {
-            bool bResult = ((nResponseCode & Error) != 0);
-            return bResult;
+            return ((nResponseCode & Error) != 0);
         }
     };
 

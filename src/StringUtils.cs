@@ -26,8 +26,7 @@ public class StringUtils {
 // The data type returned is: String
   public static string stringFromCharCode(int nUnicode) {
     // Casts the code to a single UTF-16 unit, so values above 0xFFFF are truncated.
-    string strChar = ((char)nUnicode).ToString();
-    return strChar;
+    return ((char)nUnicode).ToString();
   }
 
 

@@ -40,8 +40,7 @@ public class TestPhpRestParse : MonoBehaviour
         // load file from URL --> load text (uses WWW)
         MvString msFeedback = new MvString(string.Empty);
         MvString msLoadedText = new MvString(string.Empty);
-        string strTextFileUrl = strUrl;
-        yield return StartCoroutine(LoadTextFromTextFile(msFeedback, msLoadedText, strTextFileUrl));
+        yield return StartCoroutine(LoadTextFromTextFile(msFeedback, msLoadedText, strUrl));
         ShowFeedback(msLoadedText.m_str);
 
         // clean

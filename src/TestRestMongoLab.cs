@@ -34,8 +34,7 @@ public class TestRestMongoLab : MonoBehaviour
       {
          // Only the three data fields are compared. m_bBooltje and m_mongoMeta are ignored, which
          // is why the file round-trip test can pass even though TestA's meta carries no _id.
-         bool bEqual = (m_strData1 == other.m_strData1 && m_strData2 == other.m_strData2 && m_nData3 == other.m_nData3);
-         return bEqual;
+         return (m_strData1 == other.m_strData1 && m_strData2 == other.m_strData2 && m_nData3 == other.m_nData3);
       }
 
       public void Display()
@@ -119,8 +118,7 @@ public class TestRestMongoLab : MonoBehaviour
    {
       // The endpoint follows m_bUseBinaryRestApi alone. Start passes both URLs plus this flag to
       // MongoCore.Init.
-      string strUrl = (m_bUseBinaryRestApi ? m_strUrlBinaryRestApi : m_strUrlNonBinaryRestApi);
-      return strUrl;
+      return (m_bUseBinaryRestApi ? m_strUrlBinaryRestApi : m_strUrlNonBinaryRestApi);
    }
 
    void Start()
