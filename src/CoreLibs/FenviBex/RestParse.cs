@@ -525,7 +525,7 @@ namespace CoreLibs.FenviBex
 				false
 			);
 
-			localStreamLevelMain.OpenStream(1);
+			localStreamLevelMain.OpenStream(CoreLibs.Memory.ILocalStream.IoMode_Read);
 			
 			localStreamLevelMain.StartChunk("NamelessTopLevel");
 
@@ -575,7 +575,7 @@ namespace CoreLibs.FenviBex
 				false
 			);
 			
-			localStream.OpenStream(1);
+			localStream.OpenStream(CoreLibs.Memory.ILocalStream.IoMode_Read);
 			
 			localStream.StartChunk("NamelessTopLevel");
 			mvIntCount.m_nInt = localStream.rwInt(0, "count");
@@ -639,7 +639,7 @@ namespace CoreLibs.FenviBex
 				false
 			);
 			
-			localStream.OpenStream(1);
+			localStream.OpenStream(CoreLibs.Memory.ILocalStream.IoMode_Read);
 			
 			localStream.StartChunk("NamelessTopLevel");
 			localStream.NiffializeArObjectsInSitu<T>(arOutputObjects, "results");
@@ -655,7 +655,7 @@ namespace CoreLibs.FenviBex
 				false
 			);
 
-			localStream2.OpenStream(1);
+			localStream2.OpenStream(CoreLibs.Memory.ILocalStream.IoMode_Read);
 			
 			localStream2.StartChunk("NamelessTopLevel");
 			localStream2.NiffializeArObjectsInSitu<ParseFileMeta>(arParseFileMetas, "results");
@@ -698,7 +698,7 @@ namespace CoreLibs.FenviBex
 				false
 			);
 			
-			localStream.OpenStream(1);
+			localStream.OpenStream(CoreLibs.Memory.ILocalStream.IoMode_Read);
 			
 			localStream.StartChunk("NamelessTopLevel");
 			mvIntCount.m_nInt = localStream.rwInt(0, "count");
@@ -717,7 +717,7 @@ namespace CoreLibs.FenviBex
 				false
 			);
 			
-			localStream.OpenStream(1);
+			localStream.OpenStream(CoreLibs.Memory.ILocalStream.IoMode_Read);
 			
 			parseResults.Niffialize(localStream);
 			
