@@ -589,8 +589,8 @@ namespace CoreLibs.FenviBex
                 // All conditions must match as exact strings; the result is an AND of them.
                 for (int n = 0; n < arWhereConditions.Count; n++)
                 {
-                    strCurrentParsedString = PhpUtils.QueryStringFromJSon((string)arWhereConditions[n].m_str1, (string)strJsonObjectValue);
-                    if (strCurrentParsedString != (string)arWhereConditions[n].m_str2)
+                    strCurrentParsedString = PhpUtils.QueryStringFromJSon(arWhereConditions[n].m_str1, strJsonObjectValue);
+                    if (strCurrentParsedString != arWhereConditions[n].m_str2)
                     {
                         bAccept = false;
                         break;
@@ -750,8 +750,8 @@ namespace CoreLibs.FenviBex
                 bool bAccept = true;
                 for (int n = 0; n < arWhereConditions.Count; n++)
                 {
-                    strCurrentParsedString = PhpUtils.QueryStringFromJSon((string)arWhereConditions[n].m_str1, strJsonObjectValue);
-                    if (strCurrentParsedString != (string)arWhereConditions[n].m_str2)
+                    strCurrentParsedString = PhpUtils.QueryStringFromJSon(arWhereConditions[n].m_str1, strJsonObjectValue);
+                    if (strCurrentParsedString != arWhereConditions[n].m_str2)
                     {
                         bAccept = false;
                         break;
