@@ -181,8 +181,7 @@ namespace CoreLibs.FenviBex
         {
             // File collections are stored with the FileServer_ prefix so their id lists never
             // share a key with a plain collection of the same name.
-            string strPlayerPrefsCollectionName = strCollectionsFamily == CollectionsFamily.m_strFileCollections ? m_strFileServerCollectionPrefix + strCollectionName : strCollectionName;
-            return strPlayerPrefsCollectionName;
+            return strCollectionsFamily == CollectionsFamily.m_strFileCollections ? m_strFileServerCollectionPrefix + strCollectionName : strCollectionName;
         }
 
         private List<string> LoadArObjectIdsFromCollection(string strCollectionName, string strCollectionsFamily)
@@ -790,8 +789,7 @@ namespace CoreLibs.FenviBex
                 Debug.LogError("strFileCollectionWithPlayerPrefsPrefix.Length<=m_strFileServerCollectionPrefix.Length");
                 return strFileCollectionWithPlayerPrefsPrefix;
             }
-            string strFileCollectionName = strFileCollectionWithPlayerPrefsPrefix.Substring(m_strFileServerCollectionPrefix.Length);
-            return strFileCollectionName;
+            return strFileCollectionWithPlayerPrefsPrefix.Substring(m_strFileServerCollectionPrefix.Length);
         }
 
         public void DumpDatabase(string strPath)
