@@ -861,7 +861,7 @@ namespace CoreLibs.FenviBex
                     }
                 }
             }
-            string strFileName = string.Empty;
+            string strJsonRecord = string.Empty;
             bool bIsFileServerCollection = false;
             bool bIsMainIndex = false;
 
@@ -902,13 +902,13 @@ namespace CoreLibs.FenviBex
                         if (nLastFoundDelimiter == -1)
                         {
                             // The text after the last newline is read but not stored.
-                            strFileName = strContent.Substring(nLastFoundPos + 1);
+                            strJsonRecord = strContent.Substring(nLastFoundPos + 1);
                             break;
                         }
-                        strFileName = strContent.Substring(nLastFoundPos + 1, nLastFoundDelimiter - (nLastFoundPos + 1));
+                        strJsonRecord = strContent.Substring(nLastFoundPos + 1, nLastFoundDelimiter - (nLastFoundPos + 1));
 
-                        strOid = PhpUtils.QueryStringFromJSon("$oid", strFileName);
-                        AddObject(strOid, strDictonary, strFileName, CollectionsFamily.m_strCollections);
+                        strOid = PhpUtils.QueryStringFromJSon("$oid", strJsonRecord);
+                        AddObject(strOid, strDictonary, strJsonRecord, CollectionsFamily.m_strCollections);
                         if (nLastFoundDelimiter == -1)
                         {
                             break;
@@ -954,7 +954,7 @@ namespace CoreLibs.FenviBex
             }
             string strIndexContent = string.Empty;
             string strOidOfCurrentFile = string.Empty;
-            string strFilename = string.Empty;
+            string strFileText = string.Empty;
             string strContentFile = string.Empty;
             string strFullFilePath = string.Empty;
             string strRemoveFirstCharsThatAreNotNamesOfCollections = string.Empty;
@@ -1003,11 +1003,11 @@ namespace CoreLibs.FenviBex
                         nLastFoundDelimiter = strContentFile.IndexOf("\n", nLastFoundPos + 1);
                         if (nLastFoundDelimiter == -1)
                         {
-                            strFilename = strContentFile.Substring(nLastFoundPos + 1);
+                            strFileText = strContentFile.Substring(nLastFoundPos + 1);
                         }
                         else
                         {
-                            strFilename = strContentFile.Substring(nLastFoundPos + 1, nLastFoundDelimiter - (nLastFoundPos + 1));
+                            strFileText = strContentFile.Substring(nLastFoundPos + 1, nLastFoundDelimiter - (nLastFoundPos + 1));
                         }
                         //$oid and valid related filename:
                         strOidOfCurrentFile = GetNthRow(strIndexContent, nPosition);
@@ -1015,7 +1015,7 @@ namespace CoreLibs.FenviBex
                         strRemoveFirstCharsThatAreNotNamesOfCollections = DropFileCollectionPlayerPrefsPrefix(strDictonaryNoExt);
                         // The collection is stored under the name without the FileServer_ prefix,
                         // which AddObject then adds back for the key.
-                        AddObject(strOidOfCurrentFile, strRemoveFirstCharsThatAreNotNamesOfCollections, strFilename, CollectionsFamily.m_strFileCollections);
+                        AddObject(strOidOfCurrentFile, strRemoveFirstCharsThatAreNotNamesOfCollections, strFileText, CollectionsFamily.m_strFileCollections);
                         nPosition++;
                         if (nLastFoundDelimiter == -1)
                         {
