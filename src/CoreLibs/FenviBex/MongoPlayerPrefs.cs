@@ -181,8 +181,7 @@ namespace CoreLibs.FenviBex
         {
             // File collections are stored with the FileServer_ prefix so their id lists never
             // share a key with a plain collection of the same name.
-            string strPlayerPrefsCollectionName = strCollectionsFamily == CollectionsFamily.m_strFileCollections ? m_strFileServerCollectionPrefix + strCollectionName : strCollectionName;
-            return strPlayerPrefsCollectionName;
+            return strCollectionsFamily == CollectionsFamily.m_strFileCollections ? m_strFileServerCollectionPrefix + strCollectionName : strCollectionName;
         }
 
         private List<string> LoadArObjectIdsFromCollection(string strCollectionName, string strCollectionsFamily)
@@ -589,8 +588,8 @@ namespace CoreLibs.FenviBex
                 // All conditions must match as exact strings; the result is an AND of them.
                 for (int n = 0; n < arWhereConditions.Count; n++)
                 {
-                    strCurrentParsedString = PhpUtils.QueryStringFromJSon((string)arWhereConditions[n].m_str1, (string)strJsonObjectValue);
-                    if (strCurrentParsedString != (string)arWhereConditions[n].m_str2)
+                    strCurrentParsedString = PhpUtils.QueryStringFromJSon(arWhereConditions[n].m_str1, strJsonObjectValue);
+                    if (strCurrentParsedString != arWhereConditions[n].m_str2)
                     {
                         bAccept = false;
                         break;
@@ -750,8 +749,8 @@ namespace CoreLibs.FenviBex
                 bool bAccept = true;
                 for (int n = 0; n < arWhereConditions.Count; n++)
                 {
-                    strCurrentParsedString = PhpUtils.QueryStringFromJSon((string)arWhereConditions[n].m_str1, strJsonObjectValue);
-                    if (strCurrentParsedString != (string)arWhereConditions[n].m_str2)
+                    strCurrentParsedString = PhpUtils.QueryStringFromJSon(arWhereConditions[n].m_str1, strJsonObjectValue);
+                    if (strCurrentParsedString != arWhereConditions[n].m_str2)
                     {
                         bAccept = false;
                         break;
@@ -790,8 +789,7 @@ namespace CoreLibs.FenviBex
                 Debug.LogError("strFileCollectionWithPlayerPrefsPrefix.Length<=m_strFileServerCollectionPrefix.Length");
                 return strFileCollectionWithPlayerPrefsPrefix;
             }
-            string strFileCollectionName = strFileCollectionWithPlayerPrefsPrefix.Substring(m_strFileServerCollectionPrefix.Length);
-            return strFileCollectionName;
+            return strFileCollectionWithPlayerPrefsPrefix.Substring(m_strFileServerCollectionPrefix.Length);
         }
 
         public void DumpDatabase(string strPath)
@@ -863,7 +861,7 @@ namespace CoreLibs.FenviBex
                     }
                 }
             }
-            string strFileName = string.Empty;
+            string strJsonRecord = string.Empty;
             bool bIsFileServerCollection = false;
             bool bIsMainIndex = false;
 
@@ -904,13 +902,13 @@ namespace CoreLibs.FenviBex
                         if (nLastFoundDelimiter == -1)
                         {
                             // The text after the last newline is read but not stored.
-                            strFileName = strContent.Substring(nLastFoundPos + 1);
+                            strJsonRecord = strContent.Substring(nLastFoundPos + 1);
                             break;
                         }
-                        strFileName = strContent.Substring(nLastFoundPos + 1, nLastFoundDelimiter - (nLastFoundPos + 1));
+                        strJsonRecord = strContent.Substring(nLastFoundPos + 1, nLastFoundDelimiter - (nLastFoundPos + 1));
 
-                        strOid = PhpUtils.QueryStringFromJSon("$oid", strFileName);
-                        AddObject(strOid, strDictonary, strFileName, CollectionsFamily.m_strCollections);
+                        strOid = PhpUtils.QueryStringFromJSon("$oid", strJsonRecord);
+                        AddObject(strOid, strDictonary, strJsonRecord, CollectionsFamily.m_strCollections);
                         if (nLastFoundDelimiter == -1)
                         {
                             break;
@@ -956,7 +954,7 @@ namespace CoreLibs.FenviBex
             }
             string strIndexContent = string.Empty;
             string strOidOfCurrentFile = string.Empty;
-            string strFilename = string.Empty;
+            string strFileText = string.Empty;
             string strContentFile = string.Empty;
             string strFullFilePath = string.Empty;
             string strRemoveFirstCharsThatAreNotNamesOfCollections = string.Empty;
@@ -1005,11 +1003,11 @@ namespace CoreLibs.FenviBex
                         nLastFoundDelimiter = strContentFile.IndexOf("\n", nLastFoundPos + 1);
                         if (nLastFoundDelimiter == -1)
                         {
-                            strFilename = strContentFile.Substring(nLastFoundPos + 1);
+                            strFileText = strContentFile.Substring(nLastFoundPos + 1);
                         }
                         else
                         {
-                            strFilename = strContentFile.Substring(nLastFoundPos + 1, nLastFoundDelimiter - (nLastFoundPos + 1));
+                            strFileText = strContentFile.Substring(nLastFoundPos + 1, nLastFoundDelimiter - (nLastFoundPos + 1));
                         }
                         //$oid and valid related filename:
                         strOidOfCurrentFile = GetNthRow(strIndexContent, nPosition);
@@ -1017,7 +1015,7 @@ namespace CoreLibs.FenviBex
                         strRemoveFirstCharsThatAreNotNamesOfCollections = DropFileCollectionPlayerPrefsPrefix(strDictonaryNoExt);
                         // The collection is stored under the name without the FileServer_ prefix,
                         // which AddObject then adds back for the key.
-                        AddObject(strOidOfCurrentFile, strRemoveFirstCharsThatAreNotNamesOfCollections, strFilename, CollectionsFamily.m_strFileCollections);
+                        AddObject(strOidOfCurrentFile, strRemoveFirstCharsThatAreNotNamesOfCollections, strFileText, CollectionsFamily.m_strFileCollections);
                         nPosition++;
                         if (nLastFoundDelimiter == -1)
                         {
