@@ -39,11 +39,11 @@ namespace CoreLibs.Animations
             m_fTimeLastAnimationSeries = 0;
             m_dicSkeletonEntries = new Dictionary<string, SkeletonEntry>();
             m_goSkinnedModel = goSkinnedModel;
-            GameObject goSkeletonRoot = null;
+            GameObject goLayers = null;
             m_skeletonModelCache = skeletonModelCache;
             m_blender = new Blender(strLayerName);
 
-            SkinnedAnimation.GetSkeletonRootAndLayers(ref m_goSkeletonSkinnedModelRoot, ref goSkeletonRoot, m_goSkinnedModel, m_skeletonModelCache.GetStrSkeletonRoot());
+            SkinnedAnimation.GetSkeletonRootAndLayers(ref m_goSkeletonSkinnedModelRoot, ref goLayers, m_goSkinnedModel, m_skeletonModelCache.GetStrSkeletonRoot());
             // When the root is missing, the constructor returns before the node list and layer
             // object are built. SetLayerName and BlendToModel need both.
             if (m_goSkeletonSkinnedModelRoot == null)
@@ -69,7 +69,7 @@ namespace CoreLibs.Animations
             // skeletons created under it share the root's space.
             m_goLayer = new GameObject();
             SetLayerName(strLayerName);
-            m_goLayer.transform.parent = goSkeletonRoot.transform;
+            m_goLayer.transform.parent = goLayers.transform;
             m_goLayer.transform.localPosition = Vector3.zero;
             m_goLayer.transform.localScale = Vector3.one;
             m_goLayer.transform.localRotation = Quaternion.identity;

@@ -18,12 +18,12 @@ public class AnimationLayerBak
 		m_dicSkeletonEntries = new Dictionary<string, SkeletonEntry>();
 
 		m_goSkinnedModel = goSkinnedModel;
-		GameObject goBackground = null;
+		GameObject goLayers = null;
 		m_modelCache = modelCache;
 
-		// Fills both the skeleton root and the background object. The layer object is parented
-		// under the background at the end, so the background must be found whenever the root is.
-		SkinnedAnimation.GetSkeletonRootAndLayers (ref m_goSkeletonSkinnedModelRoot, ref goBackground, m_goSkinnedModel, m_modelCache.GetStrSkeletonRoot() );
+		// Fills both the skeleton root and the layers node. The layer object is parented
+		// under the layers node at the end, so the layers node must be found whenever the root is.
+		SkinnedAnimation.GetSkeletonRootAndLayers (ref m_goSkeletonSkinnedModelRoot, ref goLayers, m_goSkinnedModel, m_modelCache.GetStrSkeletonRoot() );
 		if (m_goSkeletonSkinnedModelRoot == null) 
 		{
 			Debug.LogError("Skeleton root not found");
@@ -44,7 +44,7 @@ public class AnimationLayerBak
 		// The layer object must exist before SetLayerName, because SetLayerName renames it.
 		m_goLayer = new GameObject ();
 		SetLayerName (strLayerName);
-		m_goLayer.transform.parent = goBackground.transform;
+		m_goLayer.transform.parent = goLayers.transform;
 		m_goLayer.transform.localPosition = Vector3.zero;
 		m_goLayer.transform.localScale = Vector3.one;
 		m_goLayer.transform.localRotation = Quaternion.identity;
