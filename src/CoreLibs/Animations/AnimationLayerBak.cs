@@ -485,11 +485,11 @@ public class AnimationLayerBak
             m_ikSampler = new IKSampler();
         }
 
-        MvAnimationClip reqMvAnimationClip = m_ikSampler.GetMvAnimationClip();
+        MvAnimationClip mvAnimationClipPrevIKSampler = m_ikSampler.GetMvAnimationClip();
 		
 		// The sampler and all skeletons are rebuilt only when forced, when there is no clip yet,
 		// or when the clip name or joint changes. Otherwise only the handle is swapped.
-		if ((bForceReset == true) || (reqMvAnimationClip == null ) || (reqMvAnimationClip.m_strName != mvAnimationClip.m_strName) || (strJointName != m_ikSampler.GetJointName()) )
+		if ((bForceReset == true) || (mvAnimationClipPrevIKSampler == null ) || (mvAnimationClipPrevIKSampler.m_strName != mvAnimationClip.m_strName) || (strJointName != m_ikSampler.GetJointName()) )
 		{
 			Utils.Reset(m_ikSampler);
 			ClearSkeletons();
@@ -810,7 +810,7 @@ public class AnimationLayerBak
 		{
 			m_arActiveSkeletonEntries.Clear();
 		}
-		bool bDoNormalizeRotationQuaternions = false;
+		bool bIsActive = false;
 		m_bPrevAnySkeletonAttached = false;
 		float fWeight = 0f;
 		float fWeightSum = 0f;
@@ -819,10 +819,10 @@ public class AnimationLayerBak
 			se = kvp.Value;
 			// Every entry is synced. Only entries whose weight and factor pass the threshold take
 			// part in the blend.
-			bDoNormalizeRotationQuaternions = se.IsWeightsAndBlendfactorLargeEnoughForBlending(fBlendFactor);
-			se.Sync(bDoNormalizeRotationQuaternions);
+			bIsActive = se.IsWeightsAndBlendfactorLargeEnoughForBlending(fBlendFactor);
+			se.Sync(bIsActive);
 			m_bPrevAnySkeletonAttached = m_bPrevAnySkeletonAttached || se.IsSkeletonAttached();
-			if (bDoNormalizeRotationQuaternions == true) 
+			if (bIsActive == true) 
 			{
 				fWeight = se.GetWeight();
 				m_arActiveSkeletonEntries.Add(se);
