@@ -87,13 +87,13 @@ namespace CoreLibs.Animations
 
         public void PreBlend() 
         {
-            bool resulting = false;
+            bool complete = false;
 
             if(m_bIsBlending) 
             {
                 float curTime = Time.time;
                 // A zero-length blend, start equal to end, finishes at once.
-                resulting = FloatOps.IsNear(m_fStartBlendTime, m_fEndBlendTime) || curTime >= m_fEndBlendTime;
+                complete = FloatOps.IsNear(m_fStartBlendTime, m_fEndBlendTime) || curTime >= m_fEndBlendTime;
 
                 if(m_bIncremental) 
                 {
@@ -121,7 +121,7 @@ namespace CoreLibs.Animations
                             
                         }
                     }
-                } else if(resulting) 
+                } else if(complete) 
                 {
                     m_fBlendFactor = m_fTargetBlendFactor;// we always must reach the target factor
                 } else 
@@ -130,7 +130,7 @@ namespace CoreLibs.Animations
                     m_fBlendFactor = m_fStartBlendFactor + 
                         ((m_fTargetBlendFactor - m_fStartBlendFactor) * (curTime - m_fStartBlendTime) / m_fBlendTime);
                 }
-                if(resulting) 
+                if(complete) 
                 {
                     m_bIsBlending = false;
                 }

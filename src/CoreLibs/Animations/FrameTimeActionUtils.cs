@@ -163,13 +163,13 @@ namespace CoreLibs.Animations
 
 			// Every channel including alpha is overwritten below, so the white start value never
 			// shows through.
-			Color srcClr = Color.white;
-			srcClr.r = Mathf.Lerp( srcColor.r, tgtColor.r, fTimeLoper );
-			srcClr.g = Mathf.Lerp( srcColor.g, tgtColor.g, fTimeLoper );
-			srcClr.b = Mathf.Lerp( srcColor.b, tgtColor.b, fTimeLoper );
-			srcClr.a = Mathf.Lerp( srcColor.a, tgtColor.a, fTimeLoper );
+			Color curClr = Color.white;
+			curClr.r = Mathf.Lerp( srcColor.r, tgtColor.r, fTimeLoper );
+			curClr.g = Mathf.Lerp( srcColor.g, tgtColor.g, fTimeLoper );
+			curClr.b = Mathf.Lerp( srcColor.b, tgtColor.b, fTimeLoper );
+			curClr.a = Mathf.Lerp( srcColor.a, tgtColor.a, fTimeLoper );
 
-			aSpriteRenderer.color = srcClr;
+			aSpriteRenderer.color = curClr;
 		}
 
 		// Change the color of a mesh over time
@@ -177,13 +177,13 @@ namespace CoreLibs.Animations
 		{
 			float fTimeLoper = iTimeUsage.GetTimeLoper();
 
-			Color srcClr = Color.white;
-			srcClr.r = Mathf.Lerp( srcColor.r, tgtColor.r, fTimeLoper );
-			srcClr.g = Mathf.Lerp( srcColor.g, tgtColor.g, fTimeLoper );
-			srcClr.b = Mathf.Lerp( srcColor.b, tgtColor.b, fTimeLoper );
-			srcClr.a = Mathf.Lerp( srcColor.a, tgtColor.a, fTimeLoper );
+			Color curClr = Color.white;
+			curClr.r = Mathf.Lerp( srcColor.r, tgtColor.r, fTimeLoper );
+			curClr.g = Mathf.Lerp( srcColor.g, tgtColor.g, fTimeLoper );
+			curClr.b = Mathf.Lerp( srcColor.b, tgtColor.b, fTimeLoper );
+			curClr.a = Mathf.Lerp( srcColor.a, tgtColor.a, fTimeLoper );
 
-			myMaterial.color = srcClr;
+			myMaterial.color = curClr;
 		}
 
 		//============== Fade over time ================
