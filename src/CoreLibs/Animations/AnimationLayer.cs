@@ -814,7 +814,7 @@ namespace CoreLibs.Animations
                 // Each channel applies the same rule: the model's current value times (1 -
                 // blendFactor), plus each active skeleton's value times its scaled weight. With
                 // blendFactor 1 the model's previous value drops out completely.
-                if (CoreLibs.Core.Bits.HasAll(transformType, (int)TransformType.TRANSFORMTYPE_POSITION_XYZ))
+                if (CoreLibs.Core.Bits.HasAll(transformType, TransformType.TRANSFORMTYPE_POSITION_XYZ))
                 {
                     //position
                     nodeEntrySkeletonSkinnedModel.m_goSkeletonNode.transform.localPosition *= (1f - fBlendFactor);
@@ -830,7 +830,7 @@ namespace CoreLibs.Animations
                     // With only single-axis flags, axes that are not flagged keep the model's
                     // value untouched, because v3Result starts as the model's local position.
                     v3Result = nodeEntrySkeletonSkinnedModel.m_goSkeletonNode.transform.localPosition;
-                    if (CoreLibs.Core.Bits.HasAll(transformType, (int)TransformType.TRANSFORMTYPE_POSITION_X))
+                    if (CoreLibs.Core.Bits.HasAll(transformType, TransformType.TRANSFORMTYPE_POSITION_X))
                     {
                         v3Result.x *= (1f - fBlendFactor);
                         for (j = 0; j < nCount; j++)
@@ -840,7 +840,7 @@ namespace CoreLibs.Animations
                             v3Result.x += (nodeEntrySkeleton.m_goSkeletonNode.transform.localPosition.x * skeletonEntry.m_fNormalizedWeight);
                         }
                     }
-                    if (CoreLibs.Core.Bits.HasAll(transformType, (int)TransformType.TRANSFORMTYPE_POSITION_Y))
+                    if (CoreLibs.Core.Bits.HasAll(transformType, TransformType.TRANSFORMTYPE_POSITION_Y))
                     {
                         v3Result.y *= (1f - fBlendFactor);
                         for (j = 0; j < nCount; j++)
@@ -850,7 +850,7 @@ namespace CoreLibs.Animations
                             v3Result.y += (nodeEntrySkeleton.m_goSkeletonNode.transform.localPosition.y * skeletonEntry.m_fNormalizedWeight);
                         }
                     }
-                    if (CoreLibs.Core.Bits.HasAll(transformType, (int)TransformType.TRANSFORMTYPE_POSITION_Z))
+                    if (CoreLibs.Core.Bits.HasAll(transformType, TransformType.TRANSFORMTYPE_POSITION_Z))
                     {
                         v3Result.z *= (1f - fBlendFactor);
                         for (j = 0; j < nCount; j++)
@@ -868,7 +868,7 @@ namespace CoreLibs.Animations
                 // a rotation blend, and it holds best when the input rotations are close to each
                 // other.
                 if (CoreLibs.Core.Bits.HasAny(transformType,
-                    (int)TransformType.TRANSFORMTYPE_ROTATION_X | (int)TransformType.TRANSFORMTYPE_ROTATION_Y | (int)TransformType.TRANSFORMTYPE_ROTATION_Z))
+                    TransformType.TRANSFORMTYPE_ROTATION_X | TransformType.TRANSFORMTYPE_ROTATION_Y | TransformType.TRANSFORMTYPE_ROTATION_Z))
                 {
                     //quaternions
                     v4Result.Set(
@@ -901,7 +901,7 @@ namespace CoreLibs.Animations
                 // Any one scale flag blends all three scale axes, unlike position, which checks
                 // each axis on its own.
                 if (CoreLibs.Core.Bits.HasAny(transformType,
-                        (int)TransformType.TRANSFORMTYPE_SCALE_X | (int)TransformType.TRANSFORMTYPE_SCALE_Y | (int)TransformType.TRANSFORMTYPE_SCALE_Z))
+                        TransformType.TRANSFORMTYPE_SCALE_X | TransformType.TRANSFORMTYPE_SCALE_Y | TransformType.TRANSFORMTYPE_SCALE_Z))
                 {
                     //scaling
                     v3Result = nodeEntrySkeletonSkinnedModel.m_goSkeletonNode.transform.localScale;
