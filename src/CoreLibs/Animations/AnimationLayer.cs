@@ -690,9 +690,7 @@ namespace CoreLibs.Animations
         {
             SkeletonEntry skeletonEntry = ObtainSkeletonEntry(strSkeleton, mvAnimationClip);
 
-            SkeletonAnimation skeletonAnimation = skeletonEntry.ObtainSkeletonAnimation();
-
-            return skeletonAnimation;
+            return skeletonEntry.ObtainSkeletonAnimation();
         }
 
         public void SetBlendFactor(float fBlendFactor, bool bIncrementalBlend, CoreLibs.Functors.IFunctor ftrFinished)

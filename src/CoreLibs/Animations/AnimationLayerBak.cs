@@ -722,8 +722,7 @@ public class AnimationLayerBak
 	private SkeletonAnimation ObtainSkeletonAnimation(string strSkeleton, MvAnimationClip mvAnimationClip)
 	{
 		SkeletonEntry skeletonEntry = ObtainSkeletonEntry (strSkeleton, mvAnimationClip);
-		SkeletonAnimation skeletonAnimation = skeletonEntry.ObtainSkeletonAnimation();
-		return skeletonAnimation;
+		return skeletonEntry.ObtainSkeletonAnimation();
 	}
 
 	/// <summary>
@@ -845,8 +844,7 @@ public class AnimationLayerBak
 			se = m_arActiveSkeletonEntries[nS];
 			se.m_fNormalizedWeight = se.GetWeight()/fWeightSum;
 		}		
-		int nS2 = 0;
-		for (nS=nS2;nS<nActiveSkeletonsAmount;nS++) 
+		for (nS=0;nS<nActiveSkeletonsAmount;nS++) 
 		{
 			se = m_arActiveSkeletonEntries[nS];
 			se.m_fNormalizedWeight *= fBlendFactor;

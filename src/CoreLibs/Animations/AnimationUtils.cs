@@ -71,8 +71,7 @@ namespace CoreLibs.Animations
                 return 0;
             }
 
-            float fRv = aState.time;
-            return fRv;
+            return aState.time;
         }
         
         /// <summary>

@@ -332,8 +332,7 @@ namespace CoreLibs.Animations
 		private int CalcGridIndexFromCoords( int nX, int nY, int nZ, List<int> arGridSize )
 		{
 			// X varies fastest: in a 4 x 3 x 2 grid, (1, 2, 1) maps to 1*12 + 2*4 + 1 = 21.
-			int nFlatIndex = nZ * arGridSize[1] * arGridSize[0] + nY * arGridSize[0] + nX;
-			return nFlatIndex;
+			return nZ * arGridSize[1] * arGridSize[0] + nY * arGridSize[0] + nX;
 		}
 	}
 }

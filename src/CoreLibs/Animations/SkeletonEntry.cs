@@ -141,9 +141,7 @@ namespace CoreLibs.Animations
 		{
 			// Both weight and layer blend factor must be positive and more than 0.001 from zero;
 			// otherwise the skeleton counts as unused.
-			bool bRes = m_fWeight > 0 && !FloatOps.IsNear(m_fWeight, 0, 0.001f) && fLayerBlendFactor > 0 && !FloatOps.IsNear(fLayerBlendFactor, 0, 0.001f);
-
-			return bRes;
+			return m_fWeight > 0 && !FloatOps.IsNear(m_fWeight, 0, 0.001f) && fLayerBlendFactor > 0 && !FloatOps.IsNear(fLayerBlendFactor, 0, 0.001f);
 		}
 	
 		/// <summary>
