@@ -213,7 +213,7 @@ public class AnimationLayerBak
                     // Example: a blend time of 6 s gives a constant of 1 s. A 0.02 s frame then
                     // gives a factor of 0.02, and the pose closes that share of the remaining gap
                     // each frame.
-                    float fTimeConstantHalfLife = m_fBlendTime / 6f;
+                    float fTimeConstantHalfLife = m_fBlendTime / Blender.m_fTauMultiplier;
                     m_fBlendFactor = (fTimeNow - m_fPrevBlendTime) / (fTimeConstantHalfLife / m_fTargetBlendFactor);
                 }
                 else if (FloatOps.IsNear(m_fEndBlendTime, m_fPrevBlendTime, 0.001f) == false)
