@@ -39,11 +39,11 @@ namespace CoreLibs.Animations
             m_fTimeLastAnimationSeries = 0;
             m_dicSkeletonEntries = new Dictionary<string, SkeletonEntry>();
             m_goSkinnedModel = goSkinnedModel;
-            GameObject goSkeletonRoot = null;
+            GameObject goLayers = null;
             m_skeletonModelCache = skeletonModelCache;
             m_blender = new Blender(strLayerName);
 
-            SkinnedAnimation.GetSkeletonRootAndLayers(ref m_goSkeletonSkinnedModelRoot, ref goSkeletonRoot, m_goSkinnedModel, m_skeletonModelCache.GetStrSkeletonRoot());
+            SkinnedAnimation.GetSkeletonRootAndLayers(ref m_goSkeletonSkinnedModelRoot, ref goLayers, m_goSkinnedModel, m_skeletonModelCache.GetStrSkeletonRoot());
             // When the root is missing, the constructor returns before the node list and layer
             // object are built. SetLayerName and BlendToModel need both.
             if (m_goSkeletonSkinnedModelRoot == null)
@@ -69,7 +69,7 @@ namespace CoreLibs.Animations
             // skeletons created under it share the root's space.
             m_goLayer = new GameObject();
             SetLayerName(strLayerName);
-            m_goLayer.transform.parent = goSkeletonRoot.transform;
+            m_goLayer.transform.parent = goLayers.transform;
             m_goLayer.transform.localPosition = Vector3.zero;
             m_goLayer.transform.localScale = Vector3.one;
             m_goLayer.transform.localRotation = Quaternion.identity;
@@ -690,9 +690,7 @@ namespace CoreLibs.Animations
         {
             SkeletonEntry skeletonEntry = ObtainSkeletonEntry(strSkeleton, mvAnimationClip);
 
-            SkeletonAnimation skeletonAnimation = skeletonEntry.ObtainSkeletonAnimation();
-
-            return skeletonAnimation;
+            return skeletonEntry.ObtainSkeletonAnimation();
         }
 
         public void SetBlendFactor(float fBlendFactor, bool bIncrementalBlend, CoreLibs.Functors.IFunctor ftrFinished)
@@ -814,7 +812,7 @@ namespace CoreLibs.Animations
                 // Each channel applies the same rule: the model's current value times (1 -
                 // blendFactor), plus each active skeleton's value times its scaled weight. With
                 // blendFactor 1 the model's previous value drops out completely.
-                if (CoreLibs.Core.Bits.HasAll(transformType, (int)TransformType.TRANSFORMTYPE_POSITION_XYZ))
+                if (CoreLibs.Core.Bits.HasAll(transformType, TransformType.TRANSFORMTYPE_POSITION_XYZ))
                 {
                     //position
                     nodeEntrySkeletonSkinnedModel.m_goSkeletonNode.transform.localPosition *= (1f - fBlendFactor);
@@ -830,7 +828,7 @@ namespace CoreLibs.Animations
                     // With only single-axis flags, axes that are not flagged keep the model's
                     // value untouched, because v3Result starts as the model's local position.
                     v3Result = nodeEntrySkeletonSkinnedModel.m_goSkeletonNode.transform.localPosition;
-                    if (CoreLibs.Core.Bits.HasAll(transformType, (int)TransformType.TRANSFORMTYPE_POSITION_X))
+                    if (CoreLibs.Core.Bits.HasAll(transformType, TransformType.TRANSFORMTYPE_POSITION_X))
                     {
                         v3Result.x *= (1f - fBlendFactor);
                         for (j = 0; j < nCount; j++)
@@ -840,7 +838,7 @@ namespace CoreLibs.Animations
                             v3Result.x += (nodeEntrySkeleton.m_goSkeletonNode.transform.localPosition.x * skeletonEntry.m_fNormalizedWeight);
                         }
                     }
-                    if (CoreLibs.Core.Bits.HasAll(transformType, (int)TransformType.TRANSFORMTYPE_POSITION_Y))
+                    if (CoreLibs.Core.Bits.HasAll(transformType, TransformType.TRANSFORMTYPE_POSITION_Y))
                     {
                         v3Result.y *= (1f - fBlendFactor);
                         for (j = 0; j < nCount; j++)
@@ -850,7 +848,7 @@ namespace CoreLibs.Animations
                             v3Result.y += (nodeEntrySkeleton.m_goSkeletonNode.transform.localPosition.y * skeletonEntry.m_fNormalizedWeight);
                         }
                     }
-                    if (CoreLibs.Core.Bits.HasAll(transformType, (int)TransformType.TRANSFORMTYPE_POSITION_Z))
+                    if (CoreLibs.Core.Bits.HasAll(transformType, TransformType.TRANSFORMTYPE_POSITION_Z))
                     {
                         v3Result.z *= (1f - fBlendFactor);
                         for (j = 0; j < nCount; j++)
@@ -868,7 +866,7 @@ namespace CoreLibs.Animations
                 // a rotation blend, and it holds best when the input rotations are close to each
                 // other.
                 if (CoreLibs.Core.Bits.HasAny(transformType,
-                    (int)TransformType.TRANSFORMTYPE_ROTATION_X | (int)TransformType.TRANSFORMTYPE_ROTATION_Y | (int)TransformType.TRANSFORMTYPE_ROTATION_Z))
+                    TransformType.TRANSFORMTYPE_ROTATION_X | TransformType.TRANSFORMTYPE_ROTATION_Y | TransformType.TRANSFORMTYPE_ROTATION_Z))
                 {
                     //quaternions
                     v4Result.Set(
@@ -901,7 +899,7 @@ namespace CoreLibs.Animations
                 // Any one scale flag blends all three scale axes, unlike position, which checks
                 // each axis on its own.
                 if (CoreLibs.Core.Bits.HasAny(transformType,
-                        (int)TransformType.TRANSFORMTYPE_SCALE_X | (int)TransformType.TRANSFORMTYPE_SCALE_Y | (int)TransformType.TRANSFORMTYPE_SCALE_Z))
+                        TransformType.TRANSFORMTYPE_SCALE_X | TransformType.TRANSFORMTYPE_SCALE_Y | TransformType.TRANSFORMTYPE_SCALE_Z))
                 {
                     //scaling
                     v3Result = nodeEntrySkeletonSkinnedModel.m_goSkeletonNode.transform.localScale;

@@ -18,12 +18,12 @@ public class AnimationLayerBak
 		m_dicSkeletonEntries = new Dictionary<string, SkeletonEntry>();
 
 		m_goSkinnedModel = goSkinnedModel;
-		GameObject goBackground = null;
+		GameObject goLayers = null;
 		m_modelCache = modelCache;
 
-		// Fills both the skeleton root and the background object. The layer object is parented
-		// under the background at the end, so the background must be found whenever the root is.
-		SkinnedAnimation.GetSkeletonRootAndLayers (ref m_goSkeletonSkinnedModelRoot, ref goBackground, m_goSkinnedModel, m_modelCache.GetStrSkeletonRoot() );
+		// Fills both the skeleton root and the layers node. The layer object is parented
+		// under the layers node at the end, so the layers node must be found whenever the root is.
+		SkinnedAnimation.GetSkeletonRootAndLayers (ref m_goSkeletonSkinnedModelRoot, ref goLayers, m_goSkinnedModel, m_modelCache.GetStrSkeletonRoot() );
 		if (m_goSkeletonSkinnedModelRoot == null) 
 		{
 			Debug.LogError("Skeleton root not found");
@@ -44,7 +44,7 @@ public class AnimationLayerBak
 		// The layer object must exist before SetLayerName, because SetLayerName renames it.
 		m_goLayer = new GameObject ();
 		SetLayerName (strLayerName);
-		m_goLayer.transform.parent = goBackground.transform;
+		m_goLayer.transform.parent = goLayers.transform;
 		m_goLayer.transform.localPosition = Vector3.zero;
 		m_goLayer.transform.localScale = Vector3.one;
 		m_goLayer.transform.localRotation = Quaternion.identity;
@@ -213,7 +213,7 @@ public class AnimationLayerBak
                     // Example: a blend time of 6 s gives a constant of 1 s. A 0.02 s frame then
                     // gives a factor of 0.02, and the pose closes that share of the remaining gap
                     // each frame.
-                    float fTimeConstantHalfLife = m_fBlendTime / 6f;
+                    float fTimeConstantHalfLife = m_fBlendTime / Blender.m_fTauMultiplier;
                     m_fBlendFactor = (fTimeNow - m_fPrevBlendTime) / (fTimeConstantHalfLife / m_fTargetBlendFactor);
                 }
                 else if (FloatOps.IsNear(m_fEndBlendTime, m_fPrevBlendTime, 0.001f) == false)
@@ -485,11 +485,11 @@ public class AnimationLayerBak
             m_ikSampler = new IKSampler();
         }
 
-        MvAnimationClip reqMvAnimationClip = m_ikSampler.GetMvAnimationClip();
+        MvAnimationClip mvAnimationClipPrevIKSampler = m_ikSampler.GetMvAnimationClip();
 		
 		// The sampler and all skeletons are rebuilt only when forced, when there is no clip yet,
 		// or when the clip name or joint changes. Otherwise only the handle is swapped.
-		if ((bForceReset == true) || (reqMvAnimationClip == null ) || (reqMvAnimationClip.m_strName != mvAnimationClip.m_strName) || (strJointName != m_ikSampler.GetJointName()) )
+		if ((bForceReset == true) || (mvAnimationClipPrevIKSampler == null ) || (mvAnimationClipPrevIKSampler.m_strName != mvAnimationClip.m_strName) || (strJointName != m_ikSampler.GetJointName()) )
 		{
 			Utils.Reset(m_ikSampler);
 			ClearSkeletons();
@@ -722,8 +722,7 @@ public class AnimationLayerBak
 	private SkeletonAnimation ObtainSkeletonAnimation(string strSkeleton, MvAnimationClip mvAnimationClip)
 	{
 		SkeletonEntry skeletonEntry = ObtainSkeletonEntry (strSkeleton, mvAnimationClip);
-		SkeletonAnimation skeletonAnimation = skeletonEntry.ObtainSkeletonAnimation();
-		return skeletonAnimation;
+		return skeletonEntry.ObtainSkeletonAnimation();
 	}
 
 	/// <summary>
@@ -810,7 +809,7 @@ public class AnimationLayerBak
 		{
 			m_arActiveSkeletonEntries.Clear();
 		}
-		bool bDoNormalizeRotationQuaternions = false;
+		bool bIsActive = false;
 		m_bPrevAnySkeletonAttached = false;
 		float fWeight = 0f;
 		float fWeightSum = 0f;
@@ -819,10 +818,10 @@ public class AnimationLayerBak
 			se = kvp.Value;
 			// Every entry is synced. Only entries whose weight and factor pass the threshold take
 			// part in the blend.
-			bDoNormalizeRotationQuaternions = se.IsWeightsAndBlendfactorLargeEnoughForBlending(fBlendFactor);
-			se.Sync(bDoNormalizeRotationQuaternions);
+			bIsActive = se.IsWeightsAndBlendfactorLargeEnoughForBlending(fBlendFactor);
+			se.Sync(bIsActive);
 			m_bPrevAnySkeletonAttached = m_bPrevAnySkeletonAttached || se.IsSkeletonAttached();
-			if (bDoNormalizeRotationQuaternions == true) 
+			if (bIsActive == true) 
 			{
 				fWeight = se.GetWeight();
 				m_arActiveSkeletonEntries.Add(se);
@@ -845,8 +844,7 @@ public class AnimationLayerBak
 			se = m_arActiveSkeletonEntries[nS];
 			se.m_fNormalizedWeight = se.GetWeight()/fWeightSum;
 		}		
-		int nS2 = 0;
-		for (nS=nS2;nS<nActiveSkeletonsAmount;nS++) 
+		for (nS=0;nS<nActiveSkeletonsAmount;nS++) 
 		{
 			se = m_arActiveSkeletonEntries[nS];
 			se.m_fNormalizedWeight *= fBlendFactor;
