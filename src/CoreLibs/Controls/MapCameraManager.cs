@@ -749,14 +749,14 @@ namespace CoreLibs.Controls
 			{
 				if (GetRotateDragState() == DragState.PreDrag)
 				{
-					// Fixed to 2, so the ground-spot branch below never runs with the current
-					// value.
-					int nWhereToRotate = 2; // 1 = MapPos, 2 = MousePos
+					// Fixed to RotateAroundFixedPos, so the ground-spot branch below never runs with
+					// the current value.
+					int nWhereToRotate = MapRotator.RotateType.RotateAroundFixedPos;
 					if (m_mapRotator.TryStartRotating(out m_vecMapPosRotateDragStart,
 													 nWhereToRotate))
 					{
 						SetRotateDragState(DragState.Drag);
-						if (nWhereToRotate == 1)
+						if (nWhereToRotate == MapRotator.RotateType.RotateAroundMousePos)
 						{
 							m_goGroundSpot.SetActiveRecursively(true);
 							Vector3 vecGroundSpotPos = new Vector3
@@ -793,7 +793,7 @@ namespace CoreLibs.Controls
 			}
 			if (GetMapDragState() == DragState.None && m_mvBool.m_bool) // is ok, game state allow this
 			{
-				int nUpAxisMask = 1;
+				int nUpAxisMask = MapDragger.DragType.GrabAtMousePos;
 
 				float fMinAngleWithHorizontalInRad = (Mathf.PI / 180.0f * 72.0f);
 				// Despite its name, bTopView is set when the forward direction is within 18° of
@@ -802,7 +802,7 @@ namespace CoreLibs.Controls
 				bool bTopView = Mathf.Abs(Vector3.Dot(m_buildCamera.gameObject.transform.forward, Vector3.up)) < Mathf.Cos(fMinAngleWithHorizontalInRad);
 				if (bTopView)
 				{
-					nUpAxisMask = 4097;
+					nUpAxisMask = MapDragger.DragType.LinearSpeed | MapDragger.DragType.GrabAtMousePos;
 				}
 
 				// With a KeyCode.None binding, x-ray dragging is always on. The middle mouse
