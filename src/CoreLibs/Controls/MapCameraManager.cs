@@ -380,9 +380,9 @@ namespace CoreLibs.Controls
         //--------------------------------------------------------------------------
         void InitMapRotatorAndDragger()
 		{
-			// This value is shared by the dragger and the rotator as the world height spanned by
-			// the screen.
-			float fScreenHeightInWorldSpace = 200f;
+			// This value is shared by the dragger and the rotator as the length of the rays they
+			// cast at the map.
+			float fCastRayDistance = 200f;
 
 			m_mapDragger = new MapDragger();
 			Vector3 vecScreenPointAnchor = new Vector3(0.5f, 0.5f, 0f); // 0.5 is Center
@@ -393,7 +393,7 @@ namespace CoreLibs.Controls
 				, m_goFloorCollider.GetComponent<Collider>()
 				, vecScreenPointAnchor
 				, m_rcWorkAreaPix
-				, fScreenHeightInWorldSpace
+				, fCastRayDistance
 				, m_vecCamRangeMin
 				, m_vecCamRangeMax
 				, m_fCameraMovementSpeed
@@ -407,7 +407,7 @@ namespace CoreLibs.Controls
 				, m_goFloorCollider.GetComponent<Collider>()
 				, vecScreenPointAnchor
 				, m_rcWorkAreaPix
-				, fScreenHeightInWorldSpace
+				, fCastRayDistance
 				, m_vecCamRangeMin
 				, m_vecCamRangeMax
 				, m_fMinAngleWithVerticalDeg
@@ -536,7 +536,7 @@ namespace CoreLibs.Controls
 			{
 				//---------------------------------------------------------------------
 				// Desired camera height above screen position of mouse
-				float fZoomFactor = Mathf.Lerp(m_vecCamRangeMax.y, m_vecCamRangeMin.y, m_zoomSlider.GetValue());
+				float fDesiredCamHeight = Mathf.Lerp(m_vecCamRangeMax.y, m_vecCamRangeMin.y, m_zoomSlider.GetValue());
 
 				//---------------------------------------------------------------------
 				// Get map-point of current center point of screen
@@ -550,7 +550,7 @@ namespace CoreLibs.Controls
 				Vector3 vecRelativeCamPos = m_buildCamera.transform.position - vecScrCenterPoint;
 
 				//---------------------------------------------------------------------
-				float fFactorRelatedToHeight = fZoomFactor / (Mathf.Abs(vecRelativeCamPos.y) + 0.01f);
+				float fFactorRelatedToHeight = fDesiredCamHeight / (Mathf.Abs(vecRelativeCamPos.y) + 0.01f);
 				vecRelativeCamPos = vecRelativeCamPos * fFactorRelatedToHeight;
 
 				//---------------------------------------------------------------------
@@ -793,16 +793,16 @@ namespace CoreLibs.Controls
 			}
 			if (GetMapDragState() == DragState.None && m_mvBool.m_bool) // is ok, game state allow this
 			{
-				int nUpAxisMask = MapDragger.DragType.GrabAtMousePos;
+				int nDragType = MapDragger.DragType.GrabAtMousePos;
 
-				float fMinAngleWithHorizontalInRad = (Mathf.PI / 180.0f * 72.0f);
-				// Despite its name, bTopView is set when the forward direction is within 18° of
+				float fMinAngleWithVerticalInRad = (Mathf.PI / 180.0f * 72.0f);
+				// bNearlyLevelView is set when the forward direction is within 18° of
 				// horizontal, that is |dot(forward, up)| < cos 72° ≈ 0.31: such flat views, whose
 				// rays run toward the horizon, drag at the linear speed.
-				bool bTopView = Mathf.Abs(Vector3.Dot(m_buildCamera.gameObject.transform.forward, Vector3.up)) < Mathf.Cos(fMinAngleWithHorizontalInRad);
-				if (bTopView)
+				bool bNearlyLevelView = Mathf.Abs(Vector3.Dot(m_buildCamera.gameObject.transform.forward, Vector3.up)) < Mathf.Cos(fMinAngleWithVerticalInRad);
+				if (bNearlyLevelView)
 				{
-					nUpAxisMask = MapDragger.DragType.LinearSpeed | MapDragger.DragType.GrabAtMousePos;
+					nDragType = MapDragger.DragType.LinearSpeed | MapDragger.DragType.GrabAtMousePos;
 				}
 
 				// With a KeyCode.None binding, x-ray dragging is always on. The middle mouse
@@ -813,7 +813,7 @@ namespace CoreLibs.Controls
 					|| Input.GetMouseButton(2);
 
 				if (m_mapDragger.TryStartDragging(
-					  nUpAxisMask
+					  nDragType
 					, bXRay))
 				{
 					SetMapDragState(DragState.Drag);
