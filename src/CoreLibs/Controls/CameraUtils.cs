@@ -15,7 +15,6 @@ namespace CoreLibs.Controls
 		{
 			// Rotates the camera about a pivot by parenting it under a temporary helper, turning
 			// the helper and restoring the original parent.
-			Vector3 v = vecPivotPosWorld;
 			Transform ptBackup = trCamera.parent;
 
 			// The helper is reused between calls, so its transform is reset before it is placed at
@@ -23,7 +22,7 @@ namespace CoreLibs.Controls
 			TransformOps.ConvertToUnityTransform(goTmpHelper.transform);
 			goTmpHelper.transform.parent = ptBackup;
 			// The pivot is a world position, so it is placed as one, whatever the camera's parent.
-			goTmpHelper.transform.position = v;
+			goTmpHelper.transform.position = vecPivotPosWorld;
 
 			if (bLocalAxis)
 			{

@@ -226,8 +226,7 @@ namespace CoreLibs.Controls {
 		private int CalcMaxTries()
 		{
 			// don't terminate on white flag mid loop, go up till the very end, because of blending!
-			int nRes = m_arJointEntities.Count * m_nMaxLoops + m_nNofIndependentJoints;
-			return nRes; 
+			return m_arJointEntities.Count * m_nMaxLoops + m_nNofIndependentJoints;
 		}
 
 		public void SetTrTarget(Transform trTarget)

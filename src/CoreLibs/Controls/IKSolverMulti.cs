@@ -73,8 +73,7 @@ namespace CoreLibs.Controls {
 
 		public IKSolver GetIKSolver(string strName)
 		{
-			IKSolver solver = DicUtils.TryGet(m_dicNameToIKSolver, strName);
-			return solver;
+			return DicUtils.TryGet(m_dicNameToIKSolver, strName);
 		}
 
 		public void Reset()

@@ -230,8 +230,7 @@ namespace CoreLibs.Controls {
 			// the hit points stable while the main camera moves.
 			if( CameraUtils.GetScreenPointToRayHitColliderPos( out vecMapPosTouch, colMap, cloneCamera, vecTestScreenPos, m_fCastRayDistance ) ) {
 
-				Vector3 vecMapPosTouch2 = vecMapPosTouch;
-				Vector3 vecDelPos = vecMapPosTouch2 - m_vecDragPosMapTouch;
+				Vector3 vecDelPos = vecMapPosTouch - m_vecDragPosMapTouch;
 
 				// The camera moves opposite to the hit point's movement, so the grabbed map point
 				// stays under the cursor. Height is unchanged.
