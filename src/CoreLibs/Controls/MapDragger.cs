@@ -234,24 +234,24 @@ namespace CoreLibs.Controls {
 
 				// The camera moves opposite to the hit point's movement, so the grabbed map point
 				// stays under the cursor. Height is unchanged.
-				Vector3 endDragScreenPosPos = m_vecCamPosStartDrag;
+				Vector3 vecCamPosEndDrag = m_vecCamPosStartDrag;
 
-				endDragScreenPosPos.x -= 1.0f * vecDelPos.x;
-				endDragScreenPosPos.z -= 1.0f * vecDelPos.z;
+				vecCamPosEndDrag.x -= 1.0f * vecDelPos.x;
+				vecCamPosEndDrag.z -= 1.0f * vecDelPos.z;
 
-				Vector3 prevScreenPos = camera.transform.position;
-				camera.transform.position = endDragScreenPosPos;
-				RestorePositionIfMoreOutOfBounds( prevScreenPos );
+				Vector3 vecCamPosPrev = camera.transform.position;
+				camera.transform.position = vecCamPosEndDrag;
+				RestorePositionIfMoreOutOfBounds( vecCamPosPrev );
 			}
 		}
 
 		void ContinueLinearDragging( Camera camera, Camera cloneCamera, Collider colMap ) {
 			Vector3 vecMouseDisplacement = Input.mousePosition - m_vecMousePosAtMapDragStart;
 
-			Vector3 vecCheckPos = m_vecWorldSpaceOverPixDisplacementX * vecMouseDisplacement.x
+			Vector3 vecCamDisplacement = m_vecWorldSpaceOverPixDisplacementX * vecMouseDisplacement.x
 				+ m_vecWorldSpaceOverPixDisplacementZ * vecMouseDisplacement.y;
 
-			Vector3 vecEndPos = m_vecCamPosStartDrag + vecCheckPos;
+			Vector3 vecEndPos = m_vecCamPosStartDrag + vecCamDisplacement;
 			// Linear dragging clamps hard to the range, while the other moves only refuse to go
 			// further out.
 			Vector3Ops.ClipToBounds( ref vecEndPos, m_vecCamRangeMin, m_vecCamRangeMax );
