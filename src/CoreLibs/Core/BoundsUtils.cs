@@ -103,11 +103,11 @@ namespace CoreLibs.Core
 		/// </summary>
 		public static Bounds GetColliderBounds(GameObject go)
 		{
-			Collider[] arMeshGORenderers = go.GetComponentsInChildren<Collider>();
+			Collider[] arColliders = go.GetComponentsInChildren<Collider>();
 			Bounds bounds = new Bounds(go.transform.position, Vector3.zero);
-			for (int i = 0; i < arMeshGORenderers.Length; ++i)
+			for (int i = 0; i < arColliders.Length; ++i)
 			{
-				bounds.Encapsulate(arMeshGORenderers[i].bounds);
+				bounds.Encapsulate(arColliders[i].bounds);
 			}
 			return bounds;
 		}
