@@ -45,7 +45,7 @@ namespace CoreLibs.Core {
       public const int FI         = 22;  
       public const int NO         = 23;  
       //
-      public const int LAST       = 23;
+      public const int LAST       = NO;
     }
 
     /// <summary>
@@ -579,7 +579,7 @@ namespace CoreLibs.Core {
       m_arMapLanguageToAvailableLanguage = new List<int>();
       // One entry per code 0..LAST; TranslateTo_Internal returns the label for any other code.
       for (int i = 0; i <= LanguageCode.LAST; i++) {
-        m_arMapLanguageToAvailableLanguage.Add(0);
+        m_arMapLanguageToAvailableLanguage.Add(LanguageCode.GB);
       }
 
       m_arMapLanguageToAvailableLanguage[LanguageCode.GB] = LanguageCode.GB;
