@@ -481,9 +481,7 @@ namespace CoreLibs.Core
 
             // This is the ratio of target width to collider width. For example, a target spanning
             // from 1 to 7 and a collider spanning from 0 to 2 gives 6 / 2 = 3.
-            float fScale = (fTargetBoundMax - fTargetBoundMin) / (fColMax - fColMin);
-
-            return fScale;
+            return (fTargetBoundMax - fTargetBoundMin) / (fColMax - fColMin);
         }
 
 

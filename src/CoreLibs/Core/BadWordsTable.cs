@@ -340,8 +340,7 @@ namespace CoreLibs.Core
 		public bool HasBadWords(string str)
 		{
 			string str2 = Sanitize(str);
-			bool bHasBadWords = (str2 != str);
-			return bHasBadWords;
+			return (str2 != str);
 		}
 		
 		
@@ -364,8 +363,7 @@ namespace CoreLibs.Core
 				}
 			}
 			string str2 = SanitizeAsPartOfFlat(strFlattened);
-			bool bHasBadWords = (str2 != strFlattened);
-			return bHasBadWords;
+			return (str2 != strFlattened);
 		}
 		
 		

@@ -233,7 +233,7 @@ public class Language : MonoBehaviour
     /// </summary>
     public static LanguageCode GetFlagDisplayLanguage(LanguageCode nLanguage)
     {
-        LanguageCode nFlagDisplayLanguage = nLanguage == LanguageCode.GB ? 
+        return nLanguage == LanguageCode.GB ? 
 	                        LanguageCode.Ignored :
 	                             nLanguage == LanguageCode.US ? 
 	                        LanguageCode.Ignored :
@@ -260,8 +260,6 @@ public class Language : MonoBehaviour
 	                                nLanguage == LanguageCode.FI ? LanguageCode.Ignored :
 	                                nLanguage == LanguageCode.NO ? LanguageCode.Ignored :
 		                        LanguageCode.Ignored;
-
-        return nFlagDisplayLanguage;
     }
 
     /// <summary>
@@ -269,7 +267,7 @@ public class Language : MonoBehaviour
     /// </summary>
     public static string GetLanguageInOwnLanguageStr(LanguageCode nLanguage)
     {
-        string strLanguage = nLanguage == LanguageCode.GB ? "United Kingdom" :
+        return nLanguage == LanguageCode.GB ? "United Kingdom" :
 	                                                       nLanguage == LanguageCode.US ? "United States" :
 		                                                        nLanguage == LanguageCode.CN ? "中国" :
 		                                                            nLanguage == LanguageCode.DE ? "Deutschland" :
@@ -294,7 +292,6 @@ public class Language : MonoBehaviour
 				                                                                                                                                nLanguage == LanguageCode.FI ? "Suomi" :
 				                                                                                                                                    nLanguage == LanguageCode.NO ? "Norge" :
 		                                                                                                                                            string.Empty;
-        return strLanguage;
     }
 
     /// <summary>
@@ -302,7 +299,7 @@ public class Language : MonoBehaviour
     /// </summary>
     public static string GetLanguageAsString(LanguageCode nLanguage)
     {
-        string strLanguage = nLanguage == LanguageCode.GB ? "Engels" :
+        return nLanguage == LanguageCode.GB ? "Engels" :
 	                                                       nLanguage == LanguageCode.US ? "Engels" :
 		                                                        nLanguage == LanguageCode.CN ? "Chinees" :
 		                                                            nLanguage == LanguageCode.DE ? "Duits" :
@@ -327,7 +324,6 @@ public class Language : MonoBehaviour
 				                                                                                                                                nLanguage == LanguageCode.FI ? "Fins" :
 				                                                                                                                                    nLanguage == LanguageCode.NO ? "Noors" :
 		                                                                                                                                            string.Empty;
-        return strLanguage;
     }
 
     /// <summary>
@@ -335,7 +331,7 @@ public class Language : MonoBehaviour
     /// </summary>
     public static string GetLanguageStr(LanguageCode nLanguage)
     {
-        string strLanguage = nLanguage == LanguageCode.GB ? "GB" :
+        return nLanguage == LanguageCode.GB ? "GB" :
 	                                                       nLanguage == LanguageCode.US ? "US" :
 		                                                        nLanguage == LanguageCode.CN ? "CN" :
 		                                                            nLanguage == LanguageCode.DE ? "DE" :
@@ -360,7 +356,6 @@ public class Language : MonoBehaviour
 				                                                                                                                                nLanguage == LanguageCode.FI ? "FI" :
 				                                                                                                                                    nLanguage == LanguageCode.NO ? "NO" :
 		                                                                                                                                            string.Empty;
-        return strLanguage;
     }
 
     /// <summary>
@@ -464,9 +459,7 @@ public class Language : MonoBehaviour
     public static string TranslateTo(string strLabel, LanguageCode nCurLanguage, bool bAssert = true)
     {
         Language instance = Instance();
-        string strTranslatedText = (instance == null) ? string.Empty : instance.TranslateTo_Internal(strLabel, nCurLanguage, bAssert);
-
-        return strTranslatedText;
+        return (instance == null) ? string.Empty : instance.TranslateTo_Internal(strLabel, nCurLanguage, bAssert);
     }
 
     /// <summary>
@@ -648,9 +641,7 @@ public class Language : MonoBehaviour
     // They have non-Latin characters in their alphabet.
     private bool IsCurLanguageSpecial_Internal()
     {
-        bool bIsCurLanguageSpecial = IsLanguageSpecial(m_nCurLanguage);
-
-        return bIsCurLanguageSpecial;
+        return IsLanguageSpecial(m_nCurLanguage);
     }
 
     // Is the language China,Japan,India,Korea or sauDi-Arabia?

@@ -189,7 +189,7 @@ namespace CoreLibs.Core {
     /// gives Ignored.
     /// </summary>
     public static int GetFlagDisplayLanguage(int nLanguage) {
-        int language = 
+        return 
           (nLanguage == LanguageCode.GB) ? LanguageCode.Ignored : 
           (nLanguage == LanguageCode.US) ? LanguageCode.Ignored :
           (nLanguage == LanguageCode.CN) ? LanguageCode.CN : 
@@ -215,14 +215,13 @@ namespace CoreLibs.Core {
           (nLanguage == LanguageCode.FI) ? LanguageCode.Ignored :
           (nLanguage == LanguageCode.NO) ? LanguageCode.Ignored :
           LanguageCode.Ignored;
-        return language;
     }
     
     //////////
     // Helpers
     public static string GetLanguageInOwnLanguageStr(int nLanguage) {
       // Each name is in that country's own language; unknown codes give an empty string.
-      string strLanguage =
+      return
         (nLanguage == LanguageCode.GB) ? "United Kingdom" :
         (nLanguage == LanguageCode.US) ? "United States" :
         (nLanguage == LanguageCode.CN) ? "\u4E2D\u56FD" :
@@ -248,14 +247,13 @@ namespace CoreLibs.Core {
         (nLanguage == LanguageCode.FI) ? "Suomi":
         (nLanguage == LanguageCode.NO) ? "Norge" :
         string.Empty;
-      return strLanguage;
     }
 
     //
     public static string GetLanguageAsString(int nLanguage) {
       // Names are in Dutch; code pairs sharing a table column share a name, and unknown codes give
       // an empty string.
-      string strLanguage = 
+      return 
         (nLanguage == LanguageCode.GB) ? "Engels" :
         (nLanguage == LanguageCode.US) ? "Engels" :
         (nLanguage == LanguageCode.CN) ? "Chinees" :
@@ -281,12 +279,11 @@ namespace CoreLibs.Core {
         (nLanguage == LanguageCode.FI) ? "Fins":
         (nLanguage == LanguageCode.NO) ? "Noors" :
         string.Empty;
-      return strLanguage;
     }
 
     //
     public static string GetLanguageStr(int nLanguage) {
-      string strLanguage = 
+      return 
         (nLanguage == LanguageCode.GB) ? "GB" :
         (nLanguage == LanguageCode.US) ? "US" :
         (nLanguage == LanguageCode.CN) ? "CN" :
@@ -312,7 +309,6 @@ namespace CoreLibs.Core {
         (nLanguage == LanguageCode.FI) ? "FI":
         (nLanguage == LanguageCode.NO) ? "NO" :
         string.Empty;
-      return strLanguage;
     }
 
     /// <summary>
@@ -412,8 +408,7 @@ namespace CoreLibs.Core {
 
     public static string TranslateTo(string strLabel, int nCurLanguage, bool bAssert = true) {      
       Language_obs inst = Language_obs.Instance();
-      string strTranslation = (inst == null) ? string.Empty : inst.TranslateTo_Internal(strLabel, nCurLanguage, bAssert);
-      return strTranslation;
+      return (inst == null) ? string.Empty : inst.TranslateTo_Internal(strLabel, nCurLanguage, bAssert);
     }
 
     private string TranslateTo_Internal(string strLabel, int nCurLanguage, bool bAssert = true) {
@@ -508,8 +503,7 @@ namespace CoreLibs.Core {
     }
 
     private bool IsCurLanguageSpecial_Internal() {
-      bool bSpecial = IsLanguageSpecial(m_nCurLanguage);
-      return bSpecial;
+      return IsLanguageSpecial(m_nCurLanguage);
     }
 
     /// <summary>

@@ -11,8 +11,7 @@ namespace CoreLibs.Core {
     public static float CalcOrthoDropPointOnVectorLerpFraction(Vector3 vecO, Vector3 vecK, Vector3 vecQ) {
       Vector3 vecCQ = vecQ - vecO;
       Vector3 vecKO = vecK - vecO;
-      float fLerp   = Vector3.Dot(vecCQ, vecKO) / Vector3.SqrMagnitude(vecKO);
-      return fLerp;
+      return Vector3.Dot(vecCQ, vecKO) / Vector3.SqrMagnitude(vecKO);
     }
 
     // assumes vecRangeMin <= vecRangeMax
@@ -23,10 +22,9 @@ namespace CoreLibs.Core {
     }
 
     public static bool IsInBounds(this Vector3 vec, Vector3 vecRangeMin, Vector3 vecRangeMax) {
-      bool bIsInBounds = FloatOps.IsInRange(vec.x, vecRangeMin.x, vecRangeMax.x) &&
+      return FloatOps.IsInRange(vec.x, vecRangeMin.x, vecRangeMax.x) &&
                          FloatOps.IsInRange(vec.y, vecRangeMin.y, vecRangeMax.y) &&
                          FloatOps.IsInRange(vec.z, vecRangeMin.z, vecRangeMax.z);
-      return bIsInBounds;
     }
     
     // finds the amount by which vec breaches either the mins or maxes
