@@ -11,7 +11,7 @@ namespace CoreLibs.Memory
     /// </summary>
     public class LocalStreamFbStringReader
     {
-        #region j100
+        #region Variables
         private int m_nLevel;
         private string m_strLoaded = string.Empty;
         private MvString m_mvString;
@@ -30,7 +30,7 @@ namespace CoreLibs.Memory
         private LocalStreamFbStringParser m_localStreamFbStringParser;
         #endregion
 
-        #region j200
+        #region Opening, chunks and closing
         /// <summary>
         /// Initializes a new instance of the <see cref="LocalStreamFbStringReader"/> class.
         /// </summary>
@@ -144,7 +144,7 @@ namespace CoreLibs.Memory
         }
         #endregion
 
-        #region j300
+        #region Reading arrays and values
         /// <summary>
         /// "StartChunkRead" should be called before "NiffializeArStringsRead"
         /// </summary>
@@ -729,7 +729,7 @@ namespace CoreLibs.Memory
         }
         #endregion
 
-        #region j400_privatefilehandling
+        #region Private file handling
         /// <summary>
         /// Returns the index just after the colon that follows "strName" at the current level, or
         /// -1. The position comes from the parser's table, and the quoted name is verified there

@@ -12,7 +12,7 @@ namespace CoreLibs.Memory
     /// </summary>
     public class LocalStreamFbStringWriter
     {
-        #region j200
+        #region Variables, opening and closing
         /// <summary>
         /// Negative codes mark special inserts. A code of 0 or more is a tab count.
         /// </summary>
@@ -136,7 +136,7 @@ namespace CoreLibs.Memory
 
         #endregion
 
-        #region j300
+        #region Chunks
         /// <summary>
         /// Writes "name": unless the chunk is an array element, then "{". The brace is left out
         /// only for the top level when the writer was created without accolade bounds. Every call
@@ -206,7 +206,7 @@ namespace CoreLibs.Memory
         }
         #endregion
 
-        #region j400
+        #region Arrays
 
         /// <summary>
         /// Writes ["a","b"] on one line with no spaces. A '"' or '\' in a string is written with a
@@ -408,7 +408,7 @@ namespace CoreLibs.Memory
         }
         #endregion
 
-        #region j500
+        #region Values
         /// <summary>
         /// The value and its name are written as they stand. Names are not escaped and must not
         /// contain '"'.
@@ -455,7 +455,7 @@ namespace CoreLibs.Memory
         }
         #endregion
 
-        #region j600_privatehandling
+        #region Private handling
         /// <summary>
         /// Records an insert at the current end of the content. It ignores 0. Tab counts and line
         /// breaks are recorded only when pretty writing is on, while commas are always recorded
