@@ -597,9 +597,7 @@ namespace CoreLibs.Memory
             }
 
 
-            int nIntLoaded = System.Convert.ToInt32(m_strLoaded.Substring(nFp, nIntEnd - nFp));
-
-            return nIntLoaded;
+            return System.Convert.ToInt32(m_strLoaded.Substring(nFp, nIntEnd - nFp));
         }
 
         /// <summary>
@@ -638,9 +636,7 @@ namespace CoreLibs.Memory
             }
 
 
-            float fFloatLoaded = (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloatEnd - nFp), CultureInfo.InvariantCulture);
-
-            return fFloatLoaded;
+            return (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloatEnd - nFp), CultureInfo.InvariantCulture);
         }
 
 
@@ -682,9 +678,7 @@ namespace CoreLibs.Memory
 
             string str = m_strLoaded.Substring(nFp, nBoolEnd - nFp).ToLower();
 
-            bool bBoolLoaded = (str == "true");
-
-            return bBoolLoaded;
+            return (str == "true");
         }
 
 
@@ -723,9 +717,7 @@ namespace CoreLibs.Memory
             }
 
 
-            string strLoaded = UnescapeString(m_strLoaded.Substring(nFpBeforeParse + 1, nEndDoubleQuote - nFpBeforeParse - 1));
-
-            return strLoaded;
+            return UnescapeString(m_strLoaded.Substring(nFpBeforeParse + 1, nEndDoubleQuote - nFpBeforeParse - 1));
         }
         #endregion
 

@@ -175,9 +175,7 @@ namespace CoreLibs.Memory
         /// </summary>
         private bool IsWriteWithoutAccoladeBounds(int nLevel, bool bWriteToplevelWithoutAccoladeBounds)
         {
-            bool bWriteWithoutAccolade = ((nLevel == 0) && bWriteToplevelWithoutAccoladeBounds);
-
-            return bWriteWithoutAccolade;
+            return ((nLevel == 0) && bWriteToplevelWithoutAccoladeBounds);
         }
 
         public void EndChunkWrite()

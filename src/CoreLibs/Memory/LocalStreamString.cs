@@ -99,8 +99,7 @@ namespace CoreLibs.Memory
 			}
 			while (strNum != ",");
 
-			int nReturn = System.Convert.ToInt32(strRest);
-			return nReturn;
+			return System.Convert.ToInt32(strRest);
 		}
 		
 		/// <summary>

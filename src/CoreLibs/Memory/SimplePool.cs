@@ -88,8 +88,7 @@ namespace CoreLibs.Memory
 
             // An idle object is always handed out. A new one is created only while the total is
             // below nMaxNofPooledObjects, otherwise the result is null.
-            GameObject go = (transform.childCount > 0 || GetTotalAmountOfPooledObjects() < nMaxNofPooledObjects) ? GetFromPool() : null;
-            return go;
+            return (transform.childCount > 0 || GetTotalAmountOfPooledObjects() < nMaxNofPooledObjects) ? GetFromPool() : null;
         }
     }//class
 }//namespace
