@@ -254,7 +254,7 @@ namespace CoreLibs.Memory
             nFp++;
 
             nFp = m_localStreamFbStringParser.SkipSpacings(nFp);
-            int nInt = 0;
+            int nIntEnd = 0;
             int nIntLoaded = 0;
             List<int> arLoaded = new List<int>();
             if (m_strLoaded.Substring(nFp, 1) == "]")//within bounds
@@ -265,14 +265,14 @@ namespace CoreLibs.Memory
 
             while (nFp < m_strLoaded.Length)
             {
-                nInt = nFp;
+                nIntEnd = nFp;
                 // Needs a character after the number. A ']' always follows inside a valid array,
                 // so the scan stops before the end of the text.
-                while (LocalStreamFbStringParser.MvIndexOfAny(m_strLoaded.Substring(nInt, 1), m_localStreamFbStringParser.m_dicIntChars, 0) != -1)
+                while (LocalStreamFbStringParser.MvIndexOfAny(m_strLoaded.Substring(nIntEnd, 1), m_localStreamFbStringParser.m_dicIntChars, 0) != -1)
                 {
-                    nInt++;
+                    nIntEnd++;
                 }
-                if (nInt - nFp == 0)
+                if (nIntEnd - nFp == 0)
                 {
                     Debug.Log("int value missing:" + strName);
                     return ar;
@@ -280,11 +280,11 @@ namespace CoreLibs.Memory
                 // Convert.ToInt32 throws on text that uses only allowed characters but is not a
                 // valid int, such as "-" on its own, or on out-of-range values. It does not return
                 // ar in that case.
-                nIntLoaded = System.Convert.ToInt32(m_strLoaded.Substring(nFp, nInt - nFp));
+                nIntLoaded = System.Convert.ToInt32(m_strLoaded.Substring(nFp, nIntEnd - nFp));
 
                 arLoaded.Add(nIntLoaded);
 
-                nFp = m_localStreamFbStringParser.SkipSpacings(nInt);
+                nFp = m_localStreamFbStringParser.SkipSpacings(nIntEnd);
 
                 if (m_strLoaded.Substring(nFp, 1) == "]")//within bounds
                 {
@@ -329,7 +329,7 @@ namespace CoreLibs.Memory
             nFp++;
 
             nFp = m_localStreamFbStringParser.SkipSpacings(nFp);
-            int nFloat = 0;
+            int nFloatEnd = 0;
             float fFloatLoaded = 0;
             List<float> arLoaded = new List<float>();
             if (m_strLoaded.Substring(nFp, 1) == "]")//within bounds
@@ -340,21 +340,21 @@ namespace CoreLibs.Memory
 
             while (nFp < m_strLoaded.Length)
             {
-                nFloat = nFp;
-                while (LocalStreamFbStringParser.MvIndexOfAny(m_strLoaded.Substring(nFloat, 1), m_localStreamFbStringParser.m_dicFloatChars, 0) != -1)
+                nFloatEnd = nFp;
+                while (LocalStreamFbStringParser.MvIndexOfAny(m_strLoaded.Substring(nFloatEnd, 1), m_localStreamFbStringParser.m_dicFloatChars, 0) != -1)
                 {
-                    nFloat++;
+                    nFloatEnd++;
                 }
-                if (nFloat - nFp == 0)
+                if (nFloatEnd - nFp == 0)
                 {
                     Debug.Log("int value missing:" + strName);
                     return ar;
                 }
-                fFloatLoaded = (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloat - nFp), CultureInfo.InvariantCulture);
+                fFloatLoaded = (float)System.Convert.ToDouble(m_strLoaded.Substring(nFp, nFloatEnd - nFp), CultureInfo.InvariantCulture);
 
                 arLoaded.Add(fFloatLoaded);
 
-                nFp = m_localStreamFbStringParser.SkipSpacings(nFloat);
+                nFp = m_localStreamFbStringParser.SkipSpacings(nFloatEnd);
 
                 {
                     if (m_strLoaded.Substring(nFp, 1) == "]")//within bounds
@@ -401,7 +401,7 @@ namespace CoreLibs.Memory
             nFp++;
 
             nFp = m_localStreamFbStringParser.SkipSpacings(nFp);
-            int nBool = 0;
+            int nBoolEnd = 0;
             bool bBoolLoaded = false;
             string str = string.Empty;
             List<bool> arLoaded = new List<bool>();
@@ -413,23 +413,23 @@ namespace CoreLibs.Memory
 
             while (nFp < m_strLoaded.Length)
             {
-                nBool = nFp;
-                while (LocalStreamFbStringParser.MvIndexOfAny(m_strLoaded.Substring(nBool, 1), m_localStreamFbStringParser.m_dicBoolChars, 0) != -1)
+                nBoolEnd = nFp;
+                while (LocalStreamFbStringParser.MvIndexOfAny(m_strLoaded.Substring(nBoolEnd, 1), m_localStreamFbStringParser.m_dicBoolChars, 0) != -1)
                 {
-                    nBool++;
+                    nBoolEnd++;
                 }
-                if (nBool - nFp == 0)
+                if (nBoolEnd - nFp == 0)
                 {
                     Debug.Log("int value missing:" + strName);
                     return ar;
                 }
-                str = m_strLoaded.Substring(nFp, nBool - nFp).ToLower();
+                str = m_strLoaded.Substring(nFp, nBoolEnd - nFp).ToLower();
 
                 bBoolLoaded = (str == "true");
 
                 arLoaded.Add(bBoolLoaded);
 
-                nFp = m_localStreamFbStringParser.SkipSpacings(nBool);
+                nFp = m_localStreamFbStringParser.SkipSpacings(nBoolEnd);
 
                 {
                     if (m_strLoaded.Substring(nFp, 1) == "]")//within bounds

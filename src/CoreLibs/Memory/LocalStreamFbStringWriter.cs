@@ -155,8 +155,8 @@ namespace CoreLibs.Memory
             }
             m_nLevel++;
 
-            bool bIsReadToplevelWithoutAccoladeBounds = IsWriteWithoutAccoladeBounds(m_nLevel, m_bWriteToplevelWithoutAccoladeBounds);
-            if (false == bIsReadToplevelWithoutAccoladeBounds)
+            bool bWriteWithoutAccolade = IsWriteWithoutAccoladeBounds(m_nLevel, m_bWriteToplevelWithoutAccoladeBounds);
+            if (false == bWriteWithoutAccolade)
             {
                 if (false == bIsNamelessChunk)
                 {
