@@ -190,10 +190,10 @@ namespace CoreLibs.Memory
 			string strChunkType = string.Empty;
 
 			int nLen = arData.Count;
-			for (int nCheckSum = 0; nCheckSum < nLen; ++nCheckSum)
+			for (int nIndex = 0; nIndex < nLen; ++nIndex)
 			{
-				strChunk = strKeyPrefix + nCheckSum.ToString();
-				var nObject  = arData[nCheckSum];
+				strChunk = strKeyPrefix + nIndex.ToString();
+				var nObject  = arData[nIndex];
 				if (nObject == null)
 				{
 					Debug.LogError("asdfjasg");
@@ -240,10 +240,10 @@ namespace CoreLibs.Memory
 			string strChunk = string.Empty;
 
 			int nLen = arData.Count;
-			for (int nCheckSum = 0; nCheckSum < nLen; ++nCheckSum)
+			for (int nIndex = 0; nIndex < nLen; ++nIndex)
 			{
-				strChunk = nCheckSum.ToString();
-				var nObject  = arData[nCheckSum];
+				strChunk = nIndex.ToString();
+				var nObject  = arData[nIndex];
 				if (nObject == null)
 				{
 					Debug.LogError("asdfjasg");

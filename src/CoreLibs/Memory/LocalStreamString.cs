@@ -170,9 +170,9 @@ namespace CoreLibs.Memory
 		private void CopyFromArDataToMvString(List<object> arData)
 		{
 			int nLen = arData.Count;
-			for (int nCheckSum = 0; nCheckSum < nLen; ++nCheckSum)
+			for (int nIndex = 0; nIndex < nLen; ++nIndex)
 			{
-				var nObject  = arData[nCheckSum];
+				var nObject  = arData[nIndex];
 				if (nObject == null)
 				{
 					Debug.LogError("asdfjasg");
